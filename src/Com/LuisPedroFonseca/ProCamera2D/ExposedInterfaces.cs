@@ -1,0 +1,49 @@
+using UnityEngine;
+
+namespace Com.LuisPedroFonseca.ProCamera2D
+{
+	/// <summary>
+	/// Each interface has its own order property, ranking its implementers within that one stage.
+	/// </summary>
+	public interface IPreMover
+	{
+		void PreMove(float deltaTime);
+		int PrMOrder { get; set; }
+	}
+
+	public interface IPositionDeltaChanger
+	{
+		/// <summary>
+		/// Gets the delta worked out so far and returns the one to use.
+		/// </summary>
+		Vector3 AdjustDelta(float deltaTime, Vector3 originalDelta);
+		int PDCOrder { get; set; }
+	}
+	
+	public interface ISizeDeltaChanger
+	{
+		float AdjustSize(float deltaTime, float originalDelta);
+		int SDCOrder { get; set; }
+	}
+
+	public interface IPositionOverrider
+	{
+		/// <summary>
+		/// Gets the position worked out so far and returns the one to use in its place.
+		/// </summary>
+		Vector3 OverridePosition(float deltaTime, Vector3 originalPosition);
+		int POOrder { get; set; }
+	}
+
+	public interface ISizeOverrider
+	{
+		float OverrideSize(float deltaTime, float originalSize);
+		int SOOrder { get; set; }
+	}
+
+	public interface IPostMover
+	{
+		void PostMove(float deltaTime);
+		int PMOrder { get; set; }
+	}
+}
