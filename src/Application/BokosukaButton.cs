@@ -73,7 +73,7 @@ namespace Game.Application{
 		/// reactivates it.
 		/// </summary>
 		public void onClick(){
-			OnBokosukaEventArgs args = new OnBokosukaEventArgs(OnBokosukaEventArgs.EventKind.Requested, 0f, 0f, null);
+			OnBokosukaEventArgs args = new OnBokosukaEventArgs(OnBokosukaEventArgs.EventKind.Requested, 0f, 0f, default);
 			Main.EventManager.SendBokosukaEvent(this, args);
 			gameObject.SetActive (false);
 		}

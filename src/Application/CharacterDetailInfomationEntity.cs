@@ -141,12 +141,11 @@ namespace Game.Application{
 		}
 
 		/// <summary>
-		/// Does nothing on the last page, but touch input is already disabled then and only a later
-		/// flip re-enables it.
+		/// Does nothing on the last page.
 		/// </summary>
 		void startForward (){
-			Main.SetTouchEventUI (false);
 			if (page < pageAnim.Length - 1) {
+				Main.SetTouchEventUI (false);
 				// page -1 means nothing is shown yet, so there is no outgoing page to animate.
 				if (page >= 0) {
 					pageAnim [page].Play (pageAnim_OUTleft, 0, 0.0f);

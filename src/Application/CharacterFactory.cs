@@ -864,8 +864,8 @@ namespace Game.Application
 
 	    void playVoiceEvolution()
 	    {
-			// startNum 3 selects the skillUp voice; any other stage selects breakthrough.
-			var voiceType = initData.startNum==3 ? VoiceSelector.VoiceSelectType.skillUp : VoiceSelector.VoiceSelectType.breakthrough; // 各所上昇，突破
+			// startNum 3 selects the lastform voice; any other stage selects evolution.
+			var voiceType = initData.startNum==3 ? VoiceSelector.VoiceSelectType.lastform : VoiceSelector.VoiceSelectType.evolution; // 各所上昇，突破
 		    var baseCharaId = initData.mainCardId;
 		    var voiceName = VoiceSelector.getVoiceName(voiceType, baseCharaId);
 			Main.AudioManager.PlayVoice(voiceName);

@@ -170,7 +170,7 @@ namespace Game.Application
                     isFixDead = true;
 
                     // No damage value is passed with this event.
-                    EnemyStatusArgs eventData = new EnemyStatusArgs(EnemyStatusArgs.EventKind.Despawned, this.type, this.attribute, this.isBonus, null);
+                    EnemyStatusArgs eventData = new EnemyStatusArgs(EnemyStatusArgs.EventKind.Despawned, this.type, this.attribute, this.isBonus, default);
                     Main.EventManager.SendUpdateEnemyStatus(this, eventData);
                 }
             }

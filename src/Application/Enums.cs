@@ -21,6 +21,7 @@ namespace Game.Application
 	public enum PresentBoxMessage
 	{
 		Success,
+		success = Success,
 		PossessionLimit,
 		Expired,
 		CommunicationError
@@ -51,6 +52,7 @@ namespace Game.Application
 	public enum NetworkPowerupCharacterMessage
     {
 		Success,
+		Error_Non = Success,
 		CommunicationError
 	}
 
@@ -63,12 +65,16 @@ namespace Game.Application
 	public enum NetworkCommonMessage
 	{
 		Success,
+		success = Success,
+		OK = Success,
 		CommunicationError
 	}
 
 	public enum DatastoreMessage
 	{
 		Success,
+		success = Success,
+		OK = Success,
 		CommunicationError
 	}
 }

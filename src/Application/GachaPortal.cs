@@ -120,7 +120,7 @@ namespace Game.Application
 		{
 			_diaCount = -1;
 
-	        Main.FadeManager.FadeIn();
+	        Main.FadeManager.FadeIn(.1f);
 
 	        // ガチャのスケジュールを取得します。
 			Main.LoadManager.ShowLoadingIndicator( Game.System.LoadManager.IndicatorType.Big, Game.System.LoadManager.IndicatorPosition.Center );
@@ -231,7 +231,7 @@ namespace Game.Application
 	        (
 		        "\n{0}を利用します。\nよろしいですか？\n\n{1}：{2}ダイヤ\n所持ダイヤ：{3}ダイヤ",
 				contents[selectIndex].GetComponent<GachaContent>().contentData.gachaName,
-				"１回ガチャ",
+				"１０回ガチャ",
 				contents[selectIndex].GetComponent<GachaContent>().contentData.Price10.ToString(),
 				_diaCount.ToString()
 	        );
@@ -533,7 +533,7 @@ namespace Game.Application
 	        // the scene changes.
 	        Main.NetworkManager.CancelGetGachaSchedule();
 
-            Main.FadeManager.FadeOut();
+            Main.FadeManager.FadeOut(.1f);
             // The stage scene is loaded additively, so this object is not unloaded by the load
             // itself.
             Main.SceneControl.loadScene( "Stage", UnityEngine.SceneManagement.LoadSceneMode.Additive );

@@ -599,7 +599,7 @@ namespace Game.Application {
 			// Login has nine substates (CheckUserInfo to WaitWritePlayerPlat), so resuming at
 			// CheckMaintenance starts the bar as if those nine steps were done: 9/57 ≈ 0.158.
 			progress = progressPerStep * 9;
-			progressTarget = 0;
+			progressTarget = progress;
 
 			characterListRetryCounter = 0;
 		}
@@ -910,7 +910,7 @@ namespace Game.Application {
 		/// </summary>
 		private void UpdateProgress() {
 			progress += 0.01f;
-			progress = Mathf.Min(progressTarget, 1);
+			progress = Mathf.Min(progress, Mathf.Min(progressTarget, 1));
 			
 			UpdateProgressBar();
 			UpdatePercentageText();

@@ -154,8 +154,8 @@ namespace Game.Application
 			player ["plat"] = param.Plat;
 
 			player.SaveAsync ((NCMBException e) => {
-				SingletonMonoBehaviour<ServerTime>.Instance.SetServerTime (player.UpdateDate.Value.AddHours (9));
 				if (e == null) {
+					SingletonMonoBehaviour<ServerTime>.Instance.SetServerTime (player.UpdateDate.Value.AddHours (9));
 					callback (NetworkCommonMessage.Success);
 				} else {
 					callback (NetworkCommonMessage.CommunicationError);
@@ -1533,19 +1533,20 @@ namespace Game.Application
 								}
 
 							} else {
+								// 失敗は CommunicationError で返す（Success では受け手が null を読む）
 								if (onGetGachaData != null) {
-									onGetGachaData (null, DatastoreMessage.Success);
+									onGetGachaData (null, DatastoreMessage.CommunicationError);
 								}
 							}
 						});
 					} else {
 						if (onGetGachaData != null) {
-							onGetGachaData (null, DatastoreMessage.Success);
+							onGetGachaData (null, DatastoreMessage.CommunicationError);
 						}
 					}
 				} else {
 					if (onGetGachaData != null) {
-						onGetGachaData (null, DatastoreMessage.Success);
+						onGetGachaData (null, DatastoreMessage.CommunicationError);
 					}
 				}
 			});
@@ -1739,7 +1740,7 @@ namespace Game.Application
 					errMsg = e.Message;
 				}
 
-				Debug.Log (apiName + " response : " + request.downloadHandler.text);
+				UnityEngine.Debug.Log (apiName + " response : " + request.downloadHandler.text);
 			} else {
 				// 通信エラーが発生した場合は
 				// Unity のエラーメッセージを error 変数に設定しエラーであるとする。

@@ -88,6 +88,16 @@ namespace Game.Application
 		}//OnSettingsButton()
 
 
+		// Google Play Games 画面（設定と同じく背景を渡す）
+		public void OnGooglePlayGamesButton()
+		{
+			Main.FadeManager.FadeOut( .1f );
+
+			var param = new GooglePlayGamesSceneArg( this.StageScene.Area.AreaData.BgFileName );
+			Main.SceneControl.loadScene( "GooglePlayGames", LoadSceneMode.Additive, param );
+		}//OnGooglePlayGamesButton()
+
+
 		public void OnDiamondButton()
 		{
 			// Initialize runs before the dialog is activated so it never shows stale counts.
@@ -105,6 +115,8 @@ namespace Game.Application
 
 		public void OnAccountButton()
 		{
+			// ID 表示は開くたびに
+			this.AccountLinkDialog.GetComponent<AccountLinkDialogController>().Initialize();
 			this.AccountLinkDialog.SetActive( true );
 		}//OnAccountButton()
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Numerics;
+using Vector2 = UnityEngine.Vector2;
 
 using Game.System;
 using Game.System.Utility;

@@ -256,7 +256,7 @@ namespace Game.Application
                 {
                     if (errMsg != null)
                     {
-                        Debug.LogError(errMsg);
+                        UnityEngine.Debug.LogError(errMsg);
                         GameObject.Find("InfoMenuCanvas").GetComponent<InfomationMenu>().Open("接続エラー\n\nサーバーに接続できません。\nリトライしますか？",
                             InfomationMenu.ButtonType.ok_cancel, RetryConfirm);
                         return;
@@ -280,7 +280,7 @@ namespace Game.Application
                 {
                     if (errMsg != null)
                     {
-                        Debug.LogError(errMsg);
+                        UnityEngine.Debug.LogError(errMsg);
                         GameObject.Find("InfoMenuCanvas").GetComponent<InfomationMenu>().Open("接続エラー\n\nサーバーに接続できません。\nリトライしますか？",
                             InfomationMenu.ButtonType.ok_cancel, RetryConfirm);
                         return;
@@ -292,6 +292,28 @@ namespace Game.Application
                     CheckRanking();
                 });
             }
+        }
+
+        /// <summary>
+        /// エントリー（エントリーダイアログの決定）。失敗したらリトライ用に開始ステージと終了日時を保存
+        /// </summary>
+        public void Entry()
+        {
+            UnitData unitData = Main.Registry.UnitData.GetUnitData(Main.Registry.Deck.Data.Alliance[0].LeaderID);
+            int stageNum = Main.Registry.BattleStatus.Status.Stage;
+            Main.NetworkManager.StartRanking(Main.NetworkManager.Param.PlayerObjectId, unitData.ID, stageNum, (result, errMsg) =>
+            {
+                if (errMsg != null)
+                {
+                    UnityEngine.Debug.LogError(errMsg);
+                    PlayerPrefs.SetInt("RANKING_START_STAGE", stageNum);
+                    PlayerPrefs.SetString("RANKING_END_DATE", Main.RankingManager.EndDateTime.ToString("o"));
+                    GameObject.Find("InfoMenuCanvas").GetComponent<InfomationMenu>().Open("接続エラー\n\nサーバーに接続できません。\nリトライしますか？",
+                        InfomationMenu.ButtonType.ok_cancel, RetryConfirm);
+                    return;
+                }
+                CheckRanking();
+            });
         }
 
         /// <summary>
@@ -327,7 +349,7 @@ namespace Game.Application
             {
                 if (errMsg != null)
                 {
-                    Debug.LogError(errMsg);
+                    UnityEngine.Debug.LogError(errMsg);
                     checkingSchedule = false;
                     // On failure the button is hidden until the next check succeeds.
                     ChangeButtonState(BUTTON_STATE.NONE);
@@ -460,7 +482,8 @@ namespace Game.Application
         {
             // Rechecks each time the main menu opens; while the prestige node is locked the button
             // stays hidden.
-            if (e.Event == UISystemManager.EventType.OpenMenu && e.Type == UISystemManager.MenuType.Main)
+            // The enums differ in type, so their numbers are compared: a main scenario's end (J18).
+            if ((int)e.Event == (int)UISystemManager.EventType.OpenMenu && (int)e.Type == (int)UISystemManager.MenuType.Main)
             {
                 if (rankingController.IsOpenedPrestigeNode())
                 {

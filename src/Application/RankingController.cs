@@ -44,7 +44,7 @@ namespace Game.Application
                 {
                     if (errMsg != null)
                     {
-                        Debug.LogError(errMsg);
+                        UnityEngine.Debug.LogError(errMsg);
                         GameObject.Find("InfoMenuCanvas").GetComponent<InfomationMenu>().Open("接続エラー\n\nサーバーに接続できません。\nインターネットの接続を確認して、再度お試しください。", InfomationMenu.ButtonType.ok, null);
                         return;
                     }
@@ -60,6 +60,15 @@ namespace Game.Application
                     GetComponent<CommonMenuController>().Open();
                 });
             }
+        }
+
+        /// <summary>
+        /// エントリーダイアログの決定：閉じてエントリー
+        /// </summary>
+        public void OnPushEntryButton()
+        {
+            entryDialog.Close();
+            rankingButton.Entry();
         }
 
         public void OnPushRewardListButton()

@@ -79,7 +79,7 @@ namespace Game.Application
                 }
                 else
                 {
-                    Debug.LogError("報酬が少なすぎる");
+                    UnityEngine.Debug.LogError("報酬が少なすぎる");
                 }
             }
         }

@@ -79,13 +79,13 @@ namespace Game.Application
                                 RewardIconAttribution.enabled = false;
                             }
                             break;
-                        // The frame is not enabled here, so it shows only if a previous item
-                        // enabled it.
+                        // S22 mended: the frame is enabled here as in the other cases.
                         case CharacterType.ArtifactMaterial:
                             {
                                 // アプリック素材系
                                 RewardIcon.sprite = Main.LoadManager.Load<Sprite>(PathGenerator.GetUnitIconImagePathForArtifactCharacter(getChara.char_rarity));
                                 RewardIconFrame.sprite = Main.LoadManager.Load<Sprite>(PathGenerator.GetUnitFrameImagePath(getChara.char_rarity));
+                                RewardIconFrame.enabled = true;
                                 RewardIconAttribution.enabled = false;
                             }
                             break;

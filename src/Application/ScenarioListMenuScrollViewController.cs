@@ -44,9 +44,9 @@ namespace Game.Application
 					return;
 				}
 
-				// A different chapter means a different episode set, so the rows are rebuilt, not
-				// just redrawn.
-				if (chapter != Main.ScenarioManager.CurrentChapter) {
+				// A different chapter means a different episode set, and rows cleared at game over
+				// must come back, so the rows are rebuilt, not just redrawn.
+				if (chapter != Main.ScenarioManager.CurrentChapter || scenarioNodeList.Count == 0) {
 					ClearList();
 					CreateList();
 					UpdateList();

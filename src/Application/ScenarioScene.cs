@@ -218,7 +218,7 @@ namespace Game.Application
         {
             var sargs = new Event.ScenarioArgs(
                 Event.ScenarioArgs.EventKind.End,
-                this.isCharacterScenario ? Event.ScenarioArgs.ScenarioType.CharaScenario : Event.ScenarioArgs.ScenarioType.MainScenario
+                this.isCharacterScenario ? Event.ScenarioArgs.ScenarioType.Character : Event.ScenarioArgs.ScenarioType.Main
                 );
             Main.EventManager.SendScenario(this, sargs);
             Main.FadeManager.FadeOut(0.1f);
@@ -227,14 +227,14 @@ namespace Game.Application
         }
 
         /// <summary>
-        /// Voice and ambience volumes follow the sound effect volume.
+        /// The ambience volume follows the sound effect volume.
         /// </summary>
         private void SetConfig()
         {
             this.AdvEngine.Config.MessageWindowTransparency = 0f;
             this.AdvEngine.Config.BgmVolume = Main.AudioManager.GetVolumeBgm();
             this.AdvEngine.Config.SeVolume = Main.AudioManager.GetVolumeSe();
-            this.AdvEngine.Config.VoiceVolume = Main.AudioManager.GetVolumeSe();
+            this.AdvEngine.Config.VoiceVolume = Main.AudioManager.GetVolumeVoice();
             this.AdvEngine.Config.AmbienceVolume = Main.AudioManager.GetVolumeSe();
             this.AdvEngine.Config.IsSkipUnread = true;
         }

@@ -93,7 +93,7 @@ namespace Game.Application {
 			// gives "CH0007_voice_skill_02".
 			voiceName = string.Format( "CH{0:D4}_voice_skill_{1:D2}", char_id, voiceIndex);
 			
-			Debug.Log(voiceName);
+			UnityEngine.Debug.Log(voiceName);
 			
 			
 			// The voice must start before state becomes show, because IsEndShowingCutin waits for

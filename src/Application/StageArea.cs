@@ -327,10 +327,10 @@ namespace Game.Application
                 emyMax++;
             }
 
-            // Picks poolNum enemies in rotation. The round shifts the starting slot so that each
-            // lap of the area shows a different lineup.
+            // Picks poolNum enemies in rotation. The round shifts the starting slot within the
+            // area's enemy list so that each lap of the area shows a different lineup.
             int poolNum = this.stageParamCache.area_enemy_pack_num;
-            var idx = (areaRound - 1) % poolNum;
+            var idx = (areaRound - 1) % Math.Max(1, emyMax);
             int j, k;
             for (j = 0; j < poolNum; j++)
             {
@@ -353,8 +353,8 @@ namespace Game.Application
                         }
                         break;
                     }
-                    // Jumping to 0 restarts the scan from the start when idx is past emyMax. An
-                    // area with no enemies leaves Zako empty.
+                    // idx stays below emyMax, so this is only reached by an area with no enemies,
+                    // which leaves Zako empty.
                     idx = 0;
                 }
             }

@@ -1,5 +1,8 @@
 using System;
 using System.Numerics;
+using Vector2 = UnityEngine.Vector2;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -375,7 +378,7 @@ namespace Game.Application
 			this.attackAttribute = AttributeType.None;
 			this.isActiveSkill06 = false;
 			this.isActiveSkill09 = false;
-			this.skill06Timer = 0;
+			this.skill06Time = 0;
 			this.skill06Timer = 0;
 			this.skill06EffectValue = 0;
 			this.skill09EffectValue = 0;
@@ -702,7 +705,7 @@ namespace Game.Application
 			}
 
 			var restBonusData = Main.SaveManager.RestBonus;
-			BigInteger goldTotal = new BigInteger(restBonusData.TotalGetGold);
+			BigInteger goldTotal = BigInteger.Parse(restBonusData.TotalGetGold);
 			// Banked gold is split evenly across 1 to 3 coins by button size; an unmatched state
 			// leaves num at 0 and this division throws.
 			goldTotal /= num;
@@ -1018,7 +1021,7 @@ namespace Game.Application
 		/// </summary>
 		private void UpdateBokosukaExplosion()
 		{
-			Debug.Log("update bokosuka exp!");
+			UnityEngine.Debug.Log("update bokosuka exp!");
 			bokosukaShowTime += Time.deltaTime;
 			if (bokosukaShowTime > distance) {
 				bokosukaShowTime -= distance;
@@ -1068,7 +1071,7 @@ namespace Game.Application
 					}
 					this.BokosukaShowIndex += 1;
 				} else {
-					Debug.Log ("bokosuka end ");
+					UnityEngine.Debug.Log ("bokosuka end ");
 					this._BokosukaDestroyCounter.endDestroyWindow();
 					state = StageScene.State.BokosukaAfterCare;
 				}
@@ -1080,7 +1083,7 @@ namespace Game.Application
 		/// </summary>
 		private void UpdateBokosukaAfterCare()
 		{
-			Debug.Log ("State.BokosukaAfterCare");
+			UnityEngine.Debug.Log ("State.BokosukaAfterCare");
 	        OnBokosukaEventArgs e = new OnBokosukaEventArgs(OnBokosukaEventArgs.EventKind.Finish, 0, 0);
 	        Main.EventManager.SendBokosukaEvent(this, e);
 	        
@@ -1092,7 +1095,7 @@ namespace Game.Application
 		/// </summary>
 		private void UpdateBokosukaFinish()
 		{
-			Debug.Log ("State.BokosukaFinish");
+			UnityEngine.Debug.Log ("State.BokosukaFinish");
 	        this.SubCharacterController.ResetAll();
 
 			// Supports unlocked during this run are reset to zero after every bonus round, so
@@ -1161,7 +1164,7 @@ namespace Game.Application
 			// Starting the show timer at the interval makes the first group reveal on the very
 			// next frame.
 			bokosukaShowTime = distance;
-			Debug.Log("bokosuka start :count:" + result.enemyName.Count);
+			UnityEngine.Debug.Log("bokosuka start :count:" + result.enemyName.Count);
 			int bosType = 0;
 
 			if(result.enemyName.Count != 0) {
@@ -1923,7 +1926,7 @@ namespace Game.Application
 			var troopsCommon  = Main.MasterDataManager.GetTroopsCommonParameter();
 
 			TimeSpan       restTime     = nowDateTime - restBonusData.LastSleepTime;
-			BigInteger     alreadyGetGold = new BigInteger(restBonusData.TotalGetGold);
+			BigInteger     alreadyGetGold = BigInteger.Parse(restBonusData.TotalGetGold);
 
 		
 			// Absences shorter than the minimum earn nothing new; the button shows only previously

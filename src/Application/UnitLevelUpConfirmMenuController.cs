@@ -124,14 +124,11 @@ namespace Game.Application
 				// on to the next check, and only the final OK calls onSelected(true).
 				if (this.CheckRarity() == true)
 				{
-					if (this.isOverExp == false)
-					{
-						this.OpenRarityDialog();
-					}
-					else
-					{
-						this.OpenOverExpDialog();
-					}
+					this.OpenRarityDialog();
+				}
+				else if (this.isOverExp == true)
+				{
+					this.OpenOverExpDialog();
 				}
 				else
 				{
@@ -184,8 +181,8 @@ namespace Game.Application
 			{
 				// One material at Rare or above, counting either the character or its artifact
 				// rarity, is enough to trigger the warning.
-				if (UnitData.Rarity.Rare <= unit.GetUnitRarity() ||
-						UnitData.Rarity.Rare <= unit.GetArtifactRarity())
+				if (Common.RarityType.R <= unit.GetUnitRarity() ||
+						Common.RarityType.R <= unit.GetArtifactRarity())
 				{
 					return true;
 				}

@@ -103,7 +103,7 @@ namespace Game.Application
 				// Back from Top leaves the scene; back from the other screens only swaps the
 				// visible menu.
 				Main.FadeManager.FadeOut(0.1f);
-				Main.SceneControl.loadScene("Unit", LoadSceneMode.Additive, isAddHomeHistory:true);
+				Main.SceneControl.loadScene("Unit", LoadSceneMode.Additive, isUnloadBeforeScene:true);
 			}
 			else if(state == State.Confirm)
 			{
@@ -136,7 +136,7 @@ namespace Game.Application
 		private void GoBackBattle()
 		{
 			Main.FadeManager.FadeOut(0.1f);
-			Main.SceneControl.loadScene("Stage", LoadSceneMode.Additive, new StageSceneArg(StageSceneArg.TransitionType.Battle), isAddHomeHistory:true);
+			Main.SceneControl.loadScene("Stage", LoadSceneMode.Additive, new StageSceneArg(StageSceneArg.TransitionType.Battle), isUnloadBeforeScene:true);
 		}
 
 		private void UpdateWaitLevelUp()

@@ -37,13 +37,13 @@ namespace Game.Application
 		private void GoBackScene()
 		{
 			Main.FadeManager.FadeOut(0.1f);
-			Main.SceneControl.loadScene("Unit", LoadSceneMode.Additive, isAddHomeHistory:true);
+			Main.SceneControl.loadScene("Unit", LoadSceneMode.Additive, isUnloadBeforeScene:true);
 		}
 
 		private void GoBackBattle()
 		{
 			Main.FadeManager.FadeOut(0.1f);
-			Main.SceneControl.loadScene("Stage", LoadSceneMode.Additive, new StageSceneArg(StageSceneArg.TransitionType.Battle), isAddHomeHistory:true);
+			Main.SceneControl.loadScene("Stage", LoadSceneMode.Additive, new StageSceneArg(StageSceneArg.TransitionType.Battle), isUnloadBeforeScene:true);
 		}
 
 

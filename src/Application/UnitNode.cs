@@ -1,6 +1,6 @@
 namespace Game.Application
 {
-	using System;
+	using global::System;
 	using UnityEngine;
 	using UnityEngine.UI;
 	using Common;
@@ -148,9 +148,8 @@ namespace Game.Application
 			bool useLock = false,
 			Action<UnitNode, UnitData> onSelected = null)
 		{
-			// Each call adds the handler again, so a card initialized more than once gets
-			// HandleUpdateLock several times per lock event. The repeat calls only redraw the same
-			// state.
+			// Removed first so a card initialized again keeps a single subscription.
+			Main.EventManager.OnUpdateLock -= HandleUpdateLock;
 			Main.EventManager.OnUpdateLock += HandleUpdateLock;
 
 			this.Mode = mode;

@@ -1,6 +1,6 @@
 namespace Game.Application
 {
-	using System;
+	using global::System;
 	using UnityEngine;
 	using UnityEngine.UI;
 	using Common;

@@ -9,7 +9,7 @@ namespace Game.System
 /// </summary>
 public class AudioModifier : MonoBehaviour
 {
-	[System.Serializable]
+	[global::System.Serializable]
 	public class ClipModifierParam
 	{
 		public string clipName;

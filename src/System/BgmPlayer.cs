@@ -92,7 +92,7 @@ namespace Game.System
 		}
 		private void AddAudioListener(GameObject gameObject)
 		{
-			// A listener is added only if none is enabled on this object.
+			// A listener is added only if none is enabled in the loaded scenes.
 			if( !gameObject.HasComponentAndEnabled<AudioListener>() )
 			{
 				gameObject.AddComponent<AudioListener>();

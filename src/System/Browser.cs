@@ -10,7 +10,7 @@ namespace Game.System
                 {		
                         // The URL is passed to Application.OpenURL as is, with no encoding or
                         // checking here.
-                        Application.OpenURL(url);
+                        UnityEngine.Application.OpenURL(url);
                 }
         }
 }

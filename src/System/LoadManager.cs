@@ -215,7 +215,7 @@ namespace Game.System
                 {
                         // Starting at (0, 0) means any enum value not handled below draws at the
                         // top left.
-                        Vector2 descriptPosition;
+                        Vector2 descriptPosition = default;
                         descriptPosition.x = 0;
                         descriptPosition.y = 0;
                         float size = indicatorType == IndicatorType.Big ? 128 : 64;

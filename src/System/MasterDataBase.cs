@@ -45,7 +45,7 @@ using Game.System.Utility;
                                  // BigInteger cells may be written in exponent notation and are
                                  // turned into plain decimal digits before construction.
                                  string changeValue = BigIntegerExtensions.ConvertExponentNotationToDecimal(value);
-                                 propertyInfo.SetValue( this, new global::System.Numerics.BigInteger(changeValue), null );
+                                 propertyInfo.SetValue( this, global::System.Numerics.BigInteger.Parse(changeValue), null );
                          } else if( propertyInfo.PropertyType.BaseType == typeof(global::System.Enum) ){
                                  propertyInfo.SetValue( this, int.Parse( value ), null );
                          }

@@ -52,7 +52,7 @@ namespace Game.System
                 static bool IsTouchPlatform
                 {
                         get{
-                                var platform = Application.platform;
+                                var platform = UnityEngine.Application.platform;
 
                                 switch(platform){
                                 case RuntimePlatform.Android:

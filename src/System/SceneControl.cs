@@ -100,8 +100,8 @@ namespace Game.System
 						// The flag is still true during this call, so loadScene neither redirects
 						// again nor replaces before_scene; it is cleared only afterwards.
 						loadScene (this._rmAfterLoad_scene, this._rmMode, this.arg, this._rmunload_before_scene);
-						// In Single mode loadScene has already unloaded every listed scene and
-						// cleared the list, so this then finds nothing to unload.
+						// In Single mode loadScene has cleared the list, so this finds nothing to
+						// unload; the Single load removes this scene when it activates.
 						UnloadScene (string_ReleasingMemory);
 
 						// フラグをもどす
@@ -162,9 +162,12 @@ namespace Game.System
 			if (mode == LoadSceneMode.Single) {
 
 				// Unloading with notRemoveList true leaves the list unchanged while it is being
-				// enumerated; it is cleared afterwards.
+				// enumerated; it is cleared afterwards. The active scene made the request and waits
+				// for AllowNextScene, so it stays until the Single load replaces it.
 				foreach (var s in this.LoadedScene) {
-					this.UnloadScene(s, true);
+					if (s != SceneManager.GetActiveScene().name) {
+						this.UnloadScene(s, true);
+					}
 				}
 				// リストをクリア
 				this.LoadedScene.Clear();

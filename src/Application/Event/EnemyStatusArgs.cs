@@ -13,10 +13,7 @@ namespace Game.Application.Event
         /// <summary> イベントの種類 </summary>
         public enum EventKind
         {
-            /// <summary>
-            /// The spelling "Spawed" is part of the enum name, so callers must use it as it stands.
-            /// </summary>
-            Spawed,
+            Spawned,
             Despawned,
             Damaged,
         }

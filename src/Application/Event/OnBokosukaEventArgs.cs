@@ -29,7 +29,7 @@ namespace Game.Application.Event
         /// <summary>
         /// Because BigInteger is a struct, null cannot be its default here.
         /// </summary>
-        public OnBokosukaEventArgs(EventKind eventKind, float value = 0, float value2 = 0, System.Numerics.BigInteger fixDamage = null)
+        public OnBokosukaEventArgs(EventKind eventKind, float value = 0, float value2 = 0, global::System.Numerics.BigInteger fixDamage = default)
         {
             Event = eventKind;
 			this.value = value;
@@ -40,7 +40,7 @@ namespace Game.Application.Event
         public EventKind Event { get; private set; }
 		public float value;
 		public float value2;
-		public System.Numerics.BigInteger fixDamage;
+		public global::System.Numerics.BigInteger fixDamage;
 
     }
 }

@@ -5,7 +5,7 @@ namespace Game.System.Utility
     /// <summary>
     /// Works on decimal digit strings, so values beyond the numeric types can be formatted.
     /// </summary>
-    public class BigIntegerExtensions
+    public static class BigIntegerExtensions
     {
 		/// <summary>
 		/// Each unit is 10^4 times the previous one; 17 entries cover numbers of up to 68 digits
@@ -16,7 +16,7 @@ namespace Game.System.Utility
         /// Expects a digit string, optionally signed and with a fraction; logs an error and returns
         /// empty on empty input. Example: "123456789" gives "1.23億".
         /// </summary>
-        public static string ConvertToNumerationJPN(string number)
+        public static string ConvertToNumerationJPN(this string number)
         {
 
             if (number.Length == 0)
@@ -87,7 +87,7 @@ namespace Game.System.Utility
         /// Same rules with digits and unit returned separately; both stay empty on empty input, and
         /// outUnit stays empty below 10^4.
         /// </summary>
-        public static void ConvertToNumerationJPN(string number,out string outNumber, out string outUnit)
+        public static void ConvertToNumerationJPN(this string number,out string outNumber, out string outUnit)
         {
             outNumber = string.Empty;
             outUnit = string.Empty;
@@ -150,7 +150,7 @@ namespace Game.System.Utility
         /// In the ∞ form the fraction goes too: a 78-digit number starting 1234 gives "12.34億∞+1",
         /// then "12億∞+1".
         /// </summary>
-        public static string ConvertToShrinkNumerationJPN(string number)
+        public static string ConvertToShrinkNumerationJPN(this string number)
         {
             string outNumer, outUnit;
             ConvertToNumerationJPN(number, out outNumer, out outUnit);

@@ -5,7 +5,7 @@ namespace Game.System.Utility
 	public static class GameObjectExtensions
 	{
 
-		public static bool HasComponentAndEnabled<T>() where T : Behaviour
+		public static bool HasComponentAndEnabled<T>(this GameObject self) where T : Behaviour
 		{
 			// 商品トップでコンポーネントが有効化されているか
 			T component = FindComponent<T>();
@@ -22,14 +22,14 @@ namespace Game.System.Utility
 			return isEnabled;
 		}
 
-		public static bool HasComponent<T>() where T : Component
+		public static bool HasComponent<T>() where T : UnityEngine.Component
 		{
 			// 商品トップでコンポーネントが有効化されているか
 			T component = FindComponent<T>();
 			return component != null;
 		}
 
-		public static T FindComponent<T>() where T : Component
+		public static T FindComponent<T>() where T : UnityEngine.Component
 		{
 			GameObject[] goes = Object.FindObjectsOfType<GameObject>();
 			foreach (var go in goes)
@@ -43,7 +43,7 @@ namespace Game.System.Utility
 			return null;
 		}
 
-		public static T[] FindComponents<T>() where T : Component
+		public static T[] FindComponents<T>() where T : UnityEngine.Component
 		{
 			global::System.Collections.Generic.List<T> cs = new global::System.Collections.Generic.List<T>();
 			GameObject[] goes = Object.FindObjectsOfType<GameObject>();

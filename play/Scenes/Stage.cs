@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using StandIn;
+using PathologicalGames;
+using Spine.Unity;
+using Game.System;
+using Game.Application;
+using Game.Application.Utility;
+
+namespace Play
+{
+	public static partial class SceneTable
+	{
+		/// <summary>
+		/// Other areas' parts of the Stage scene (menus, ranking): each is called with Scene_Root
+		/// at the end of the build.
+		/// </summary>
+		public static readonly List<Action<GameObject>> StageParts = new List<Action<GameObject>>();
+
+		/// <summary>
+		/// "Stage"（ホーム画面とバトル）とそのプレハブ、"WebViewPortal"（お知らせ）
+		/// </summary>
+		static partial void RegisterStage()
+		{
+			RegisterStagePrefabs();
+			Engine.RegisterScene("Stage", BuildStage);
+			Engine.RegisterScene("WebViewPortal", () =>
+			{
+				new GameObject("Scene_Root").AddComponent<WebViewPortalScene>();
+			});
+		}
+
+		static void BuildStage()
+		{
+			var root = new GameObject("Scene_Root");
+			Child(root, "Main Camera").AddComponent<Camera>();
+			Child(root, "btl_bg").AddComponent<SpriteRenderer>();
+
+			// プール：敵とキャラクターが参照する
+			Pool(root, "Items", (GameObject)Resources.Load("Prefabs/Object/StageCoin"), (GameObject)Resources.Load("Prefabs/Object/ElementOrb"));
+			Pool(root, "Particles", Effect(root, "EFFECT_ENEMY_DEATH_0001", "Particles"), Effect(root, "2D_Spawn_01", "Particles"), Effect(root, "2D_Buff_01", "Particles"),
+				Effect(root, "2D_Buff_03", "Particles"), Effect(root, "2D_Buff_04", "Particles"), Effect(root, "2D_AirExplode_01", "Particles"));
+			Pool(root, "CharaEffect");
+			GameObject numbers = Template(root, "Numbers");
+			numbers.AddComponent<Numbers>();
+			Pool(root, "TelopCanvasPool", numbers, Effect(root, "BossAlert", "TelopCanvasPool"), Effect(root, "BokosukaTapAlert", "TelopCanvasPool"));
+			Pool(root, "Bokosuka");
+
+			GameObject touch = Child(root, "TouchManager");
+			TouchManager touchManager = touch.AddComponent<TouchManager>();
+			touch.AddComponent<MultiTouchDetector>().Set("DetectionCount", 5).Set("InvalidPeriod", 0.05f);
+			touch.AddComponent<MultiTouchDevice>();
+
+			Child(root, "FairyManager").AddComponent<FairyManager>();
+			Child(root, "LoginBonus").AddComponent<LoginBonusController>();
+			Child(root, "stageInfoBox").AddComponent<StageInfomationController>();
+			InfoMenuCanvas(root);
+
+			// バトル："Scene" が StageScene とステージの各マネージャーを持つ
+			GameObject sceneObject = Child(root, "Scene");
+			StageScene scene = sceneObject.AddComponent<StageScene>();
+			GameObject restBonus = Child(root, "RestBonusButton");
+			GameObject ranking = Child(root, "RankingButton");
+			ranking.SetActive(false);
+			GameObject offTouch = Child(sceneObject, "bokosukaOffTouchScreen");
+			offTouch.SetActive(false);
+			scene.Set("TouchController", sceneObject.AddComponent<StageTouchController>().Set("touchManager", touchManager))
+				.Set("MenuController", StageMenu(root))
+				.Set("MainCharacterController", Child(sceneObject, "MainCharacters").AddComponent<StageMainCharacterController>())
+				.Set("SubCharacterController", Child(sceneObject, "SubCharacters").AddComponent<StageSubCharacterController>())
+				.Set("EnemyController", sceneObject.AddComponent<StageEnemyController>())
+				.Set("DpsCounter", sceneObject.AddComponent<DpsCounter>())
+				.Set("eventManager", sceneObject.AddComponent<StageEventManager>())
+				.Set("goldManager", sceneObject.AddComponent<StageGoldManager>())
+				.Set("elementOrbManager", sceneObject.AddComponent<StageElementOrbManager>())
+				.Set("inventory", sceneObject.AddComponent<StageInventory>())
+				.Set("SupportInfoController", Child(root, "SupportInfo").AddComponent<SupportInfoController>())
+				.Set("cutinManager", sceneObject.AddComponent<CutinManager>())
+				.Set("skillEffectManager", sceneObject.AddComponent<SkillEffectManager>())
+				.Set("bokosukaOffTouchScreen", offTouch)
+				.Set("restBonusButton", restBonus.AddComponent<RestBonusButton>())
+				.Set("rankingButton", ranking.AddComponent<RankingButtonManager>());
+			sceneObject.AddComponent<HitEffectController>();
+			sceneObject.AddComponent<BgChangeControler>();
+			sceneObject.AddComponent<StageUtility>();
+
+			foreach (Action<GameObject> part in StageParts)
+			{
+				part(root);
+			}
+		}
+
+		/// <summary>
+		/// メニュー：パーティ5枠×パッシブスキル2つの強化ノード "PassiveSkill_{枠}_{スキル}"
+		/// </summary>
+		static StageMenuController StageMenu(GameObject root)
+		{
+			GameObject menu = Child(root, "StageMenu");
+			var nodes = new List<StageMenuPassiveSkillLevelUpNodeController>();
+			for (int slot = 0; slot < 5; slot++)
+			{
+				for (int skill = 0; skill < 2; skill++)
+				{
+					GameObject node = Child(menu, "PassiveSkill_" + slot + "_" + skill);
+					GameObject disc = Child(node, "DiscText");
+					disc.AddComponent<RectTransform>();
+					disc.AddComponent<TextScrollController>().text = Child(disc, "Text").AddComponent<Text>();
+					nodes.Add(node.AddComponent<StageMenuPassiveSkillLevelUpNodeController>().Set("DiscText", disc.GetComponent<TextScrollController>()));
+				}
+			}
+			return menu.AddComponent<StageMenuController>().Set("passiveSkillNodes", nodes.ToArray());
+		}
+
+		/// <summary>
+		/// 名前で出すプレハブを持つプール
+		/// </summary>
+		static void Pool(GameObject root, string name, params GameObject[] prefabs)
+		{
+			SpawnPool pool = Child(root, name).AddComponent<SpawnPool>();
+			pool.poolName = name;
+			foreach (GameObject prefab in prefabs)
+			{
+				pool._perPrefabPoolOptions.Add(new PrefabPool(prefab.transform) { preloadAmount = 0 });
+			}
+		}
+
+		/// <summary>
+		/// シーンの外に置くプールのひな形（非表示）
+		/// </summary>
+		static GameObject Template(GameObject root, string name)
+		{
+			GameObject template = Child(root, name);
+			template.SetActive(false);
+			return template;
+		}
+
+		/// <summary>
+		/// 再生し終わるとプールに戻るエフェクト
+		/// </summary>
+		static GameObject Effect(GameObject root, string name, string poolName)
+		{
+			GameObject effect = Template(root, name);
+			effect.AddComponent<ParticleSystem>();
+			effect.AddComponent<ParticleAutoDestroyForPoolObject>().SetPoolName(poolName);
+			return effect;
+		}
+
+		[Serializable]
+		class SpineAnimParamJson
+		{
+			public List<SpineAnimParam> param;
+		}
+
+		static void RegisterStagePrefabs()
+		{
+			Engine.RegisterPrefab("Prefabs/EnemyPool", go => go.AddComponent<SpawnPool>().poolName = "Enemy");
+			Engine.RegisterPrefab("Prefabs/Object/StageCoin", go => { });
+			Engine.RegisterPrefab("Prefabs/Object/ElementOrb", go => { });
+			Engine.RegisterPrefab(PathGenerator.GetSpineAnimParamDataPath(), go =>
+			{
+				var json = (TextAsset)Resources.Load(PathGenerator.GetSpineAnimParamDataPath(), typeof(TextAsset));
+				go.AddComponent<SpineAnimParamData>().param = JsonUtility.FromJson<SpineAnimParamJson>(json.text).param;
+			});
+
+			var enemies = new MasterDataTable<EnemyMasterData>();
+			enemies.LoadCSV("MasterData/Enemy");
+			foreach (EnemyMasterData enemy in enemies.Get())
+			{
+				Engine.RegisterPrefab("Prefabs/Enemy/" + enemy.emy_file, go =>
+				{
+					go.AddComponent<SkeletonAnimation>();
+					go.AddComponent<MeshRenderer>();
+					go.AddComponent<Enemy>().hitEffectCircle_Radius = 2f;
+				});
+			}
+			var characters = new MasterDataTable<CharacterMasterData>();
+			characters.LoadCSV("MasterData/Character");
+			foreach (CharacterMasterData character in characters.Get())
+			{
+				Engine.RegisterPrefab(PathGenerator.GetCharacterFilePath(character.char_id), go =>
+				{
+					go.AddComponent<SkeletonAnimation>();
+					go.AddComponent<MeshRenderer>();
+					go.AddComponent<Character>();
+				});
+			}
+		}
+	}
+}
