@@ -83,7 +83,6 @@ namespace Game.Application.Tests
 				}
 				Engine.Step();
 			}
-			File.WriteAllText("/tmp/tlog-" + text.Length + "-" + Guid.NewGuid().ToString("N").Substring(0,4) + ".txt", text + "\n" + Log + "\n" + Screen()); // DEBUG
 			return false;
 		}
 	}

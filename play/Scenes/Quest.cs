@@ -34,6 +34,7 @@ namespace Play
 				var root = new GameObject("Scene_Root");
 				root.AddComponent<ScenarioListScene>();
 				GameObject menu = Child(root, "ScenarioListMenu");
+				Child(menu, "VeilMask").SetActive(false);
 				menu.AddComponent<ScenarioListMenuController>();
 				Child(menu, "ScenarioList").AddComponent<ScenarioListMenuScrollViewController>()
 					.Set("contentBase", (GameObject)Resources.Load("Prefabs/UI/ScenarioList/ScenarioNode"));
@@ -45,6 +46,7 @@ namespace Play
 				var root = new GameObject("Scene_Root");
 				root.AddComponent<QuestScene>();
 				GameObject menu = Child(root, "MenuTop");
+				Child(menu, "VeilMask").SetActive(false);
 				GameObject tabs = Child(menu, "Tabs");
 				QuestMenuTab daily = QuestTab(tabs, "DailyQuestTab");
 				daily.transform.Find("Content").gameObject.AddComponent<QuestMenuDailyQuestScrollViewController>()

@@ -87,7 +87,7 @@ namespace Play
 				.Set("ResultPoint", Child(resultArea, "ResultPoint").AddComponent<Text>())
 				.Set("ResultIcon", Child(resultArea, "ResultIcon").AddComponent<Image>())
 				.Set("ResultReward", RewardGroup(resultArea, "ResultReward"));
-			canvas.AddComponent<CommonMenuController>();
+			canvas.AddComponent<CommonMenuController>().Set("Menu", menu);
 			menu.SetActive(false);
 
 			controller.Set("rankingMenu", rankingMenu)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using StandIn;
@@ -48,7 +49,8 @@ namespace Play
 			Pool(root, "TelopCanvasPool", numbers, Effect(root, "BossAlert", "TelopCanvasPool"), Effect(root, "BokosukaTapAlert", "TelopCanvasPool"));
 			Pool(root, "Bokosuka");
 
-			GameObject touch = Child(root, "TouchManager");
+			// 入力は Scene_Root の外：ステージが隠れている間も他の画面がタッチを受ける
+			GameObject touch = new GameObject("TouchManager");
 			TouchManager touchManager = touch.AddComponent<TouchManager>();
 			touch.AddComponent<MultiTouchDetector>().Set("DetectionCount", 5).Set("InvalidPeriod", 0.05f);
 			touch.AddComponent<MultiTouchDevice>();
@@ -160,8 +162,9 @@ namespace Play
 			Engine.RegisterPrefab("Prefabs/Object/ElementOrb", go => { });
 			Engine.RegisterPrefab(PathGenerator.GetSpineAnimParamDataPath(), go =>
 			{
-				var json = (TextAsset)Resources.Load(PathGenerator.GetSpineAnimParamDataPath(), typeof(TextAsset));
-				go.AddComponent<SpineAnimParamData>().param = JsonUtility.FromJson<SpineAnimParamJson>(json.text).param;
+				// the prefab takes the path, so its data file is read directly
+				string json = File.ReadAllText(Path.Combine(Engine.ResourcesDir, PathGenerator.GetSpineAnimParamDataPath() + ".json"));
+				go.AddComponent<SpineAnimParamData>().param = JsonUtility.FromJson<SpineAnimParamJson>(json).param;
 			});
 
 			var enemies = new MasterDataTable<EnemyMasterData>();

@@ -178,10 +178,10 @@ namespace Play
 				.Set("SetInfoText", Child(setInfo, "SetInfoText").AddComponent<Text>())
 				.Set("UnitEvolutionIcon", evolution.AddComponent<Image>())
 				.Set("UnitEvolutionText", Child(evolution, "UnitEvolutionText").AddComponent<Text>());
-			TextsUnder(node, Child(go, "ArtifactSkillRoot"), "ArtifactNameText", "ArtifactEffect01Text", "ArtifactEffect02Text");
-			TextsUnder(node, Child(go, "ActiveSkillRoot"), "ActiveSkillText", "ActiveSkillLevelText");
-			TextsUnder(node, Child(go, "PassiveSkill01Root"), "PassiveSkill01Text", "PassiveSkill01LevelText");
-			TextsUnder(node, Child(go, "PassiveSkill02Root"), "PassiveSkill02Text", "PassiveSkill02LevelText");
+			UnitNodeTexts(node, Child(go, "ArtifactSkillRoot"), "ArtifactNameText", "ArtifactEffect01Text", "ArtifactEffect02Text");
+			UnitNodeTexts(node, Child(go, "ActiveSkillRoot"), "ActiveSkillText", "ActiveSkillLevelText");
+			UnitNodeTexts(node, Child(go, "PassiveSkill01Root"), "PassiveSkill01Text", "PassiveSkill01LevelText");
+			UnitNodeTexts(node, Child(go, "PassiveSkill02Root"), "PassiveSkill02Text", "PassiveSkill02LevelText");
 			badge.SetActive(false);
 			veil.SetActive(false);
 			setInfo.SetActive(false);
@@ -192,7 +192,7 @@ namespace Play
 		/// <summary>
 		/// カードの欄ごとのテキスト（欄と一緒に表示・非表示になる）
 		/// </summary>
-		static void TextsUnder(UnitNode node, GameObject section, params string[] fields)
+		static void UnitNodeTexts(UnitNode node, GameObject section, params string[] fields)
 		{
 			foreach (string field in fields)
 			{
@@ -207,16 +207,16 @@ namespace Play
 		{
 			var info = new UnitNodeContentUnitInfo();
 			GameObject evolution = Child(go, "UnitEvolutionIcon");
-			InlineField(info, "UnitIcon", Child(go, "UnitIcon").AddComponent<Image>());
-			InlineField(info, "UnitFrame", Child(go, "UnitFrame").AddComponent<Image>());
-			InlineField(info, "UnitAttribute", Child(go, "UnitAttribute").AddComponent<Image>());
-			InlineField(info, "UnitLevelText", Child(go, "UnitLevelText").AddComponent<Text>());
-			InlineField(info, "UnitEvolutionIcon", evolution.AddComponent<Image>());
-			InlineField(info, "UnitEvolutionText", Child(evolution, "UnitEvolutionText").AddComponent<Text>());
+			UnitInfoField(info, "UnitIcon", Child(go, "UnitIcon").AddComponent<Image>());
+			UnitInfoField(info, "UnitFrame", Child(go, "UnitFrame").AddComponent<Image>());
+			UnitInfoField(info, "UnitAttribute", Child(go, "UnitAttribute").AddComponent<Image>());
+			UnitInfoField(info, "UnitLevelText", Child(go, "UnitLevelText").AddComponent<Text>());
+			UnitInfoField(info, "UnitEvolutionIcon", evolution.AddComponent<Image>());
+			UnitInfoField(info, "UnitEvolutionText", Child(evolution, "UnitEvolutionText").AddComponent<Text>());
 			return info;
 		}
 
-		static void InlineField(object target, string field, object value)
+		static void UnitInfoField(object target, string field, object value)
 		{
 			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 		}
@@ -229,15 +229,15 @@ namespace Play
 			GameObject card = Child(go, "CardImage");
 			card.AddComponent<SpriteRenderer>();
 			card.AddComponent<CharacterCARD3D>().card = card.GetComponent<SpriteRenderer>();
-			GameObject baseIcon = SpriteObject(go, "BaseCharaIcon");
-			SpriteObject(baseIcon, "Flash");
-			GameObject combineIcon = SpriteObject(go, "CombineCharaIcon");
-			GameObject artifactIcon = SpriteObject(go, "ArtifactIcon");
-			GameObject telop = SpriteObject(go, "TelopMessage");
+			GameObject baseIcon = FactorySprite(go, "BaseCharaIcon");
+			FactorySprite(baseIcon, "Flash");
+			GameObject combineIcon = FactorySprite(go, "CombineCharaIcon");
+			GameObject artifactIcon = FactorySprite(go, "ArtifactIcon");
+			GameObject telop = FactorySprite(go, "TelopMessage");
 			var icons = new List<GameObject>();
 			for (int i = 1; i <= 10; i++)
 			{
-				GameObject icon = SpriteObject(go, "CombineCharaIcon" + i);
+				GameObject icon = FactorySprite(go, "CombineCharaIcon" + i);
 				icon.AddComponent<FactoryIcon>();
 				icons.Add(icon);
 			}
@@ -258,7 +258,7 @@ namespace Play
 				.Set("skipButtonText", Child(skip, "Text").AddComponent<Text>());
 		}
 
-		static GameObject SpriteObject(GameObject parent, string name)
+		static GameObject FactorySprite(GameObject parent, string name)
 		{
 			GameObject go = Child(parent, name);
 			go.AddComponent<SpriteRenderer>();
@@ -266,7 +266,7 @@ namespace Play
 		}
 
 		/// <summary>
-		/// キャラクター詳細：ページ "Page1"（プロフィールとステータス）と "Page2"（シナリオ "Scenario1..4"）、
+		/// キャラクター詳細：ページ "Page1"（名前とステータス）と "Page2"（シナリオ "Scenario1..4"）、
 		/// 矢印、ページ番号、ロック／ロック解除ボタン、立ち絵（最初は閉じている）
 		/// </summary>
 		static void DetailEntityParts(GameObject go)
@@ -288,7 +288,6 @@ namespace Play
 			}
 			ContentsPage contents = main.AddComponent<ContentsPage>();
 			contents.NameText = Child(profile, "NameText").AddComponent<Text>();
-			contents.ProfileText = Child(profile, "ProfileText").AddComponent<Text>();
 			contents.Status = Child(profile, "Status").AddComponent<UnitNodeDetail>();
 			contents.Scenarios = scenarios.ToArray();
 

@@ -5,7 +5,7 @@ using Game.Application.Utility;
 namespace Game.Application
 {
 	/// <summary>
-	/// キャラクター詳細の中身：ブックの表紙、名前とプロフィール、ステータス、キャラクターシナリオ
+	/// キャラクター詳細の中身：ブックの表紙、名前、ステータス、キャラクターシナリオ
 	/// </summary>
 	public class ContentsPage : MonoBehaviour
 	{
@@ -13,7 +13,6 @@ namespace Game.Application
 		public Image BookObi;
 		public Image BookTitle;
 		public Text NameText;
-		public Text ProfileText;
 		public UnitNodeDetail Status;
 
 		/// <summary>
@@ -28,7 +27,6 @@ namespace Game.Application
 			BookObi.sprite = Main.LoadManager.Load<Sprite>(PathGenerator.GetBookObiImagePath(charaId));
 			BookTitle.sprite = Main.LoadManager.Load<Sprite>(PathGenerator.GetBookTitleImagePath(charaId));
 			NameText.text = Main.TextManager.GetText(Main.MasterDataManager.GetCharacterMasterData(charaId).char_text_id);
-			ProfileText.text = Main.TextManager.GetText(PathGenerator.GetWord_CharacterProfile(charaId), true);
 			Status.Initialize(unitData);
 			for (int i = 0; i < Scenarios.Length; i++)
 			{

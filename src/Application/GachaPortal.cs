@@ -116,11 +116,12 @@ namespace Game.Application
         bool _isPresentBox;
 
 		// Use this for initialization
-		void Awake()
+		// Start, not Awake: a reply before the scene switch would open its dialog on the stage's InfoMenuCanvas
+		void Start()
 		{
 			_diaCount = -1;
 
-	        Main.FadeManager.FadeIn(.1f);
+	        Main.FadeManager.FadeIn(0);
 
 	        // ガチャのスケジュールを取得します。
 			Main.LoadManager.ShowLoadingIndicator( Game.System.LoadManager.IndicatorType.Big, Game.System.LoadManager.IndicatorPosition.Center );
@@ -533,10 +534,10 @@ namespace Game.Application
 	        // the scene changes.
 	        Main.NetworkManager.CancelGetGachaSchedule();
 
-            Main.FadeManager.FadeOut(.1f);
-            // The stage scene is loaded additively, so this object is not unloaded by the load
-            // itself.
-            Main.SceneControl.loadScene( "Stage", UnityEngine.SceneManagement.LoadSceneMode.Additive );
+            Main.FadeManager.FadeOut(0);
+            // The stage scene is loaded additively; this scene is unloaded with it, so the next
+            // visit builds it anew and fetches the schedule again.
+            Main.SceneControl.loadScene( "Stage", UnityEngine.SceneManagement.LoadSceneMode.Additive, null, true );
 
             state = State.start;
         }

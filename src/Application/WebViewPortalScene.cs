@@ -27,6 +27,11 @@ namespace Game.Application{
 			Main.LoadManager.ShowLoadingIndicator(
 				Game.System.LoadManager.IndicatorType.Big, 
 				Game.System.LoadManager.IndicatorPosition.Center);
+			// 再表示の時は新しいURLを読み込む（Startは最初の一回だけ）
+			if (webViewObject != null) {
+				isClosed = false;
+				webViewObject.LoadURL(((WebViewPortalSceneArg)Main.SceneControl.arg).URL);
+			}
 		}
 
 		// Use this for initialization

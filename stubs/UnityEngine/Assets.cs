@@ -207,10 +207,12 @@ namespace UnityEngine
 				if (typeof(Component).IsAssignableFrom(type))
 					return template.GetComponent(type);
 			}
-			if (type.IsAssignableFrom(typeof(TextAsset)))
+			if (type.IsAssignableFrom(typeof(TextAsset)) || type == typeof(AudioClip))
 			{
 				string file = FindFile(path);
-				if (file != null)
+				if (file != null && IsSound(file))
+					return type.IsAssignableFrom(typeof(AudioClip)) || type == typeof(AudioClip) ? Placeholder(typeof(AudioClip), Path.GetFileNameWithoutExtension(file)) : null;
+				if (file != null && type != typeof(AudioClip))
 					return TextFile(file);
 			}
 			if (type == typeof(Sprite) || type == typeof(AudioClip) || type == typeof(Texture) || type == typeof(Texture2D))
@@ -239,6 +241,13 @@ namespace UnityEngine
 		}
 
 		/// <summary>The file under ResourcesDir whose path without extension matches (case-insensitively).</summary>
+		/// <summary>A blank placeholder sound file (its name is the clip's name).</summary>
+		static bool IsSound(string file)
+		{
+			string ext = Path.GetExtension(file).ToLowerInvariant();
+			return ext == ".ogg" || ext == ".wav" || ext == ".mp3";
+		}
+
 		static string FindFile(string path)
 		{
 			string dir = Engine.ResourcesDir;
@@ -275,7 +284,7 @@ namespace UnityEngine
 				foreach (string file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
 				{
 					string rel = Path.GetRelativePath(Engine.ResourcesDir, file).Replace('\\', '/');
-					all.Add(Load(rel.Substring(0, rel.Length - Path.GetExtension(rel).Length), typeof(TextAsset)));
+					all.Add(Load(rel.Substring(0, rel.Length - Path.GetExtension(rel).Length), IsSound(file) ? typeof(AudioClip) : typeof(TextAsset)));
 				}
 			}
 			return all.Where(o => o != null).ToArray();

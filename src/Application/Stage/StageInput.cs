@@ -41,7 +41,7 @@ namespace Game.Application
 
 		private void HandleTouchStart(object sender, CustomInputEventArgs e)
 		{
-			if (!isTouchEnable || 0 < touchManager.vailNum)
+			if (!isTouchEnable || !gameObject.activeInHierarchy || 0 < touchManager.vailNum)
 			{
 				return;
 			}

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Numerics;
 using UnityEngine;
+using PathologicalGames;
 using Game.System;
 using Vector3 = UnityEngine.Vector3;
 
@@ -69,6 +70,31 @@ namespace Game.Application
 
 	public class SkillEffectManager : MonoBehaviour
 	{
+		public GameObject StartSkillEffect(string name, int unitUID, string poolName)
+		{
+			return PoolManager.Pools[poolName].Spawn(name).gameObject;
+		}
+
+		public void FinishSkillEffect(GameObject effect, string poolName)
+		{
+			if (IsExist(effect, poolName))
+			{
+				PoolManager.Pools[poolName].Despawn(effect.transform);
+			}
+		}
+
+		public bool IsExist(GameObject effect, string poolName)
+		{
+			return effect != null && effect.activeSelf;
+		}
+	}
+
+	public class SkillEffectControl : MonoBehaviour
+	{
+		public void setPosition(UnityEngine.Vector2 position)
+		{
+			transform.localPosition = position;
+		}
 	}
 
 	public class BokosukaDestroyCounter : MonoBehaviour

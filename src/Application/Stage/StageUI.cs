@@ -83,6 +83,11 @@ namespace Game.Application
 
 		public State NowIconState { get; private set; }
 
+		void Awake()
+		{
+			SetState(State.None);
+		}
+
 		public void SetState(State state)
 		{
 			NowIconState = state;
