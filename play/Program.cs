@@ -22,6 +22,7 @@ namespace Play
 					break;
 				}
 			}
+			Engine.Quit();
 			return 0;
 		}
 

@@ -133,10 +133,11 @@ public class assetLoadCache : MonoBehaviour
 
 			AssetBundle assetBundle = www.assetBundle;
 			// 適当なアセットを作ってます
-			var asset = assetBundle.LoadAsset(name) as TextAsset;
+			// "ApyG0R5C.jpeg" は画像で TextAsset ではない（as TextAsset は null で .text が落ちた）
+			var asset = assetBundle.LoadAsset(name);
 
 			// ロードはしていないので、ちゃんとファイルがあることが確認できます
-			Debug.Log("inner text : " + asset.text);
+			Debug.Log("inner text : " + asset);
 
 			assetBundle.Unload(true);
 		}

@@ -169,7 +169,7 @@ namespace Game.Application.Tests
 			string dir = Fresh();
 			PlayerSaveDatastore created = null;
 			new NetworkCommand().CreatePlayer(Main.NetworkManager.Param, new PlayerDatastore(null, "name", 0, 0, DateTime.MinValue, null), (id, data, msg) => created = data);
-			Engine.Run(0.1f);
+			Engine.Run(1f);
 			Main.NetworkManager.Param.PlayerSaveObject = created.ncmbObject;
 			Main.SaveManager.SyncData.Load(created);
 			Assert.False(Main.SaveManager.SyncData.Prologue);
@@ -182,14 +182,14 @@ namespace Game.Application.Tests
 			status.UpdateAreaParameter(2, 7, 1, 2);
 			status.SupportSlot[5].IsLock = false;
 			Main.NetworkManager.SaveAsyncPlayerSave(msg => { });
-			Engine.Run(0.1f);
+			Engine.Run(0.3f);
 
 			Engine.Reset();
 			Engine.DataDir = dir;
 			NCMBServer.Reset();
 			var row = new NCMBObject("PlayerSave") { ObjectId = created.ncmbObject.ObjectId };
 			row.FetchAsync(e => { });
-			Engine.Run(0.1f);
+			Engine.Run(0.3f);
 			Main.SaveManager.SyncData.Load(new PlayerSaveDatastore(row));
 			status = Main.Registry.BattleStatus.Status;
 			Assert.True(Main.SaveManager.SyncData.Prologue);

@@ -102,6 +102,7 @@ namespace Game.Application.Tests
 		{
 			TestGame game = NewPlayer();
 			Assert.True(game.WaitFor(News));
+			game.Run("wait 0.5");
 			Assert.Equal("WebViewPortal", SceneManager.GetActiveScene().name);
 
 			game.Run("wait 1", "press WebViewPortalScene.OnCloseButton", "wait 1.5");

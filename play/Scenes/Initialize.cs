@@ -30,6 +30,10 @@ namespace Play
 				main.AddComponent<TextManager>();
 				main.AddComponent<RankingManager>();
 				Object.DontDestroyOnLoad(main);
+				// 常駐のデバッグ表示：項目は Awake が作るので、シーンの項目埋めより先に常駐させる
+				var debugGUI = new GameObject("DebugGUI");
+				Object.DontDestroyOnLoad(debugGUI);
+				debugGUI.AddComponent<DebugGUI>();
 
 				var root = new GameObject("Scene_Root");
 				root.AddComponent<InitializeScene>();

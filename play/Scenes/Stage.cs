@@ -42,12 +42,15 @@ namespace Play
 			// プール：敵とキャラクターが参照する
 			Pool(root, "Items", (GameObject)Resources.Load("Prefabs/Object/StageCoin"), (GameObject)Resources.Load("Prefabs/Object/ElementOrb"));
 			Pool(root, "Particles", Effect(root, "EFFECT_ENEMY_DEATH_0001", "Particles"), Effect(root, "2D_Spawn_01", "Particles"), Effect(root, "2D_Buff_01", "Particles"),
-				Effect(root, "2D_Buff_03", "Particles"), Effect(root, "2D_Buff_04", "Particles"), Effect(root, "2D_AirExplode_01", "Particles"));
+				Effect(root, "2D_Buff_03", "Particles"), Effect(root, "2D_Buff_04", "Particles"), Effect(root, "2D_AirExplode_01", "Particles"),
+				SkillEffect(root, "2D_SkillAttack_01"), SkillEffect(root, "2D_Buff_02"));
 			Pool(root, "CharaEffect");
 			GameObject numbers = Template(root, "Numbers");
 			numbers.AddComponent<Numbers>();
 			Pool(root, "TelopCanvasPool", numbers, Effect(root, "BossAlert", "TelopCanvasPool"), Effect(root, "BokosukaTapAlert", "TelopCanvasPool"));
-			Pool(root, "Bokosuka");
+			Pool(root, "Bokosuka", BokosukaEnemies(root));
+			Pool(root, "Buff", Template(root, "Aura_06_Loop"));
+			Pool(root, "Cutin", SkillCutIn(root));
 
 			// 入力は Scene_Root の外：ステージが隠れている間も他の画面がタッチを受ける
 			GameObject touch = new GameObject("TouchManager");
@@ -55,7 +58,9 @@ namespace Play
 			touch.AddComponent<MultiTouchDetector>().Set("DetectionCount", 5).Set("InvalidPeriod", 0.05f);
 			touch.AddComponent<MultiTouchDevice>();
 
-			Child(root, "FairyManager").AddComponent<FairyManager>();
+			GameObject fairy = Child(root, "FairyManager");
+			fairy.AddComponent<ads>();
+			fairy.AddComponent<FairyManager>();
 			Child(root, "LoginBonus").AddComponent<LoginBonusController>();
 			Child(root, "stageInfoBox").AddComponent<StageInfomationController>();
 			InfoMenuCanvas(root);
@@ -66,6 +71,9 @@ namespace Play
 			GameObject restBonus = Child(root, "RestBonusButton");
 			GameObject ranking = Child(root, "RankingButton");
 			ranking.SetActive(false);
+			GameObject bokosukaButton = Child(Child(root, "MenuIcons"), "BokosukaButton");
+			bokosukaButton.AddComponent<BokosukaButton>();
+			bokosukaButton.SetActive(false);
 			GameObject offTouch = Child(sceneObject, "bokosukaOffTouchScreen");
 			offTouch.SetActive(false);
 			scene.Set("TouchController", sceneObject.AddComponent<StageTouchController>().Set("touchManager", touchManager))
@@ -83,10 +91,22 @@ namespace Play
 				.Set("skillEffectManager", sceneObject.AddComponent<SkillEffectManager>())
 				.Set("bokosukaOffTouchScreen", offTouch)
 				.Set("restBonusButton", restBonus.AddComponent<RestBonusButton>())
-				.Set("rankingButton", ranking.AddComponent<RankingButtonManager>());
+				.Set("rankingButton", ranking.AddComponent<RankingButtonManager>())
+				.Set("bokosukaButton", bokosukaButton)
+				.Set("bokosukaShowAnime", new Animator[0])
+				.Set("bokosuka_showEnemyName", new List<BokosukaShowList>())
+				.Set("_BokosukaDestroyCounter", Child(root, "BokosukaDestroyCounter").AddComponent<BokosukaDestroyCounter>());
 			sceneObject.AddComponent<HitEffectController>();
 			sceneObject.AddComponent<BgChangeControler>();
 			sceneObject.AddComponent<StageUtility>();
+
+			// アクティブとパッシブのスキル解禁の "new" アイコン（初めは消えている）
+			GameObject notice = Child(root, "UnlockSkillNotice");
+			Image activeNew = Child(notice, "ActiveSkillNew").AddComponent<Image>();
+			Image passiveNew = Child(notice, "PassiveSkillNew").AddComponent<Image>();
+			activeNew.enabled = true;
+			passiveNew.enabled = false;
+			notice.AddComponent<UnlockSkillNotice>().Set("activeSkillUnlockNoticeImage", activeNew).Set("passiveSkillUnlockNoticeImage", passiveNew);
 
 			foreach (Action<GameObject> part in StageParts)
 			{
@@ -149,6 +169,36 @@ namespace Play
 			return effect;
 		}
 
+		/// <summary>
+		/// スキルのカットイン：Animatorの "Open" を見せ、顔と台詞を出す
+		/// </summary>
+		static GameObject SkillCutIn(GameObject root)
+		{
+			GameObject cutin = Template(root, "SkillCutIn");
+			cutin.AddComponent<SkillCutIn>().Set("Animator", cutin.AddComponent<Animator>());
+			return cutin;
+		}
+
+		/// <summary>
+		/// キャラクターの位置に出すスキルのエフェクト（再生し終わるとプールに戻る）
+		/// </summary>
+		static GameObject SkillEffect(GameObject root, string name)
+		{
+			GameObject effect = Effect(root, name, "Particles");
+			effect.AddComponent<SkillEffectControl>();
+			return effect;
+		}
+
+		/// <summary>
+		/// ボコスカの結果発表で吹き飛ぶ敵（敵のプレハブ名、少しで消える）
+		/// </summary>
+		static GameObject[] BokosukaEnemies(GameObject root)
+		{
+			var enemies = new MasterDataTable<EnemyMasterData>();
+			enemies.LoadCSV("MasterData/Enemy");
+			return enemies.Get().ConvertAll(enemy => Effect(root, enemy.emy_file, "Bokosuka")).ToArray();
+		}
+
 		[Serializable]
 		class SpineAnimParamJson
 		{
@@ -160,6 +210,7 @@ namespace Play
 			Engine.RegisterPrefab("Prefabs/EnemyPool", go => go.AddComponent<SpawnPool>().poolName = "Enemy");
 			Engine.RegisterPrefab("Prefabs/Object/StageCoin", go => { });
 			Engine.RegisterPrefab("Prefabs/Object/ElementOrb", go => { });
+			Engine.RegisterPrefab("Prefabs/Object/Fairy", go => go.AddComponent<SpriteRenderer>());
 			Engine.RegisterPrefab(PathGenerator.GetSpineAnimParamDataPath(), go =>
 			{
 				// the prefab takes the path, so its data file is read directly
@@ -186,7 +237,9 @@ namespace Play
 				{
 					go.AddComponent<SkeletonAnimation>();
 					go.AddComponent<MeshRenderer>();
-					go.AddComponent<Character>();
+					Character chara = go.AddComponent<Character>();
+					chara._skillEffectPrefabName = "2D_SkillAttack_01";
+					chara._skillOneshotBuffEffectPrefabName = "2D_Buff_02";
 				});
 			}
 		}

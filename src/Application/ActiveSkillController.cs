@@ -110,10 +110,10 @@ namespace Game.Application
 								//すでにスキルデータがあったら上書きをする
 								BonusSkills [skillSlotNo] = new ActiveSkillData (BonusSkillsCache [i], CalcTimeBonus (master.act_skill_time, timeBonus), CalcCoolTimeBonus (master.act_skill_cltime, coolTimeBonus));
 							}
-							// Returning here keeps the carried-over state; falling through would
-							// build fresh slots that start in cooldown.
-							return true;
 						}
+						// Returning here keeps the carried-over state; falling through would
+						// build fresh slots that start in cooldown (S19: was inside the bonus check).
+						return true;
 					}
 				}
 			}
@@ -304,7 +304,8 @@ namespace Game.Application
 					continue;
 				}
 				//外部広告でタイマーを停止する
-				if (skill.Status == ActiveSkillData.SkillStatus.RUNNING && isStopTimer || isStop) {
+				// S19: without the brackets isStop stopped cooldowns too
+				if (skill.Status == ActiveSkillData.SkillStatus.RUNNING && (isStopTimer || isStop)) {
 					continue;
 				}
 				skill.Update(delta);

@@ -116,8 +116,7 @@ namespace Game.Application
         bool _isPresentBox;
 
 		// Use this for initialization
-		// Start, not Awake: a reply before the scene switch would open its dialog on the stage's InfoMenuCanvas
-		void Start()
+		void Awake()
 		{
 			_diaCount = -1;
 

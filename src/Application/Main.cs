@@ -34,6 +34,10 @@ namespace Game.Application
 					}
 					Object.DontDestroyOnLoad(root);
 					eventSystem = GameObject.Find("EventSystem");
+					if (root.GetComponent<ApplicationEvents>() == null)
+					{
+						root.AddComponent<ApplicationEvents>();
+					}
 					saveManager = new SaveManager();
 					masterDataManager = new MasterDataManager();
 					registry = new Registry();
@@ -69,6 +73,25 @@ namespace Game.Application
 		public static FlagManager FlagManager { get { var r = Root; return flagManager; } }
 		public static ScenarioManager ScenarioManager { get { var r = Root; return scenarioManager; } }
 		public static QuestManager QuestManager { get { var r = Root; return questManager; } }
+
+		/// <summary>
+		/// アプリの中断・終了を受け取る
+		/// </summary>
+		private class ApplicationEvents : MonoBehaviour
+		{
+			void OnApplicationPause(bool pause)
+			{
+				if (pause)
+				{
+					SaveManager.SaveOnQuit();
+				}
+			}
+
+			void OnApplicationQuit()
+			{
+				SaveManager.SaveOnQuit();
+			}
+		}
 
 		/// <summary>
 		/// タッチ入力の有効無効を切り替える（FadeManagerと同じくEventSystemを切り替える）

@@ -205,6 +205,26 @@ namespace Game.Application
 			command.Gacha(Param, gachaObjectId, 10, callback);
 		}
 
+		public void Prestige(int area, int stage, Action<NetworkPrestigeMessage> callback)
+		{
+			command.Prestige(Param, area, stage, callback);
+		}
+
+		public void GetChestList(Action<List<ChestDatastore>, DatastoreMessage> callback)
+		{
+			command.GetChestList(Param, callback);
+		}
+
+		public void OpenChest(string chestObjectId, Action<JsonChestResult, NetworkOpenChestMessage> callback)
+		{
+			command.OpenChest(Param, chestObjectId, callback);
+		}
+
+		public void OpenChestNow(string chestObjectId, bool isAds, Action<NetworkOpenChestMessage> callback)
+		{
+			command.OpenChestNow(Param, chestObjectId, isAds, callback);
+		}
+
 		// ランキングAPIはコルーチンなので常駐する RankingManager の上で回す
 		public void GetRankingSchedule(string playerObjectId, NetworkCommand.RankingServerRequestCallback callback)
 		{

@@ -89,9 +89,8 @@ namespace Game.Application
 			PassiveSkillMaster master = Main.MasterDataManager.GetPassiveSkillMaster(id);
 			if (master != null) {
 				PassiveSkillData skillData = new PassiveSkillData (master.psv_skill_base, time, master.psv_skill_coef_ini, master.psv_skill_coef_lvinc,level);
-				// External skills also get their handle from the character-skill counter, so the
-				// two dictionaries never share a handle until the counter wraps.
-				ret = CreateSkillHandle ();
+				// S15: was CreateSkillHandle, the character-skill counter
+				ret = CreateExternalSkillHandle ();
 				ExternalSkills[ret] = skillData;
 
 				//イベントスキル

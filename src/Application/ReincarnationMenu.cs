@@ -154,12 +154,9 @@ namespace Game.Application
 
 			SetText( syouNo, count );
 			SetTreasure(list);
-			// The list is copied only on the first call; later calls keep the first stored data
-			// while still creating new buttons.
-			if( treasureList == null )
-			{
-				treasureList = new List<TreasureData>(list);
-			}
+			// Copied on every call (mended: only the first call's list was kept), so it matches
+			// the new buttons.
+			treasureList = new List<TreasureData>(list);
 			menuAnim.Play( openAnimationName, 0, 0.0f );
             state = State.open;
 		}
@@ -212,6 +209,10 @@ namespace Game.Application
 			{
 				contents = new List<GameObject>();
 			}
+			// The earlier buttons go first (mended: they stayed before the new ones and shifted
+			// the indices).
+			contents.ForEach(Destroy);
+			contents.Clear();
 
 			foreach(TreasureData li in list)
 			{

@@ -22,5 +22,17 @@ namespace Game.Application
 			RestBonus = new RestBonusSaveData();
 			SyncData = new SyncSaveData();
 		}
+
+		/// <summary>
+		/// アプリの中断・終了：休憩ボーナスの計測を始める（IsQuitSaveEnable の間だけ）
+		/// </summary>
+		public void SaveOnQuit()
+		{
+			if (IsQuitSaveEnable)
+			{
+				RestBonus.LastSleepTime = global::System.DateTime.Now;
+				RestBonus.Save();
+			}
+		}
 	}
 }

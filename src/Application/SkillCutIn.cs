@@ -155,9 +155,8 @@ namespace Game.Application {
 						if(charId == 25)
 							GameObject.Find("Scene").GetComponent<StageScene>().StageMainCharacterController.GetCharacterScript( _skillSlotNo ).setVisible(false);
 
-						// A null name also passes this check, because only the empty string is
-						// compared.
-						if ( _skillEffectPrefabNameSSR != string.Empty )
+						// S16: != string.Empty let a null name through
+						if ( !string.IsNullOrEmpty( _skillEffectPrefabNameSSR ) )
 						{
 							_skillEffectSSR = skilleffectManager.StartSkillEffect( _skillEffectPrefabNameSSR, charaUid, "Particles");
 							// Waiting in skill_SSR is useful only if the effect removes itself,
@@ -197,7 +196,7 @@ namespace Game.Application {
 			case State.skill:
 				{
 					// With no main effect, no damage is applied and the sequence ends here.
-					if ( _skillEffectPrefabName != string.Empty )
+					if ( !string.IsNullOrEmpty( _skillEffectPrefabName ) )
 					{
 						if( isSkillAnimationEnd == true )
 						{
@@ -223,7 +222,7 @@ namespace Game.Application {
 				// "Particles".
 				if ( skilleffectManager.IsExist( _skillEffect, "Particles" ) == false )
 				{
-					if ( _skillOneshotBuffEffectPrefabName != string.Empty )
+					if ( !string.IsNullOrEmpty( _skillOneshotBuffEffectPrefabName ) )
 					{
 						_skillOneShotBuffEffect = skilleffectManager.StartSkillEffect( _skillOneshotBuffEffectPrefabName, charaUid, "Particles");
 						state = State.skill_buff_wait;
@@ -282,8 +281,8 @@ namespace Game.Application {
 			
 			if ( _skillLoopBuffEffect != null )
 			{
-				// The loop buff was started under "Buff" but is finished here under "Particles".
-				skilleffectManager.FinishSkillEffect( _skillLoopBuffEffect, "Particles" );
+				// Finished in "Buff", where it was started (S16: was "Particles").
+				skilleffectManager.FinishSkillEffect( _skillLoopBuffEffect, "Buff" );
 				_skillLoopBuffEffect = null;
 			}
 			OnDespawned();

@@ -972,6 +972,9 @@ namespace Game.Application
 				OnBokosukaEventArgs e = new OnBokosukaEventArgs(OnBokosukaEventArgs.EventKind.StandbyTimer, this.bokosukaTime, 0);
 				Main.EventManager.SendBokosukaEvent(this, e);
 				state = StageScene.State.BokosukaAttackStandby;
+				// 攻撃の合図と開始（送る所がなかった）
+				Main.EventManager.SendBokosukaEvent(this, new OnBokosukaEventArgs(OnBokosukaEventArgs.EventKind.TapAlert));
+				Main.EventManager.SendBokosukaEvent(this, new OnBokosukaEventArgs(OnBokosukaEventArgs.EventKind.Attack));
 			}
 		}
 
@@ -997,6 +1000,9 @@ namespace Game.Application
 		/// </summary>
 		private void UpdateBokosukaResult()
 		{
+			// 結果：タップ数×タップダメージ×上がった倍率（送る所がなかった）
+			BigInteger damage = Main.Registry.BattleStatus.AnalyzeData.GetTapDamage(this.attackAttribute) * this.bokosukaTap * (long)(this.bokosukaTapMul * 100f) / 100;
+			Main.EventManager.SendBokosukaEvent(this, new OnBokosukaEventArgs(OnBokosukaEventArgs.EventKind.BattleStandby, 0, 0, damage));
 		}
 
 		/// <summary>
@@ -1029,11 +1035,12 @@ namespace Game.Application
 					//ゴールドの設定
 					uint goldNum = this.BokosukaGoldNum;
 					BigInteger goldBonus = 1;
-					// When a group's gold is below the coin count, the full coin count is still
-					// spawned at bonus 1; otherwise each coin carries gold / coin count, dropping
-					// the remainder (for example 1005 gold over 20 coins gives 50 each).
+					// When a group's gold is below the coin count, one coin of 1 per gold is
+					// spawned (S5: was the full coin count, so 5 gold paid 20); otherwise each coin
+					// carries gold / coin count, dropping the remainder (for example 1005 gold over
+					// 20 coins gives 50 each).
 					if(this.bokosuka_showGold[BokosukaShowIndex] < this.BokosukaGoldNum) {
-						goldNum = (uint)this.BokosukaGoldNum;
+						goldNum = (uint)this.bokosuka_showGold[BokosukaShowIndex];
 					} else {
 						goldBonus = (this.bokosuka_showGold[BokosukaShowIndex] / BokosukaGoldNum);
 					}
@@ -1172,13 +1179,13 @@ namespace Game.Application
 				this.bokosuka_showGold = new List<BigInteger>();
 				if(result.enemyName.Count < 50) {
 					this.BokosukaGoldNum = 20;
-					// Groups enemies ten per reveal step; for example 23 enemies give 23 / 10 + 1
+					// Groups enemies ten per reveal step; for example 23 enemies give (23 + 9) / 10
 					// = 3 groups of 10, 10 and 3, each with the summed gold of its members.
 					if(result.enemyName.Count != 0) {
 						
-						// When the count is an exact multiple of ten the last group stays empty
-						// but still gets a reveal step and a kill share.
-						int loopDivNum = result.enemyName.Count / 10 + 1;
+						// Rounded up (S6: Count / 10 + 1 gave an empty last group when the count was
+						// a multiple of ten).
+						int loopDivNum = (result.enemyName.Count + 9) / 10;
 						for(int i = 0; i < loopDivNum; i++) {
 							bokosuka_showEnemyName.Add(new BokosukaShowList(new List<string>()));
 							bokosuka_showGold.Add(0);
@@ -1428,8 +1435,9 @@ namespace Game.Application
 		/// </summary>
 		private void HandleBokosukaEvent(object sender, OnBokosukaEventArgs e)
 		{
-			// Start
-			if(e.Event == OnBokosukaEventArgs.EventKind.Start) {
+			// Requested (S7: keyed on Start, the Start that UpdateBattle sends set the request again
+			// and the round restarted after it finished; the button's Requested had no handler)
+			if(e.Event == OnBokosukaEventArgs.EventKind.Requested) {
 				Main.SetTouchEventUI(false);
 				this.isRequestedBokosuka = true;	
 				var arg = new StopSkillTimerArgs(StopSkillTimerArgs.EventKind.Stop);

@@ -149,7 +149,8 @@ namespace Game.System
 		/// 
 		public void startMoviePlay()
 		{
-			if (state != State.invalid || state != State.start || state != State.initialize)
+			// || では常に真で、準備前でも再生していた（&& で初期化エラーへ）
+			if (state != State.invalid && state != State.start && state != State.initialize)
 			{
 				ShowOptions options = new ShowOptions();
 				options.resultCallback = HandleShowResult;

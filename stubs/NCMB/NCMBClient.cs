@@ -1,6 +1,6 @@
 // Stand-in for the NIFCLOUD mobile backend (NCMB) Unity SDK: the client classes that
 // src/Application/NetworkCommand.cs calls. They talk to the in-process server stand-in NCMBServer;
-// every *Async call answers once, through StandIn.Engine.Post (next frame, main thread).
+// every *Async call answers once, through StandIn.Engine.Post (on the main thread, a moment later).
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -203,7 +203,9 @@ namespace NCMB
 			return new Dictionary<string, object> { { "freeDiamond", Num(player, "freeDiamond") } };
 		}
 
-		// the deck's characters count one more prestige; a chest by the stage reached (from stage 10; at most four kept)
+		// the deck's characters count one more prestige and lose their skill levels; the saved run starts
+		// again at area 1 (so an interrupted prestige is complete on the next start); a chest by the stage
+		// reached (from stage 10; at most four kept)
 		private static object Prestige(Dictionary<string, object> a)
 		{
 			string pid = Arg(a, "playerId");
@@ -215,7 +217,16 @@ namespace NCMB
 				foreach (NCMBObject c in Owned("Character", pid).Where(c => deck.Contains(c.ObjectId)).ToList())
 				{
 					Set(c, "prestige", Num(c, "prestige") + 1);
+					Set(c, "skillLevel", new ArrayList { 0, 0, 0 });
 				}
+			}
+			NCMBObject save = Row("PlayerSave", ((NCMBObject)Row("Player", pid)["playerSave"]).ObjectId);
+			Set(save, "area", new ArrayList { 1, 1, 0, 0 });
+			Set(save, "allianceLevel", new ArrayList { 1, 0 });
+			Set(save, "element", 0.0);
+			foreach (string key in new[] { "activeSkillLevel", "passiveSkillLevel", "supportSlot" })
+			{
+				Set(save, key, new ArrayList(((ArrayList)save[key]).Cast<object>().Select(x => key == "supportSlot" ? (object)true : 0).ToList()));
 			}
 			if (stage < 10)
 			{

@@ -16,6 +16,8 @@ namespace NCMB
 	public static partial class NCMBServer
 	{
 		private const string UserClass = "user";
+		/// <summary>How long a call takes to come back, as over a network (game seconds).</summary>
+		private const float Latency = 0.2f;
 		private static Dictionary<string, List<NCMBObject>> classes;
 		private static string loadedDir;
 		private static readonly Random random = new Random();
@@ -123,7 +125,7 @@ namespace NCMB
 					error = e;
 				}
 			}
-			StandIn.Engine.Post(() => callback(result, error));
+			StandIn.Engine.Post(() => callback(result, error), Latency);
 		}
 
 		// insert (no objectId yet; a user is signed up) or update of the fields set on the object

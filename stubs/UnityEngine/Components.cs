@@ -168,7 +168,8 @@ namespace UnityEngine
 			{
 				if (!playing || ClipLength <= 0f)
 					return 0f;
-				return loop ? Elapsed % ClipLength : Math.Min(Elapsed, ClipLength);
+				// a clip that has played to its end is back at 0, as in Unity
+				return loop ? Elapsed % ClipLength : Elapsed < ClipLength ? Elapsed : 0f;
 			}
 		}
 

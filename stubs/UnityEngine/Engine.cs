@@ -16,7 +16,7 @@ namespace StandIn
 	public static partial class Engine
 	{
 		static string dataDir;
-		static readonly List<Action> posts = new List<Action>();
+		static readonly List<KeyValuePair<float, Action>> posts = new List<KeyValuePair<float, Action>>();
 		static readonly Queue<Vector2> taps = new Queue<Vector2>();
 		static bool releaseNext;
 		static readonly List<KeyCode> keysPending = new List<KeyCode>();
@@ -95,20 +95,32 @@ namespace StandIn
 				RunFrame();
 		}
 
-		/// <summary>Runs the action on the main thread at the start of the next frame.</summary>
-		public static void Post(Action action)
+		/// <summary>The app goes to the background (true) or comes back (false).</summary>
+		public static void Pause(bool paused)
+		{
+			SendApplicationMessage(false, paused);
+		}
+
+		/// <summary>The app is quitting.</summary>
+		public static void Quit()
+		{
+			SendApplicationMessage(true, false);
+		}
+
+		/// <summary>Runs the action on the main thread at the start of the next frame, or of the first frame after the delay.</summary>
+		public static void Post(Action action, float delay = 0f)
 		{
 			lock (posts)
-				posts.Add(action);
+				posts.Add(new KeyValuePair<float, Action>(Time + delay, action));
 		}
 
 		static void RunPosts()
 		{
-			Action[] due;
+			List<Action> due;
 			lock (posts)
 			{
-				due = posts.ToArray();
-				posts.Clear();
+				due = posts.Where(p => p.Key <= Time + 1e-4f).Select(p => p.Value).ToList();
+				posts.RemoveAll(p => p.Key <= Time + 1e-4f);
 			}
 			foreach (Action a in due)
 			{
@@ -154,9 +166,20 @@ namespace StandIn
 			}
 		}
 
-		/// <summary>Calls a public parameterless method of an active enabled component: "Component.Method" or "Object/Component.Method".</summary>
+		/// <summary>
+		/// Calls a public method of an active enabled component, as a button's persistent listener does:
+		/// "Component.Method" or "Object/Component.Method", "Object#N/..." for the Nth active object of that
+		/// name, and an optional argument after a space for a handler that takes one.
+		/// </summary>
 		public static string Press(string target)
 		{
+			string arg = null;
+			int space = target.IndexOf(' ');
+			if (space > 0)
+			{
+				arg = target.Substring(space + 1).Trim();
+				target = target.Substring(0, space);
+			}
 			int slash = target.LastIndexOf('/');
 			string objectName = slash >= 0 ? target.Substring(0, slash) : null;
 			string call = target.Substring(slash + 1);
@@ -167,7 +190,9 @@ namespace StandIn
 			IEnumerable<GameObject> where = LiveObjects();
 			if (objectName != null)
 			{
-				GameObject go = GameObject.Find(objectName);
+				int hash = objectName.LastIndexOf('#');
+				GameObject go = hash < 0 ? GameObject.Find(objectName)
+					: LiveObjects().Where(o => o.name == objectName.Substring(0, hash)).Skip(int.Parse(objectName.Substring(hash + 1)) - 1).FirstOrDefault();
 				if (go == null)
 					return "press: no active object '" + objectName + "'";
 				where = new[] { go };
@@ -179,24 +204,35 @@ namespace StandIn
 					if (!NameMatches(c.GetType(), typeName) || (c is Behaviour b && !b.enabled))
 						continue;
 					MethodInfo m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-						.Where(x => x.Name == methodName).OrderBy(x => x.GetParameters().Length).FirstOrDefault();
+						.Where(x => x.Name == methodName && x.GetParameters().Count(p => !p.IsOptional) <= (arg == null ? 0 : 1))
+						.OrderByDescending(x => arg == null ? -x.GetParameters().Length : x.GetParameters().Length).FirstOrDefault();
 					if (m == null)
-						return "press: " + typeName + " has no public method " + methodName;
+						return "press: " + typeName + " has no public method " + methodName + (arg == null ? " without parameters" : " with one parameter");
 					ParameterInfo[] ps = m.GetParameters();
-					if (ps.Any(p => !p.IsOptional))
-						return "press: " + typeName + "." + methodName + " takes parameters; only parameterless handlers can be pressed";
 					try
 					{
-						m.Invoke(c, ps.Select(p => p.HasDefaultValue ? p.DefaultValue : global::System.Type.Missing).ToArray());
+						object[] values = ps.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.HasDefaultValue ? p.DefaultValue : global::System.Type.Missing).ToArray();
+						m.Invoke(c, values);
 					}
 					catch (TargetInvocationException ex)
 					{
 						return "press: " + target + " threw " + Describe(ex);
 					}
+					catch (FormatException)
+					{
+						return "press: '" + arg + "' is not a " + ps[0].ParameterType.Name;
+					}
 					return null;
 				}
 			}
 			return "press: no active enabled " + typeName + (objectName != null ? " on '" + objectName + "'" : "");
+		}
+
+		static object Convert(string text, Type type)
+		{
+			if (type.IsEnum)
+				return Enum.Parse(type, text);
+			return global::System.Convert.ChangeType(text, type, global::System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		static bool NameMatches(Type type, string name)

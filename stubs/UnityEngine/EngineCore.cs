@@ -37,7 +37,7 @@ namespace StandIn
 	{
 		sealed class Messages
 		{
-			internal MethodInfo Awake, OnEnable, OnDisable, Start, Update, FixedUpdate, OnGUI, OnDestroy;
+			internal MethodInfo Awake, OnEnable, OnDisable, Start, Update, FixedUpdate, OnGUI, OnApplicationPause, OnApplicationQuit, OnDestroy;
 		}
 
 		sealed class Invocation
@@ -255,6 +255,8 @@ namespace StandIn
 					Update = FindMethod(type, "Update", false),
 					FixedUpdate = FindMethod(type, "FixedUpdate", false),
 					OnGUI = FindMethod(type, "OnGUI", false),
+					OnApplicationPause = FindMethod(type, "OnApplicationPause", true),
+					OnApplicationQuit = FindMethod(type, "OnApplicationQuit", false),
 					OnDestroy = FindMethod(type, "OnDestroy", false),
 				};
 				messageCache[type] = m;
@@ -275,6 +277,22 @@ namespace StandIn
 				}
 			}
 			return null;
+		}
+
+		/// <summary>Sends OnApplicationPause(paused) or OnApplicationQuit to every live behaviour, as the player does.</summary>
+		internal static void SendApplicationMessage(bool quit, bool paused)
+		{
+			foreach (MonoBehaviour b in components.OfType<MonoBehaviour>().ToList())
+			{
+				if (!b.destroyed && b.started)
+				{
+					Messages m = MessagesOf(b.GetType());
+					if (quit)
+						Call(b, m.OnApplicationQuit);
+					else
+						Call(b, m.OnApplicationPause, new object[] { paused });
+				}
+			}
 		}
 
 		internal static object Call(MonoBehaviour target, MethodInfo method, object[] args = null)

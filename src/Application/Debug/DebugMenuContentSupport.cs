@@ -28,9 +28,9 @@ namespace Game.Application.Debug
         /// </summary>
         private void Push()
         {
-            // Each press sends the next slot number, so successive presses spawn into slots 0, 1,
+            // Each press sends the next slot number, so successive presses attack from slots 0, 1,
             // 2 and so on.
-            SupportStatusArgs arg = new SupportStatusArgs(SupportStatusArgs.EventKind.Spawn, slotNo++);
+            SupportStatusArgs arg = new SupportStatusArgs(SupportStatusArgs.EventKind.Attack, slotNo++);
             Main.EventManager.SendUpdateSupportStatus(this, arg);
         }
     }

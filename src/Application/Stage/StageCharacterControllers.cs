@@ -159,12 +159,38 @@ namespace Game.Application
 	}
 
 	/// <summary>
-	/// 弾（次の課題で動きを付ける）
+	/// 弾：撃った位置から向きへ飛び、LIFE_TIME秒でプール "CharaEffect" に戻る
 	/// </summary>
 	public class BulletControl : MonoBehaviour
 	{
+		private const float SPEED = 20f;
+		private const float LIFE_TIME = 0.5f;
+
+		private Vector3 direction;
+		private float timer;
+		private bool isShooting;
+
 		public void StartShoot(Vector3 from, Vector3 direction)
 		{
+			transform.position = from;
+			this.direction = direction;
+			timer = 0;
+			isShooting = true;
+		}
+
+		void Update()
+		{
+			if (!isShooting)
+			{
+				return;
+			}
+			transform.position += direction * (SPEED * Time.deltaTime);
+			timer += Time.deltaTime;
+			if (LIFE_TIME <= timer)
+			{
+				isShooting = false;
+				PathologicalGames.PoolManager.Pools["CharaEffect"].Despawn(transform);
+			}
 		}
 	}
 

@@ -271,6 +271,40 @@ namespace Game.Application
 			Main.SceneControl.loadScene("Gacha", UnityEngine.SceneManagement.LoadSceneMode.Additive);
 		}
 
+		// アクティブスキルボタン（枠0〜4）：解禁済みなら発動する（発動中とクールタイム中は何もしない）
+		public void OnPushActiveSkillButton0()
+		{
+			TriggerActiveSkill(0);
+		}
+
+		public void OnPushActiveSkillButton1()
+		{
+			TriggerActiveSkill(1);
+		}
+
+		public void OnPushActiveSkillButton2()
+		{
+			TriggerActiveSkill(2);
+		}
+
+		public void OnPushActiveSkillButton3()
+		{
+			TriggerActiveSkill(3);
+		}
+
+		public void OnPushActiveSkillButton4()
+		{
+			TriggerActiveSkill(4);
+		}
+
+		private void TriggerActiveSkill(int slotNo)
+		{
+			if (0 < Main.Registry.BattleStatus.Status.GetActiveSkillLevel(slotNo))
+			{
+				Main.SkillManager.ActiveSkill.TriggerSkill(slotNo);
+			}
+		}
+
 		private void HandlePrestige(object sender, global::System.EventArgs e)
 		{
 			foreach (StageMenuPassiveSkillLevelUpNodeController node in passiveSkillNodes)
