@@ -104,7 +104,7 @@ namespace Play
 			GameObject notice = Child(root, "UnlockSkillNotice");
 			Image activeNew = Child(notice, "ActiveSkillNew").AddComponent<Image>();
 			Image passiveNew = Child(notice, "PassiveSkillNew").AddComponent<Image>();
-			activeNew.enabled = true;
+			activeNew.enabled = false;
 			passiveNew.enabled = false;
 			notice.AddComponent<UnlockSkillNotice>().Set("activeSkillUnlockNoticeImage", activeNew).Set("passiveSkillUnlockNoticeImage", passiveNew);
 

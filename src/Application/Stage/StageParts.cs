@@ -49,7 +49,7 @@ namespace Game.Application
 	/// <summary>
 	/// 妖精：バトル中に時々現れ、タップするとゴールドを落とす。広告を見るとゴールドが増える
 	/// The fairy stays stayTime seconds, then leaves; the next one comes appearInterval seconds later.
-	/// While an ad plays the running active skills stop (StopActiveSkillTimer).
+	/// While an ad plays the running active skills stop (StopActiveSkillTimer, which nothing sent).
 	/// </summary>
 	public class FairyManager : MonoBehaviour
 	{
