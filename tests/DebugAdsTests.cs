@@ -10,35 +10,9 @@ namespace Game.Application.Tests
 {
 	public class DebugAdsTests
 	{
-		private static string played;
-
 		private static StageScene Scene
 		{
 			get { return GameObject.Find("Scene").GetComponent<StageScene>(); }
-		}
-
-		/// <summary>
-		/// A returning player in battle, on a copy of a game that has reached the stage.
-		/// </summary>
-		private static TestGame Battle()
-		{
-			if (played == null)
-			{
-				var first = new TestGame();
-				Assert.True(first.WaitFor("RulesDialog"));
-				first.Run("press LoadingScene.OnRulesDialogButtonOK");
-				Assert.True(first.WaitFor("AccountTakeoverConfirmDialog"));
-				first.Run("press LoadingScene.OnAccountTakeoverButtonNewGame", "type NameEntryInputField Tester",
-					"press LoadingScene.OnNameEntryButtonOK", "press InfoMenuCanvas/InfomationMenu.OnOkButton");
-				Assert.True(first.WaitFor("[webview]"));
-				first.Run("wait 1", "press WebViewPortalScene.OnCloseButton", "wait 1.5");
-				played = first.DataDir;
-			}
-			var game = new TestGame(played);
-			Assert.True(game.WaitFor("[scene] loaded Stage"));
-			game.Run("wait 2");
-			Assert.Equal(StageScene.State.Battle, Scene.state);
-			return game;
 		}
 
 		/// <summary>
@@ -58,7 +32,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void TabOpensAndClosesTheDebugMenu()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			Animator menu = GameObject.Find("DebugScrollView").GetComponent<Animator>();
 			// the stand-in's parameter hash (Animator.StringToHash is not used by the game)
 			var isOpen = (int)typeof(Animator).GetMethod("Hash", global::System.Reflection.BindingFlags.NonPublic | global::System.Reflection.BindingFlags.Static).Invoke(null, new object[] { "IsOpen" });
@@ -74,7 +48,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void AutoTapSendsEightThenSixteenTapsASecondThatDamageTheEnemy()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			int taps = 0;
 			Main.EventManager.OnAttackInputEvent += (sender, e) => taps++;
 			BigInteger hp = Scene.GetEnemyHp();
@@ -93,7 +67,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void GoldSeedsOneGoldThenDoublesItEveryFifthFrame()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			Assert.Equal(BigInteger.Zero, Scene.GoldManager.GetGold());
 			Toggle(game, "Gold", true);
 			Assert.Equal(BigInteger.One, Scene.GoldManager.GetGold());
@@ -107,7 +81,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void LevelAddsAllianceLevels()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			int level = Main.Registry.BattleStatus.Status.Alliancelevel;
 			Push(game, "Level");
 			Assert.Equal(level + 10, Main.Registry.BattleStatus.Status.Alliancelevel);
@@ -116,7 +90,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void StageSkipsTenStagesAndPaysTheirGold()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			int stage = Main.Registry.BattleStatus.Status.Stage;
 			Push(game, "Stage");
 			game.Run("wait 3");
@@ -127,7 +101,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void FpsMemoryAndLogOverlaysFollowTheirToggles()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			DebugGUI.Log("hello", 10f);
 			game.Run("wait 0.1");
 			Assert.Contains("gui label \"hello\"", game.Screen());
@@ -150,7 +124,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void PrestigeOpensTheTimeBackFlag()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			Assert.Equal(false, Main.FlagManager.GetFlag("flag_timebackopen").Value);
 			Push(game, "Prestige");
 			Assert.Equal(true, Main.FlagManager.GetFlag("flag_timebackopen").Value);
@@ -161,7 +135,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void SupportSendsSupportAttacksFromSlotZeroOn()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			var sent = new global::System.Collections.Generic.List<SupportStatusArgs>();
 			Main.EventManager.OnUpdateSupportStatus += (sender, e) => sent.Add(e);
 			Push(game, "Support");
@@ -173,7 +147,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void BokosukaShowsTheBonusButton()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			Assert.False(Scene.BokosukaButton.activeSelf);
 			Push(game, "Bokosuka");
 			Assert.True(Scene.BokosukaButton.activeSelf);
@@ -182,7 +156,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void FairyTakesAnAdThroughAdsAndPaysTheAdGoldWhenItFinishes()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			Push(game, "Fairy");
 			Assert.Contains("Fairy(Clone)", game.Screen());
 			StageData stage = Scene.Area.GetLocalStageData();
@@ -200,7 +174,7 @@ namespace Game.Application.Tests
 			Advertisement.isSupported = false;
 			try
 			{
-				TestGame game = Battle();
+				TestGame game = TestGame.InBattle();
 				Assert.True(GameObject.Find("FairyManager").GetComponent<ads>().isNotCovered());
 				Push(game, "Fairy");
 				StageData stage = Scene.Area.GetLocalStageData();
@@ -229,7 +203,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void AChestOpensNowAfterItsAdFinishes()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			OpenChestMenu(game);
 			game.Run("press TreasureInfoMenu.OnAdsButton", "wait 4.5");
 			Assert.Contains("[ads] show rewardedVideo", game.Log);
@@ -244,7 +218,7 @@ namespace Game.Application.Tests
 			Advertisement.isSupported = false;
 			try
 			{
-				TestGame game = Battle();
+				TestGame game = TestGame.InBattle();
 				OpenChestMenu(game);
 				Assert.Contains("OpenNowButton", game.Screen());
 				Assert.DoesNotContain("AdsButton", game.Screen());
@@ -272,7 +246,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void LorritecHidesAndShowsTheLog()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			Assert.NotNull(GameObject.Find("DebugLog"));
 			Push(game, "Lorritec");
 			Assert.Null(GameObject.Find("DebugLog"));

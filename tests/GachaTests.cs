@@ -18,40 +18,23 @@ namespace Game.Application.Tests
 		const string Ok = "press InfoMenuCanvas/InfomationMenu.OnOkButton";
 		const string StageLoaded = "[scene] loaded Stage";
 
-		static string played;
-
-		/// <summary>A data folder where a new player has reached the stage and closed the day's news: 1 unit, 10 diamonds, 300 more in the box.</summary>
-		static string Played()
-		{
-			if (played == null)
-			{
-				var game = new TestGame();
-				Assert.True(game.WaitFor("RulesDialog"));
-				game.Run("press LoadingScene.OnRulesDialogButtonOK");
-				Assert.True(game.WaitFor("AccountTakeoverConfirmDialog"));
-				game.Run("press LoadingScene.OnAccountTakeoverButtonNewGame", "type NameEntryInputField 勇者", "press LoadingScene.OnNameEntryButtonOK", Ok);
-				Assert.True(game.WaitFor("[webview] https://news.example/news"));
-				game.Run("wait 1", "press WebViewPortalScene.OnCloseButton", "wait 1.5");
-				played = game.DataDir;
-			}
-			return played;
-		}
-
 		static NCMBObject Player()
 		{
 			return NCMBServer.Rows("Player").Single();
 		}
 
-		/// <summary>The played game started again with these diamonds on the server (and other server changes), at the stage.</summary>
+		/// <summary>
+		/// The played game (1 unit, 300 diamonds in the box) started again with these diamonds on the
+		/// server (and other server changes), at the stage.
+		/// </summary>
 		static TestGame AtStage(int freeDiamond, Action edit = null)
 		{
-			var game = new TestGame(Played());
-			Player()["freeDiamond"] = freeDiamond;
-			edit?.Invoke();
-			NCMBServer.Save();
-			Assert.True(game.WaitFor(StageLoaded));
-			game.Run("wait 2");
-			return game;
+			return TestGame.AtStage(game =>
+			{
+				Player()["freeDiamond"] = freeDiamond;
+				edit?.Invoke();
+				NCMBServer.Save();
+			});
 		}
 
 		/// <summary>A copy of the first row of the class, with these fields changed.</summary>

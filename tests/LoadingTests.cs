@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using NCMB;
@@ -20,28 +19,6 @@ namespace Game.Application.Tests
 		const string Ok = "press InfoMenuCanvas/InfomationMenu.OnOkButton";
 		const string StageLoaded = "[scene] loaded Stage";
 
-		static string played;
-
-		/// <summary>A data folder where one new player named 勇者1 has reached the stage.</summary>
-		static string Played()
-		{
-			if (played == null)
-			{
-				var game = new TestGame();
-				NewPlayer(game, "勇者1");
-				played = game.DataDir;
-			}
-			return played;
-		}
-
-		static void NewPlayer(TestGame game, string name)
-		{
-			AcceptTerms(game);
-			Assert.True(game.WaitFor("AccountTakeoverConfirmDialog"));
-			game.Run("press LoadingScene.OnAccountTakeoverButtonNewGame", "type NameEntryInputField " + name, "press LoadingScene.OnNameEntryButtonOK", Ok);
-			Assert.True(game.WaitFor(StageLoaded));
-		}
-
 		static void AcceptTerms(TestGame game)
 		{
 			Assert.True(game.WaitFor("RulesDialog"));
@@ -57,16 +34,6 @@ namespace Game.Application.Tests
 		{
 			Row("Server")[field] = value;
 			NCMBServer.Save();
-		}
-
-		/// <summary>Changes the stored server data as a file (rows with their dates) before the next call reads it.</summary>
-		static void EditServerFile(TestGame game, Action<JsonObject> edit)
-		{
-			string file = Path.Combine(game.DataDir, "ncmb.json");
-			JsonObject data = JsonNode.Parse(File.ReadAllText(file)).AsObject();
-			edit(data);
-			File.WriteAllText(file, data.ToJsonString());
-			NCMBServer.Reset();
 		}
 
 		static JsonObject DatedRow(string objectId, DateTime created)
@@ -139,7 +106,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void ReturningPlayer_LogsInToTheSameAccountWithoutDialogsOrASecondBonus()
 		{
-			var game = new TestGame(Played());
+			var game = new TestGame(TestGame.Played());
 			Assert.True(game.WaitFor(StageLoaded));
 
 			Assert.Single(NCMBServer.Rows("user"));
@@ -155,8 +122,8 @@ namespace Game.Application.Tests
 		[Fact]
 		public void LoginBonus_TheNextDayGivesEachScheduleItsFirstSheetNotYetReceived()
 		{
-			var game = new TestGame(Played());
-			EditServerFile(game, data =>
+			var game = new TestGame(TestGame.Played());
+			game.EditServer(data =>
 			{
 				JsonNode received = data["Bonus"][0];
 				received["createDate"] = Date(DateTime.UtcNow.AddDays(-1));
@@ -179,8 +146,8 @@ namespace Game.Application.Tests
 		[Fact]
 		public void Presents_AScheduleWithoutItsPresentInTheBoxAddsItOnce()
 		{
-			var game = new TestGame(Played());
-			EditServerFile(game, data =>
+			var game = new TestGame(TestGame.Played());
+			game.EditServer(data =>
 			{
 				JsonObject schedule = DatedRow("presentSchedul02", DateTime.UtcNow);
 				schedule["title"] = "ダイヤ100個";
@@ -209,7 +176,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void NewTermsVersion_AsksTheReturningPlayerAgain()
 		{
-			var game = new TestGame(Played());
+			var game = new TestGame(TestGame.Played());
 			SetServer("eulaVersion", "2");
 			AcceptTerms(game);
 			Assert.True(game.WaitFor(StageLoaded));
@@ -219,7 +186,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void OtherAppVersion_ShowsTheUpdateDialogAndGoesNoFurther()
 		{
-			var game = new TestGame(Played());
+			var game = new TestGame(TestGame.Played());
 			SetServer("androidVersion", "1.0.1");
 			Assert.True(game.WaitFor("AppVerDialog"));
 			game.Run("wait 10");
@@ -230,13 +197,13 @@ namespace Game.Application.Tests
 		[Fact]
 		public void AccountTransfer_ACodeFromTheLinkDialogMovesThePlayerToANewInstall()
 		{
-			var game = new TestGame(Played());
+			var game = new TestGame(TestGame.Played());
 			Assert.True(game.WaitFor(StageLoaded));
 			LinkDialog();
 			string code = CreateCode(game);
 			string playerId = Row("Player").ObjectId;
 			// a newer link password since the code was made: the code still logs in with the second newest
-			EditServerFile(game, data => data["LinkPassword"].AsArray().Add(new JsonObject { ["createDate"] = Date(DateTime.UtcNow.AddSeconds(1)) }));
+			game.EditServer(data => data["LinkPassword"].AsArray().Add(new JsonObject { ["createDate"] = Date(DateTime.UtcNow.AddSeconds(1)) }));
 
 			game.Restart(newInstall: true);
 			AcceptTerms(game);
@@ -258,7 +225,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void LinkCode_TwoADayValidForFourteenDays()
 		{
-			var game = new TestGame(Played());
+			var game = new TestGame(TestGame.Played());
 			Assert.True(game.WaitFor(StageLoaded));
 			LinkDialog();
 			string first = CreateCode(game);

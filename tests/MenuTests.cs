@@ -22,31 +22,10 @@ namespace Game.Application.Tests
 		const string OpenHome = "press TopMenuCanvas/CommonMenuController.Open";
 		const string Option = "press TopMenu/MainMenuController.OnOptionButton";
 
-		static string played;
-
-		/// <summary>A data folder where a new player has reached the stage and closed the day's news.</summary>
-		static string Played()
-		{
-			if (played == null)
-			{
-				var game = new TestGame();
-				Assert.True(game.WaitFor("RulesDialog"));
-				game.Run("press LoadingScene.OnRulesDialogButtonOK");
-				Assert.True(game.WaitFor("AccountTakeoverConfirmDialog"));
-				game.Run("press LoadingScene.OnAccountTakeoverButtonNewGame", "type NameEntryInputField 勇者1", "press LoadingScene.OnNameEntryButtonOK", "press InfoMenuCanvas/InfomationMenu.OnOkButton");
-				Assert.True(game.WaitFor("[webview] https://news.example/news"));
-				game.Run("wait 1", "press WebViewPortalScene.OnCloseButton", "wait 1.5");
-				played = game.DataDir;
-			}
-			return played;
-		}
-
 		/// <summary>The returning player at the stage (no news the same day).</summary>
 		static TestGame AtStage()
 		{
-			var game = new TestGame(Played());
-			Assert.True(game.WaitFor("[scene] loaded Stage"));
-			game.Run("wait 2");
+			TestGame game = TestGame.AtStage();
 			Assert.Equal("Stage", Active());
 			return game;
 		}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Numerics;
 using NCMB;
 using StandIn;
@@ -20,11 +19,7 @@ namespace Game.Application.Tests
 	{
 		private static string Fresh()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-			Engine.Reset();
-			Engine.DataDir = dir;
-			Engine.Out = TextWriter.Null;
-			NCMBServer.Reset();
+			string dir = TestGame.Bare();
 			new UnityEngine.GameObject("ServerTime").AddComponent<Game.System.ServerTime>();
 			return dir;
 		}

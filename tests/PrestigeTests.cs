@@ -18,9 +18,7 @@ namespace Game.Application.Tests
 	/// </summary>
 	public class PrestigeTests
 	{
-		private const string News = "[webview] https://news.example/news";
 		private const string Push = "press PrestigeNode/StageMenuPrestigeNodeController.OnPushPrestigeButton";
-		private static string played;
 
 		private static StageScene Scene
 		{
@@ -42,21 +40,7 @@ namespace Game.Application.Tests
 		/// </summary>
 		private static TestGame Battle()
 		{
-			if (played == null)
-			{
-				var first = new TestGame();
-				Assert.True(first.WaitFor("RulesDialog"));
-				first.Run("press LoadingScene.OnRulesDialogButtonOK");
-				Assert.True(first.WaitFor("AccountTakeoverConfirmDialog"));
-				first.Run("press LoadingScene.OnAccountTakeoverButtonNewGame", "type NameEntryInputField Tester",
-					"press LoadingScene.OnNameEntryButtonOK", "press InfoMenuCanvas/InfomationMenu.OnOkButton");
-				Assert.True(first.WaitFor(News));
-				first.Run("wait 1", "press WebViewPortalScene.OnCloseButton", "wait 1.5");
-				played = first.DataDir;
-			}
-			var game = new TestGame(played);
-			Assert.True(game.WaitFor("[scene] loaded Stage"));
-			game.Run("wait 2");
+			TestGame game = TestGame.AtStage();
 			Assert.DoesNotContain("PrestigeButton", game.Screen());
 			Main.FlagManager.GetFlag("flag_timebackopen").Value = true;
 			game.Run("wait 0.1");

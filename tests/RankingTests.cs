@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using NCMB;
 using StandIn;
@@ -28,13 +27,8 @@ namespace Game.Application.Tests
 		[Fact]
 		public void Ranking_EntryRankListRetryAndEnd()
 		{
-			var game = new TestGame();
-			Assert.True(game.WaitFor("RulesDialog"));
-			game.Run("press LoadingScene.OnRulesDialogButtonOK");
-			Assert.True(game.WaitFor("AccountTakeoverConfirmDialog"));
-			game.Run("press LoadingScene.OnAccountTakeoverButtonNewGame", "type NameEntryInputField 勇者1", "press LoadingScene.OnNameEntryButtonOK", Ok);
-			Assert.True(game.WaitFor("[webview] https://news.example/news"));
-			game.Run("wait 1", "press WebViewPortalScene.OnCloseButton", "wait 1.5");
+			TestGame game = TestGame.NewPlayer();
+			game.CloseNews();
 
 			// 時間逆行が開いてシナリオが終わると、エントリーの案内
 			Main.FlagManager.GetFlag("flag_timebackopen").Value = true;
@@ -145,10 +139,7 @@ namespace Game.Application.Tests
 		/// <summary>The start's RankingCanvas alone, server time fixed at Now.</summary>
 		static RankingController Canvas()
 		{
-			Engine.Reset();
-			Engine.DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-			Engine.Out = TextWriter.Null;
-			NCMBServer.Reset();
+			TestGame.Bare();
 			Engine.RegisterScene("Ranking", () =>
 			{
 				new GameObject("ServerTime").AddComponent<ServerTime>();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.IO;
 using System.Linq;
 using NCMB;
 using StandIn;
@@ -21,33 +20,6 @@ namespace Game.Application.Tests
 	{
 		const string Ok = "press InfoMenuCanvas/InfomationMenu.OnOkButton";
 
-		static string played;
-
-		/// <summary>A data folder where a new player has reached the stage and closed the day's news.</summary>
-		static string Played()
-		{
-			if (played == null)
-			{
-				var game = new TestGame();
-				Assert.True(game.WaitFor("RulesDialog"));
-				game.Run("press LoadingScene.OnRulesDialogButtonOK");
-				Assert.True(game.WaitFor("AccountTakeoverConfirmDialog"));
-				game.Run("press LoadingScene.OnAccountTakeoverButtonNewGame", "type NameEntryInputField 勇者1", "press LoadingScene.OnNameEntryButtonOK", Ok);
-				Assert.True(game.WaitFor("[webview] https://news.example/news"));
-				game.Run("wait 1", "press WebViewPortalScene.OnCloseButton", "wait 1.5");
-				played = game.DataDir;
-			}
-			return played;
-		}
-
-		static TestGame AtStage()
-		{
-			var game = new TestGame(Played());
-			Assert.True(game.WaitFor("[scene] loaded Stage"));
-			game.Run("wait 2");
-			return game;
-		}
-
 		static T[] Rows<T>() where T : Component
 		{
 			return UnityEngine.Object.FindObjectsOfType<T>();
@@ -62,10 +34,7 @@ namespace Game.Application.Tests
 		/// <summary>An engine with the managers and a player's save row, without the game's scenes.</summary>
 		static NCMBObject Fresh()
 		{
-			Engine.Reset();
-			Engine.DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-			Engine.Out = TextWriter.Null;
-			NCMBServer.Reset();
+			TestGame.Bare();
 			new GameObject("ServerTime").AddComponent<ServerTime>();
 			var row = new NCMBObject("PlayerSave");
 			row["curScenario"] = new ArrayList { 1, 1 };
@@ -82,7 +51,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void ScenarioList_PlaysTheOpenEpisodeAndMarksItPlayed_ALockedOneDoesNothing()
 		{
-			TestGame game = AtStage();
+			TestGame game = TestGame.AtStage();
 			game.Run("press TopMenuCanvas/CommonMenuController.Open", "press TopMenu/MainMenuController.OnScenarioButton");
 			Assert.True(game.WaitFor("第一章"));
 			ScenarioNode[] rows = Rows<ScenarioNode>();
@@ -114,7 +83,7 @@ namespace Game.Application.Tests
 		public void ScenarioList_GameOverHidesTheRowsUntilTheFlagIsCleared()
 		{
 			const string Reopen = "press ScenarioListScene.OnBackButton|wait 2|press TopMenuCanvas/CommonMenuController.Open|press TopMenu/MainMenuController.OnScenarioButton|wait 2";
-			TestGame game = AtStage();
+			TestGame game = TestGame.AtStage();
 			game.Run("press TopMenuCanvas/CommonMenuController.Open", "press TopMenu/MainMenuController.OnScenarioButton", "wait 2");
 			Main.FlagManager.UpdateFlag("flag_gameover01", 1);
 			game.Run(Reopen.Split('|'));
@@ -128,7 +97,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void Quests_DailyRewardReceived_AchievementLevelAndProgress_FailureShown_NextDayResets()
 		{
-			TestGame game = AtStage();
+			TestGame game = TestGame.AtStage();
 			int diamonds = Main.Registry.UserInfo.FreeDiamond;
 			game.Run("press StageScene.OnPushQuestButtok");
 			Assert.True(game.WaitFor("ログインする"));

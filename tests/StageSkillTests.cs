@@ -11,35 +11,9 @@ namespace Game.Application.Tests
 {
 	public class StageSkillTests
 	{
-		private static string played;
-
 		private static StageScene Scene
 		{
 			get { return GameObject.Find("Scene").GetComponent<StageScene>(); }
-		}
-
-		/// <summary>
-		/// A returning player in battle (a new player who reached the stage and closed the news).
-		/// </summary>
-		private static TestGame Battle()
-		{
-			if (played == null)
-			{
-				var first = new TestGame();
-				Assert.True(first.WaitFor("RulesDialog"));
-				first.Run("press LoadingScene.OnRulesDialogButtonOK");
-				Assert.True(first.WaitFor("AccountTakeoverConfirmDialog"));
-				first.Run("press LoadingScene.OnAccountTakeoverButtonNewGame", "type NameEntryInputField Tester",
-					"press LoadingScene.OnNameEntryButtonOK", "press InfoMenuCanvas/InfomationMenu.OnOkButton");
-				Assert.True(first.WaitFor("[webview] https://news.example/news"));
-				first.Run("wait 1", "press WebViewPortalScene.OnCloseButton", "wait 1.5");
-				played = first.DataDir;
-			}
-			var game = new TestGame(played);
-			Assert.True(game.WaitFor("[scene] loaded Stage"));
-			game.Run("wait 2");
-			Assert.Equal(StageScene.State.Battle, Scene.state);
-			return game;
 		}
 
 		/// <summary>
@@ -67,7 +41,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void TheBonusRoundRunsOnceTapsRaiseItsMultiplierAndItsKillsPayCoins()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			Assert.DoesNotContain("BokosukaButton", game.Screen());
 			UnlockSupports(game);
 			Assert.Contains("BokosukaButton", game.Screen());
@@ -116,7 +90,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void AnUnlockedActiveSkillPlaysItsCutInHitsAndCoolsDown()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			var damages = new global::System.Collections.Generic.List<BigInteger>();
 			Main.EventManager.OnUpdateEnemyStatus += (sender, e) =>
 			{
@@ -155,7 +129,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void ActiveSkillsRunAndCoolDownByTheirBonusesAndTheBonusRoundStopsOnlyTheRun()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			ActiveSkillController skills = Main.SkillManager.ActiveSkill;
 			// the leader's skill 1: 5 s run, 60 s cooldown; +20 % run time, -25 % cooldown
 			skills.LoadSkill(Main.Registry.Deck.Data.Alliance[0].LeaderID, 0, 1, 1, 0.2f, 0.25f);
@@ -193,7 +167,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void RapidTapsHitOnTheirOwnAndTheGoldenHandDropsACoinPerTapWhileTheyRun()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			var damages = new global::System.Collections.Generic.List<BigInteger>();
 			Main.EventManager.OnUpdateEnemyStatus += (sender, e) =>
 			{
@@ -241,7 +215,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void TheBonusShowKillsInBattleOrderAndRevealsTenKillsAsOneGroupOfTwentyCoins()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			var stages = Scene.Area.AreaData.StageData;
 			Assert.Equal("STAGE 1  WAVE 0/3", GameObject.Find("stageInfoBox/stageText").GetComponent<Text>().text);
 			// three enemies and the boss of stages 1 and 2, then two of stage 3
@@ -261,7 +235,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void TheFairyComesByAndTappedPaysItsGold()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			Assert.True(game.WaitFor("Fairy(Clone) sprite", 31f));
 			BigInteger gold = Scene.GoldManager.GetGold();
 			game.Run("press FairyManager.OnPushFairy", "wait 0.1");
@@ -274,7 +248,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void WatchingTheAdRaisesTheFairyGoldAndHoldsARunningSkillWhoseEffectsEndWithIt()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			Main.Registry.BattleStatus.Status.SetSlotSkillLevels(0, 1, new int[] { 0, 0 });
 			Main.SkillManager.Setup(false);
 			ActiveSkillData skill = Main.SkillManager.GetActiveSkillData(0);
@@ -297,7 +271,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void TheNewSkillIconsLightWhenTheLeadersSkillsBecomeAffordableAndClearWhenChecked()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			Assert.DoesNotContain("SkillNew image", game.Screen());
 			int charId = Main.Registry.UnitData.GetUnitData(Main.Registry.Deck.Data.Alliance[0].LeaderID).ID;
 			BigInteger active = BattleCalculator.CalcActiveSkillNextLevelGold(Main.MasterDataManager.GetCharacterMasterData(charId).char_act_skill_id, 0);

@@ -1,6 +1,5 @@
 using System;
 using System.Numerics;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -18,8 +17,6 @@ namespace Game.Application.Tests
 	{
 		private const string News = "[webview] https://news.example/news";
 
-		private static string played;
-
 		private static StageScene Scene
 		{
 			get { return GameObject.Find("Scene").GetComponent<StageScene>(); }
@@ -28,48 +25,6 @@ namespace Game.Application.Tests
 		private static string Text(string objectName)
 		{
 			return GameObject.Find(objectName).GetComponent<Text>().text;
-		}
-
-		/// <summary>
-		/// A new player up to the Stage scene.
-		/// </summary>
-		private static TestGame NewPlayer()
-		{
-			var game = new TestGame();
-			Assert.True(game.WaitFor("RulesDialog"));
-			game.Run("press LoadingScene.OnRulesDialogButtonOK");
-			Assert.True(game.WaitFor("AccountTakeoverConfirmDialog"));
-			game.Run("press LoadingScene.OnAccountTakeoverButtonNewGame", "type NameEntryInputField Tester",
-				"press LoadingScene.OnNameEntryButtonOK", "press InfoMenuCanvas/InfomationMenu.OnOkButton");
-			Assert.True(game.WaitFor("[scene] loaded Stage"));
-			return game;
-		}
-
-		/// <summary>
-		/// A data folder where a new player has reached the stage and closed the day's news.
-		/// </summary>
-		private static string Played()
-		{
-			if (played == null)
-			{
-				TestGame game = NewPlayer();
-				Assert.True(game.WaitFor(News));
-				game.Run("wait 1", "press WebViewPortalScene.OnCloseButton", "wait 1.5");
-				played = game.DataDir;
-			}
-			return played;
-		}
-
-		/// <summary>
-		/// The returning player in battle.
-		/// </summary>
-		private static TestGame Battle()
-		{
-			var game = new TestGame(Played());
-			Assert.True(game.WaitFor("[scene] loaded Stage"));
-			game.Run("wait 2");
-			Assert.Equal(StageScene.State.Battle, Scene.state);
-			return game;
 		}
 
 		/// <summary>
@@ -100,7 +55,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void StageEntryShowsTheNewsOnceADayThenTheLoginBonusThenBattles()
 		{
-			TestGame game = NewPlayer();
+			TestGame game = TestGame.NewPlayer();
 			Assert.True(game.WaitFor(News));
 			game.Run("wait 0.5");
 			Assert.Equal("WebViewPortal", SceneManager.GetActiveScene().name);
@@ -121,7 +76,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void TapsOnTheBattleAreaDamageTheEnemyAndItsGoldIsPickedUp()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			BigInteger hp = Scene.GetEnemyHp();
 			game.Run("tap 375 100", "wait 0.1");
 			Assert.Equal(hp, Scene.GetEnemyHp());
@@ -150,7 +105,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void CriticalHitsFollowTheTroopsParameter()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			Main.MasterDataManager.GetTroopsCommonParameter().crt_prob_base = 0f;
 			game.Run("tap 375 700", "wait 1");
 			Assert.DoesNotContain("shake CriticalDamage", game.Log);
@@ -167,7 +122,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void WavesLeadToTheBossAndStagesToTheNextArea()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			Assert.Contains("STAGE 1  WAVE 0/3", game.Screen());
 			Kill(game);
 			Kill(game);
@@ -197,7 +152,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void AreasRunThroughTheirStagesWavesAndBosses()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			StageArea area = Scene.Area;
 			Assert.Equal(5, area.AreaData.StageData[4].Boss.Id);
 			Assert.Equal(11, area.NextAreaData.StageData[2].Boss.Id);
@@ -226,7 +181,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void CollectedOrbsFillTheElementGaugeAndUnlockASupportThatAttacks()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			AddMembers(game, 2, 3);
 			StageScene scene = Scene;
 			Assert.Equal("0/2", Text("SupportInfo/unlockNumText"));
@@ -261,14 +216,17 @@ namespace Game.Application.Tests
 		[Fact]
 		public void TheRestBonusShowsItsSizeAndPaysOutWhenPressed()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			AddMembers(game, 2, 3);
 			Assert.DoesNotContain("RestBonusButton", game.Screen());
 			var rest = Main.SaveManager.RestBonus;
-			rest.LastSleepTime = SingletonMonoBehaviour<ServerTime>.Instance.GetNow().AddHours(-3);
+			// the app goes to the background: the rest starts now; then three hours pass
+			StandIn.Engine.Pause(true);
+			Assert.Equal(SingletonMonoBehaviour<ServerTime>.Instance.GetNow(), rest.LastSleepTime, TimeSpan.FromMinutes(1));
+			rest.LastSleepTime = rest.LastSleepTime.AddHours(-3);
 			rest.Save();
 			// the app comes back to the front
-			typeof(StageScene).GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Scene, new object[] { false });
+			StandIn.Engine.Pause(false);
 			game.Run("wait 1.5");
 
 			Assert.Contains("RestBonusButton", game.Screen());
@@ -287,7 +245,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void PassiveSkillLevelUpSpendsGoldAndUpdatesTheNode()
 		{
-			TestGame game = Battle();
+			TestGame game = TestGame.InBattle();
 			const string node = "PassiveSkill_0_0/StageMenuPassiveSkillLevelUpNodeController.";
 			int skillId = Main.Registry.UnitData.GetUnitData(Main.Registry.Deck.Data.Alliance[0].LeaderID).PassiveSkillIDs[0];
 			Func<int, BigInteger> cost = level => BattleCalculator.CalcPassiveSkillNextLevelGold(skillId, level);

@@ -26,58 +26,34 @@ namespace Game.Application.Tests
 		const string Ok = "press InfoMenuCanvas/InfomationMenu.OnOkButton";
 		const string ConnectionError = "接続エラー";
 
-		static string played;
-
 		/// <summary>
-		/// A saved game: a new player at the stage, with the characters 2, 3, 4, 7, 9 and the
-		/// materials 11, 12 added on the server (object ids "c" + character id).
+		/// The characters 2, 3, 4, 7, 9 and the materials 11, 12 added to the player on the server
+		/// (object ids "c" + character id).
 		/// </summary>
-		static string Played()
+		static void AddCharacters(JsonObject data)
 		{
-			if (played == null)
+			string player = (string)data["Player"][0]["objectId"];
+			foreach (int id in new[] { 2, 3, 4, 7, 9, 11, 12 })
 			{
-				var game = new TestGame();
-				Assert.True(game.WaitFor("RulesDialog"));
-				game.Run("press LoadingScene.OnRulesDialogButtonOK");
-				Assert.True(game.WaitFor("AccountTakeoverConfirmDialog"));
-				game.Run("press LoadingScene.OnAccountTakeoverButtonNewGame", "type NameEntryInputField 勇者1", "press LoadingScene.OnNameEntryButtonOK", Ok);
-				Assert.True(game.WaitFor("[webview] https://news.example/news"));
-				game.Run("wait 1", "press WebViewPortalScene.OnCloseButton", "wait 1.5");
-				EditServer(game.DataDir, data =>
-				{
-					string player = (string)data["Player"][0]["objectId"];
-					foreach (int id in new[] { 2, 3, 4, 7, 9, 11, 12 })
-					{
-						data["Artifact"].AsArray().Add(new JsonObject { ["objectId"] = "a" + id, ["playerId"] = player, ["level"] = 1, ["exp"] = 0,
-							["atf_skill_id"] = 1, ["atf_skill1_coef"] = 1.0, ["atf_skill2_coef"] = 1.0 });
-						data["Character"].AsArray().Add(new JsonObject { ["objectId"] = "c" + id, ["playerId"] = player, ["char_id"] = id, ["artifactId"] = "a" + id,
-							["exp"] = 0, ["level"] = 0, ["evolution"] = 0, ["prestige"] = 0, ["lock"] = false, ["skillLevel"] = new JsonArray(0, 0, 0) });
-					}
-				});
-				played = game.DataDir;
+				data["Artifact"].AsArray().Add(new JsonObject { ["objectId"] = "a" + id, ["playerId"] = player, ["level"] = 1, ["exp"] = 0,
+					["atf_skill_id"] = 1, ["atf_skill1_coef"] = 1.0, ["atf_skill2_coef"] = 1.0 });
+				data["Character"].AsArray().Add(new JsonObject { ["objectId"] = "c" + id, ["playerId"] = player, ["char_id"] = id, ["artifactId"] = "a" + id,
+					["exp"] = 0, ["level"] = 0, ["evolution"] = 0, ["prestige"] = 0, ["lock"] = false, ["skillLevel"] = new JsonArray(0, 0, 0) });
 			}
-			return played;
 		}
 
-		static void EditServer(string dataDir, Action<JsonObject> edit)
-		{
-			string file = Path.Combine(dataDir, "ncmb.json");
-			JsonObject data = JsonNode.Parse(File.ReadAllText(file)).AsObject();
-			edit(data);
-			File.WriteAllText(file, data.ToJsonString());
-			NCMBServer.Reset();
-		}
-
-		/// <summary>The returning player in the Unit menu, opened from the home menu.</summary>
+		/// <summary>The returning player, with the added characters, in the Unit menu opened from the home menu.</summary>
 		static TestGame InUnitMenu(Action<JsonObject> editServer = null)
 		{
-			var game = new TestGame(Played());
-			if (editServer != null)
+			TestGame game = TestGame.AtStage(start =>
 			{
-				EditServer(game.DataDir, editServer);
-			}
-			Assert.True(game.WaitFor("[scene] loaded Stage"));
-			game.Run("wait 2", "press TopMenuCanvas/CommonMenuController.Open", "press MainMenuController.OnUnitButton", "wait 1");
+				start.EditServer(AddCharacters);
+				if (editServer != null)
+				{
+					start.EditServer(editServer);
+				}
+			});
+			game.Run("press TopMenuCanvas/CommonMenuController.Open", "press MainMenuController.OnUnitButton", "wait 1");
 			Assert.Equal("Unit", Active());
 			return game;
 		}
@@ -173,10 +149,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void SortOrders_CompareTheirKeys()
 		{
-			Engine.Reset();
-			Engine.DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-			Engine.Out = TextWriter.Null;
-			NCMBServer.Reset();
+			TestGame.Bare();
 			// x: UR, attack 80, boost 0, amulet N at level 5 (effect 5); y: N, attack 13, boost 30, amulet UR at level 1 (effect 2)
 			var units = new[]
 			{

@@ -20,20 +20,10 @@ namespace Game.Application.Tests
 	/// </summary>
 	public class UtilityTests
 	{
-		private static string Fresh()
-		{
-			string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-			Engine.Reset();
-			Engine.DataDir = dir;
-			Engine.Out = TextWriter.Null;
-			NCMBServer.Reset();
-			return dir;
-		}
-
 		[Fact]
 		public void BigIntegerExtensionsWriteJapaneseUnitsAndExponents()
 		{
-			Fresh();
+			TestGame.Bare();
 			string big = "1" + new string('0', 52);
 			string number, unit;
 			big.ConvertToNumerationJPN(out number, out unit);
@@ -62,7 +52,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void PathGeneratorNamesShippedAndMasterBasedPaths()
 		{
-			Fresh();
+			TestGame.Bare();
 			Assert.Equal("_DesignAct/cmn_unitframe_square_blank", PathGenerator.GetUnitIconImagePath(0));
 			Assert.Equal("Sprite/Stage/Icons/Grow_S/ICON_CH_GROW_0004", PathGenerator.GetUnitIconImagePath(4));
 			Assert.Equal("Sprite/Stage/Icons/Powerup/ICON_CH_POWERUP_R_0004", PathGenerator.GetUnitIconImagePath(12));
@@ -82,7 +72,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void ServerTimeRunsOnFromTheServerClock()
 		{
-			Fresh();
+			TestGame.Bare();
 			ServerTime time = new GameObject("ServerTime").AddComponent<ServerTime>();
 			Assert.InRange(time.GetNow(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
 
@@ -95,7 +85,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void VoiceSelectorNamesTheGivenOrAPartyCharacter()
 		{
-			Fresh();
+			TestGame.Bare();
 			Assert.Equal("CH0007_voice_levelup_01", VoiceSelector.getVoiceName(VoiceSelector.VoiceSelectType.levelup, 7));
 			Assert.Equal(string.Empty, VoiceSelector.getVoiceName(VoiceSelector.VoiceSelectType.revive));
 			Assert.StartsWith("CH0012_voice_attack_0", VoiceSelector.getAttackVoiceName(12));
@@ -112,14 +102,14 @@ namespace Game.Application.Tests
 		[Fact]
 		public void AppVersionPassesTheServersVersionCheck()
 		{
-			Fresh();
+			TestGame.Bare();
 			Assert.Equal(Convert.ToString(NCMBServer.Rows("Server")[0]["androidVersion"]), AppVersion.GetVersion());
 		}
 
 		[Fact]
 		public void LoadCsvSkipsMalformedRowsAndExpandsExponents()
 		{
-			string dir = Fresh();
+			string dir = TestGame.Bare();
 			Directory.CreateDirectory(Path.Combine(dir, "T"));
 			File.WriteAllText(Path.Combine(dir, "T", "Values.csv"), "value\r\n5\r\nbroken,row\r\n\r\n1.2399E+8\r\n");
 			string resources = Engine.ResourcesDir;

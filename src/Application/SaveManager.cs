@@ -30,7 +30,7 @@ namespace Game.Application
 		{
 			if (IsQuitSaveEnable)
 			{
-				RestBonus.LastSleepTime = global::System.DateTime.Now;
+				RestBonus.LastSleepTime = Game.System.SingletonMonoBehaviour<Game.System.ServerTime>.Instance.GetNow();
 				RestBonus.Save();
 			}
 		}
