@@ -47,6 +47,9 @@ namespace Game.Application.Tests
 			Assert.Equal(0, MathEx.PowLight(10, -1));
 			Assert.Equal(new BigInteger(2), MathEx.Pow(1.5f, 2));
 			Assert.Equal(new BigInteger(1024), MathEx.Pow(2f, 10));
+			MathEx.PowScale(0.4f, -1, out BigInteger reciprocal, out BigInteger scale);
+			Assert.Equal(new BigInteger(2500), reciprocal);
+			Assert.Equal(new BigInteger(1000), scale);
 		}
 
 		[Fact]

@@ -70,9 +70,9 @@ namespace Game.System
                         LL = 1;
                         return;
                 } else if (y == -1) {
-                        // 1/x is cut to a whole number before scaling, so the fraction is lost.
-                        // For x = 0.4, 1/x = 2.5 becomes 2, giving 2000/1000.
-                        XX = (BigInteger)((long)(1f / x) * 1000);
+                        // 1/x is scaled before it is cut to a whole number (S20: it was cut first,
+                        // so x = 0.4 gave 2000/1000); x = 0.4 gives 2500/1000.
+                        XX = (BigInteger)((long)(1000f / x));
                         LL = 1000;
                         return;
                 } else if (y < 0) {
