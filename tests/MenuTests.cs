@@ -4,7 +4,6 @@ using System.Linq;
 using NCMB;
 using StandIn;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Game.System;
 using Xunit;
@@ -26,7 +25,7 @@ namespace Game.Application.Tests
 		static TestGame AtStage()
 		{
 			TestGame game = TestGame.AtStage();
-			Assert.Equal("Stage", Active());
+			Assert.Equal("Stage", TestGame.ActiveScene());
 			return game;
 		}
 
@@ -35,16 +34,6 @@ namespace Game.Application.Tests
 			TestGame game = AtStage();
 			game.Run(OpenHome, Option);
 			return game;
-		}
-
-		static string Active()
-		{
-			return SceneManager.GetActiveScene().name;
-		}
-
-		static string Text(string objectName)
-		{
-			return GameObject.Find(objectName).GetComponent<Text>().text;
 		}
 
 		static Color Colour(string objectName)
@@ -67,7 +56,7 @@ namespace Game.Application.Tests
 			{
 				game = AtStage();
 				game.Run(OpenHome, "press MainMenuController.On" + button[0] + "Button", "wait 1.5");
-				Assert.Equal(button[1], Active());
+				Assert.Equal(button[1], TestGame.ActiveScene());
 			}
 		}
 
@@ -75,7 +64,7 @@ namespace Game.Application.Tests
 		public void OptionMenu_ShowsTheVersionAndOfflineEachPageAsksForTheNetwork()
 		{
 			TestGame game = InOptionMenu();
-			Assert.Equal("Ver:1.0.0", Text("VerText"));
+			Assert.Equal("Ver:1.0.0", TestGame.Text("VerText"));
 
 			Engine.NetworkReachable = false;
 			foreach (string page in new[] { "Notification", "FAQ", "Rules", "PrivacyPolicy", "Credit" })
@@ -93,11 +82,11 @@ namespace Game.Application.Tests
 			game.Run("press OptionMenuController.OnFAQButton");
 			Assert.True(game.WaitFor("[webview] https://info.portal.example/support"));
 			game.Run("wait 1");
-			Assert.Equal("WebViewPortal", Active());
+			Assert.Equal("WebViewPortal", TestGame.ActiveScene());
 			Assert.DoesNotContain("OptionMenu [", game.Screen());
 
 			game.Run("press WebViewPortalScene.OnCloseButton", "wait 1.5");
-			Assert.Equal("Stage", Active());
+			Assert.Equal("Stage", TestGame.ActiveScene());
 			Assert.Contains("OptionMenu [OptionMenuController]", game.Screen());
 		}
 
@@ -106,7 +95,7 @@ namespace Game.Application.Tests
 		{
 			TestGame game = InOptionMenu();
 			game.Run("press OptionMenuController.OnSettingsButton", "wait 1.5");
-			Assert.Equal("Settings", Active());
+			Assert.Equal("Settings", TestGame.ActiveScene());
 			Assert.Equal(Color.white, Colour("BgmOn"));
 
 			game.Run("press SettingsSoundMenu.OnPushBgmOffButton", "press SettingsSoundMenu.OnPushSeOffButton", "press SettingsSoundMenu.OnPushVoiceOffButton");
@@ -117,10 +106,10 @@ namespace Game.Application.Tests
 			Assert.Equal(Color.white, Colour("SeOn"));
 
 			game.Run("press SettingsScene.OnBackButton", "wait 1.5");
-			Assert.Equal("Stage", Active());
+			Assert.Equal("Stage", TestGame.ActiveScene());
 			Assert.Contains("OptionMenu [", game.Screen());
 			game.Run("press OptionMenuController.OnSettingsButton", "wait 1.5", "press SettingsScene.OnBattleButton", "wait 1.5");
-			Assert.Equal("Stage", Active());
+			Assert.Equal("Stage", TestGame.ActiveScene());
 			Assert.DoesNotContain("OptionMenu [", game.Screen());
 			Assert.DoesNotContain("TopMenu [", game.Screen());
 		}
@@ -152,7 +141,7 @@ namespace Game.Application.Tests
 			Main.Registry.UserInfo.Diamond = 30;
 			Main.Registry.UserInfo.FreeDiamond = 12;
 			game.Run("press OptionMenuController.OnDiamondButton");
-			Assert.Equal("42\n30\n12", Text("DigitText"));
+			Assert.Equal("42\n30\n12", TestGame.Text("DigitText"));
 			game.Run("press OptionMenuController.OnDiamondDialogButtonOK");
 			Assert.DoesNotContain("DiamondDialog", game.Screen());
 		}
@@ -165,13 +154,13 @@ namespace Game.Application.Tests
 		{
 			TestGame game = InOptionMenu();
 			game.Run("press OptionMenuController.OnAccountButton", "wait 0.1");
-			Assert.Equal("あなたのID\n" + Main.Registry.UserInfo.GameID, Text("GameIdText"));
+			Assert.Equal("あなたのID\n" + Main.Registry.UserInfo.GameID, TestGame.Text("GameIdText"));
 			Assert.NotEmpty(Main.Registry.UserInfo.GameID);
-			Assert.Equal("発行されていません", Text("CodeText"));
+			Assert.Equal("発行されていません", TestGame.Text("CodeText"));
 
 			game.Run("press AccountLinkDialogController.OnPushCreateCodeButton", "wait 1");
-			Assert.Contains(NCMBServer.Rows("user"), user => user.ObjectId == Text("CodeText") && (string)user["playerId"] == Main.NetworkManager.Param.PlayerObjectId);
-			Assert.StartsWith("有効期間：", Text("ValidatedPeriodText"));
+			Assert.Contains(NCMBServer.Rows("user"), user => user.ObjectId == TestGame.Text("CodeText") && (string)user["playerId"] == Main.NetworkManager.Param.PlayerObjectId);
+			Assert.StartsWith("有効期間：", TestGame.Text("ValidatedPeriodText"));
 			game.Run("press OptionMenuController.OnAccountDialogButtonCancel");
 			Assert.DoesNotContain("AccountLinkDialog", game.Screen());
 		}
@@ -181,11 +170,11 @@ namespace Game.Application.Tests
 		{
 			TestGame game = InOptionMenu();
 			game.Run("press OptionMenuController.OnGooglePlayGamesButton", "wait 1.5");
-			Assert.Equal("GooglePlayGames", Active());
+			Assert.Equal("GooglePlayGames", TestGame.ActiveScene());
 			Assert.Contains("GooglePlayGamesScene", game.Screen());
 
 			game.Run("press GooglePlayGamesScene.OnBackButton", "wait 1.5");
-			Assert.Equal("Stage", Active());
+			Assert.Equal("Stage", TestGame.ActiveScene());
 		}
 	}
 }

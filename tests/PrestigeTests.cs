@@ -30,11 +30,6 @@ namespace Game.Application.Tests
 			get { return (ReincarnationMenu)UnityEngine.Object.FindObjectOfType(typeof(ReincarnationMenu)); }
 		}
 
-		private static string Text(string objectName)
-		{
-			return GameObject.Find(objectName).GetComponent<UnityEngine.UI.Text>().text;
-		}
-
 		/// <summary>
 		/// A returning player in battle, with the prestige node opened as the scenario or debug menu opens it.
 		/// </summary>
@@ -52,8 +47,7 @@ namespace Game.Application.Tests
 		{
 			for (int i = 0; i < times; i++)
 			{
-				Scene.Skill01Test(Scene.GetEnemyHp());
-				game.Run("wait 0.7");
+				game.KillEnemy();
 			}
 		}
 
@@ -84,9 +78,9 @@ namespace Game.Application.Tests
 			int units = Main.Registry.UnitData.UnitList.Count;
 
 			game.Run(Push, "wait 1.5");
-			Assert.Equal("時間逆行", Text("MenuTitle"));
-			Assert.Contains("第1章", Text("MenuInfo"));
-			Assert.Contains("現在確定報酬：<color=yellow>0</color>\nボーナス出現率:<color=yellow>金0％、銀0％</color>", Text("MenuInfo"));
+			Assert.Equal("時間逆行", TestGame.Text("MenuTitle"));
+			Assert.Contains("第1章", TestGame.Text("MenuInfo"));
+			Assert.Contains("現在確定報酬：<color=yellow>0</color>\nボーナス出現率:<color=yellow>金0％、銀0％</color>", TestGame.Text("MenuInfo"));
 			game.Run("press ReincarnationMenu.onClickCancel", "wait 1.5");
 			Assert.DoesNotContain("ReincarnationMenu", game.Screen());
 			Assert.Contains("STAGE 2  WAVE 0/3", game.Screen());
@@ -131,23 +125,23 @@ namespace Game.Application.Tests
 			TestGame game = Battle();
 			Main.Registry.BattleStatus.Status.UpdateAreaParameter(2, 12, 2, 0);
 			game.Run(Push, "wait 1.5");
-			Assert.Contains("現在確定報酬：<color=yellow>1</color>", Text("MenuInfo"));
+			Assert.Contains("現在確定報酬：<color=yellow>1</color>", TestGame.Text("MenuInfo"));
 			game.Run("press ReincarnationMenu.onClickOK", "wait 7");
 
 			game.Run(Push, "wait 1.5");
-			string time = Text("resultTime");
+			string time = TestGame.Text("resultTime");
 			Assert.StartsWith("0:59:", time);
 			game.Run("wait 2");
-			Assert.True(string.CompareOrdinal(Text("resultTime"), time) < 0);
+			Assert.True(string.CompareOrdinal(TestGame.Text("resultTime"), time) < 0);
 
 			// 1時間たった
 			Chests()[0]["openDate"] = DateTime.UtcNow.AddHours(-1);
 			NCMBServer.Save();
 			game.Run("press ReincarnationMenu.onClickCancel", "wait 1.5", Push, "wait 1.5");
-			Assert.Equal("Open!!", Text("resultTime"));
+			Assert.Equal("Open!!", TestGame.Text("resultTime"));
 			int units = Main.Registry.UnitData.UnitList.Count;
 			game.Run("press Treasure.onClick", "wait 0.1");
-			Assert.Contains("開けられます。", Text("InfoText"));
+			Assert.Contains("開けられます。", TestGame.Text("InfoText"));
 			game.Run("press TreasureInfoMenu.OnOpenButton", "wait 1.5");
 			Assert.Contains("chestHead sprite=chest_head_bronze", game.Screen());
 			Assert.Equal(units + 1, Main.Registry.UnitData.UnitList.Count);
@@ -172,11 +166,11 @@ namespace Game.Application.Tests
 			Assert.Equal(10, Main.Registry.UserInfo.GetDiamondTotal());
 
 			game.Run(Push, "wait 1.5", "press Treasure.onClick", "wait 0.1");
-			Assert.Equal("ダイヤ30個で今すぐ開ける", Text("OpenNowText"));
+			Assert.Equal("ダイヤ30個で今すぐ開ける", TestGame.Text("OpenNowText"));
 			game.Run("press TreasureInfoMenu.OnOpenNowButton", "wait 0.1");
 			Assert.Contains("[dialog] ダイヤ ダイヤが不足しています。", game.Log);
 			game.Run("press InfoMenuCanvas/InfomationMenu.OnOkButton", "press TreasureInfoMenu.OnCloseButton", "wait 0.1");
-			Assert.StartsWith("2:59:", Text("resultTime"));
+			Assert.StartsWith("2:59:", TestGame.Text("resultTime"));
 
 			// ダイヤを買った
 			NCMBServer.Rows("Player")[0]["freeDiamond"] = 30L;
@@ -184,7 +178,7 @@ namespace Game.Application.Tests
 			Main.Registry.UserInfo.FreeDiamond = 30;
 			game.Run("press Treasure.onClick", "wait 0.1", "press TreasureInfoMenu.OnOpenNowButton", "wait 0.5");
 			Assert.Equal(0, Main.Registry.UserInfo.GetDiamondTotal());
-			Assert.Equal("Open!!", Text("resultTime"));
+			Assert.Equal("Open!!", TestGame.Text("resultTime"));
 			Assert.DoesNotContain("TreasureInfoMenu", game.Screen());
 		}
 

@@ -127,11 +127,9 @@ namespace Game.Application.Tests
 		/// <summary>Beats enemies until the screen shows the text.</summary>
 		static void Kill(TestGame game, string text)
 		{
-			StageScene scene = GameObject.Find("Scene").GetComponent<StageScene>();
 			for (int i = 0; i < 100 && !game.Screen().Contains(text); i++)
 			{
-				scene.Skill01Test(scene.GetEnemyHp());
-				game.Run("wait 0.7");
+				game.KillEnemy();
 			}
 			Assert.Contains(text, game.Screen());
 		}

@@ -22,11 +22,6 @@ namespace Game.Application.Tests
 			get { return GameObject.Find("Scene").GetComponent<StageScene>(); }
 		}
 
-		private static string Text(string objectName)
-		{
-			return GameObject.Find(objectName).GetComponent<Text>().text;
-		}
-
 		/// <summary>
 		/// Makes these characters members of party 1 and comes back to the stage, as the formation
 		/// screen does.
@@ -44,12 +39,6 @@ namespace Game.Application.Tests
 			root.SetActive(false);
 			root.SetActive(true);
 			game.Run("wait 0.5");
-		}
-
-		private static void Kill(TestGame game)
-		{
-			Scene.Skill01Test(Scene.GetEnemyHp());
-			game.Run("wait 0.7");
 		}
 
 		[Fact]
@@ -98,7 +87,7 @@ namespace Game.Application.Tests
 			game.Run("wait 1");
 			Assert.True(gold > 0);
 			Assert.Equal(gold, Scene.GoldManager.GetGold());
-			Assert.Equal(gold.ToString(), Text("goldText"));
+			Assert.Equal(gold.ToString(), TestGame.Text("goldText"));
 			Assert.DoesNotContain("StageCoin", game.Screen());
 		}
 
@@ -124,24 +113,24 @@ namespace Game.Application.Tests
 		{
 			TestGame game = TestGame.InBattle();
 			Assert.Contains("STAGE 1  WAVE 0/3", game.Screen());
-			Kill(game);
-			Kill(game);
+			game.KillEnemy();
+			game.KillEnemy();
 			Assert.Contains("STAGE 1  WAVE 2/3", game.Screen());
 			Assert.DoesNotContain("BossAlert", game.Screen());
-			Kill(game);
+			game.KillEnemy();
 			Assert.Equal(EnemyType.StageBoss, GameObject.Find("Scene").GetComponent<StageEnemyController>().Type);
 			Assert.Contains("BossAlert", game.Screen());
 
-			Kill(game);
+			game.KillEnemy();
 			Assert.Contains("STAGE 2  WAVE 0/3", game.Screen());
 			for (int kill = 0; kill < 4 * 4 - 1; kill++)
 			{
-				Kill(game);
+				game.KillEnemy();
 			}
 			Assert.Equal(EnemyType.AreaBoss, GameObject.Find("Scene").GetComponent<StageEnemyController>().Type);
 			Assert.Contains("btl_bg sprite=bg_area01", game.Screen());
 
-			Kill(game);
+			game.KillEnemy();
 			game.Run("wait 2.5");
 			Assert.Contains("btl_bg sprite=bg_area02", game.Screen());
 			Assert.Contains("AREA 2", game.Screen());
@@ -184,7 +173,7 @@ namespace Game.Application.Tests
 			TestGame game = TestGame.InBattle();
 			AddMembers(game, 2, 3);
 			StageScene scene = Scene;
-			Assert.Equal("0/2", Text("SupportInfo/unlockNumText"));
+			Assert.Equal("0/2", TestGame.Text("SupportInfo/unlockNumText"));
 			var orbs = GameObject.Find("Scene").GetComponent<StageElementOrbManager>();
 			SupportSlot next = scene.NextUnlockSupportSlot;
 			AttributeType same = Main.MasterDataManager.GetCharacterMasterData(next.UnitID).char_attr;
@@ -255,7 +244,7 @@ namespace Game.Application.Tests
 			game.Run("wait 0.1", "press " + node + "OnLevelUpButtonDown", "press " + node + "OnPushLevelUpButton");
 			Assert.Equal(0, Main.Registry.BattleStatus.Status.GetPassiveSkillLevel(0, 0));
 			Assert.Equal(Color.gray, GameObject.Find("PassiveSkill_0_0/LevelUpButtonImage").GetComponent<Image>().color);
-			Assert.Equal("アンロック", Text("PassiveSkill_0_0/ButtonText"));
+			Assert.Equal("アンロック", TestGame.Text("PassiveSkill_0_0/ButtonText"));
 
 			BigInteger sum10 = 0;
 			for (int level = 1; level <= 10; level++)
@@ -266,12 +255,12 @@ namespace Game.Application.Tests
 			game.Run("wait 0.1", "press " + node + "OnLevelUpButtonDown", "press " + node + "OnPushLevelUpButton", "wait 0.1");
 			Assert.Equal(1, Main.Registry.BattleStatus.Status.GetPassiveSkillLevel(0, 0));
 			Assert.Equal(sum10, gold.GetGold());
-			Assert.Equal("1", Text("PassiveSkill_0_0/LevelNumText"));
-			Assert.Equal("レベルアップ", Text("PassiveSkill_0_0/ButtonText"));
+			Assert.Equal("1", TestGame.Text("PassiveSkill_0_0/LevelNumText"));
+			Assert.Equal("レベルアップ", TestGame.Text("PassiveSkill_0_0/ButtonText"));
 			PassiveSkillData skill = Main.SkillManager.GetPassiveSkillData(Main.SkillManager.GetPassiveSkillHandle(0, 0));
 			Assert.Equal(1, skill.Level);
-			Assert.Equal("+" + (skill.CalcEffectValue(2) - skill.CalcEffectValue(1)).ToString("0.##"), Text("PassiveSkill_0_0/NextStatusText"));
-			Assert.Equal(BigIntegerExtensions.ConvertToShrinkNumerationJPN(sum10.ToString()), Text("PassiveSkill_0_0/NextGoldNum10Text"));
+			Assert.Equal("+" + (skill.CalcEffectValue(2) - skill.CalcEffectValue(1)).ToString("0.##"), TestGame.Text("PassiveSkill_0_0/NextStatusText"));
+			Assert.Equal(BigIntegerExtensions.ConvertToShrinkNumerationJPN(sum10.ToString()), TestGame.Text("PassiveSkill_0_0/NextGoldNum10Text"));
 			Assert.Equal(Color.white, GameObject.Find("PassiveSkill_0_0/LevelUpButton10Image").GetComponent<Image>().color);
 
 			game.Run("press " + node + "OnLongPressLevelUpButton", "wait 0.1");
@@ -279,7 +268,7 @@ namespace Game.Application.Tests
 			game.Run("press " + node + "OnPushLevelUp10Button");
 			Assert.Equal(11, Main.Registry.BattleStatus.Status.GetPassiveSkillLevel(0, 0));
 			Assert.Equal(BigInteger.Zero, gold.GetGold());
-			Assert.Equal("11", Text("PassiveSkill_0_0/LevelNumText"));
+			Assert.Equal("11", TestGame.Text("PassiveSkill_0_0/LevelNumText"));
 		}
 	}
 }

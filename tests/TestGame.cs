@@ -145,6 +145,25 @@ namespace Game.Application.Tests
 			get { return log.ToString(); }
 		}
 
+		/// <summary>The text of the active object of that name (or path).</summary>
+		public static string Text(string objectName)
+		{
+			return GameObject.Find(objectName).GetComponent<UnityEngine.UI.Text>().text;
+		}
+
+		public static string ActiveScene()
+		{
+			return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+		}
+
+		/// <summary>Kills the stage's current enemy at one blow and lets it fall.</summary>
+		public void KillEnemy()
+		{
+			StageScene scene = GameObject.Find("Scene").GetComponent<StageScene>();
+			scene.Skill01Test(scene.GetEnemyHp());
+			Run("wait 0.7");
+		}
+
 		public string Screen()
 		{
 			return Engine.Screen();

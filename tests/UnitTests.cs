@@ -7,7 +7,6 @@ using System.Text.Json.Nodes;
 using NCMB;
 using StandIn;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Game.Application;
 using Game.Application.Common;
@@ -54,7 +53,7 @@ namespace Game.Application.Tests
 				}
 			});
 			game.Run("press TopMenuCanvas/CommonMenuController.Open", "press MainMenuController.OnUnitButton", "wait 1");
-			Assert.Equal("Unit", Active());
+			Assert.Equal("Unit", TestGame.ActiveScene());
 			return game;
 		}
 
@@ -62,18 +61,8 @@ namespace Game.Application.Tests
 		{
 			TestGame game = InUnitMenu(editServer);
 			game.Run("press UnitScene." + handler, "wait 1.5");
-			Assert.Equal(scene, Active());
+			Assert.Equal(scene, TestGame.ActiveScene());
 			return game;
-		}
-
-		static string Active()
-		{
-			return SceneManager.GetActiveScene().name;
-		}
-
-		static string Text(string path)
-		{
-			return GameObject.Find(path).GetComponent<Text>().text;
 		}
 
 		/// <summary>The active unit cards under that object, in their shown order.</summary>
@@ -105,7 +94,7 @@ namespace Game.Application.Tests
 
 		static string Dialog()
 		{
-			return Text("InfoMenuCanvas/Dialog/MessageText");
+			return TestGame.Text("InfoMenuCanvas/Dialog/MessageText");
 		}
 
 		static void SetCharacter(JsonObject data, string objectId, string field, JsonNode value)
@@ -119,13 +108,13 @@ namespace Game.Application.Tests
 			TestGame game = InScreen("OnUnitListButton", "UnitList");
 			Assert.Equal(8, Cards("Menu/UnitList").Count);
 			Assert.Equal(RarityType.UR, Cards("Menu/UnitList")[0].GetUnitData().Rarity);
-			Assert.Equal("レアリティ降順", Text("Sort/SortText"));
+			Assert.Equal("レアリティ降順", TestGame.Text("Sort/SortText"));
 
 			var labels = new List<string>();
 			for (int i = 0; i < 14; i++)
 			{
 				game.Run("press UnitNodeListSortController.OnPushSortButton");
-				labels.Add(Text("Sort/SortText"));
+				labels.Add(TestGame.Text("Sort/SortText"));
 				if (i == 0)
 				{
 					Assert.Equal(RarityType.N, Cards("Menu/UnitList")[0].GetUnitData().Rarity);
@@ -136,10 +125,10 @@ namespace Game.Application.Tests
 			Assert.Equal("レアリティ降順", labels[13]);
 
 			game.Run("press UnitListMenuController.OnBackButton", "wait 1");
-			Assert.Equal("Unit", Active());
+			Assert.Equal("Unit", TestGame.ActiveScene());
 			Assert.Contains("[scene] unloaded UnitList", game.Log);
 			game.Run("press UnitScene.OnUnitListButton", "wait 1.5", "press UnitListMenuController.OnBattleButton", "wait 1");
-			Assert.Equal("Stage", Active());
+			Assert.Equal("Stage", TestGame.ActiveScene());
 		}
 
 		/// <summary>
@@ -185,21 +174,21 @@ namespace Game.Application.Tests
 		public void Formation_PicksALeaderAndAMemberAndLeavingSavesTheDeckForTheStage()
 		{
 			TestGame game = InScreen("OnFormationButton", "UnitFormation");
-			Assert.Equal("アリス", Text("Party1/Leader/TitleText"));
+			Assert.Equal("アリス", TestGame.Text("Party1/Leader/TitleText"));
 
 			game.Run("press Party2/PartyNode.OnPushLeader", "wait 0.5");
-			Assert.Equal("入れ替えるキャラクターを選択して下さい。", Text("Menu/HeaderText"));
+			Assert.Equal("入れ替えるキャラクターを選択して下さい。", TestGame.Text("Menu/HeaderText"));
 			Card("SelectMenu/Content", "c9").OnPushUnitIcon();
 			game.Run("press UnitFormationConfirmMenuController.OnPushButtonOK");
-			Assert.Equal("ガイア", Text("Party2/Leader/TitleText"));
+			Assert.Equal("ガイア", TestGame.Text("Party2/Leader/TitleText"));
 
 			game.Run("press Party1/Member1/UnitNode.OnPushUnitIcon", "wait 0.5");
 			Card("SelectMenu/Content", "c4").OnPushUnitIcon();
 			game.Run("press UnitFormationConfirmMenuController.OnPushButtonOK");
-			Assert.Equal("カグラ", Text("Party1/Member1/TitleText"));
+			Assert.Equal("カグラ", TestGame.Text("Party1/Member1/TitleText"));
 
 			game.Run("press UnitFormationMenuController.OnBattleButton", "wait 1");
-			Assert.Equal("Stage", Active());
+			Assert.Equal("Stage", TestGame.ActiveScene());
 			Assert.Equal("c9", Slot(1, 0));
 			Assert.Equal("c4", Slot(0, 1));
 			// the stage's next support to unlock is the new member
@@ -225,9 +214,9 @@ namespace Game.Application.Tests
 			game.Run("press Party2/PartyNode.OnPushLeader", "wait 0.5");
 			Card("SelectMenu/Content", "c2").OnPushUnitIcon();
 			game.Run("press UnitFormationConfirmMenuController.OnPushButtonOK");
-			Assert.Equal("ミズハ", Text("Party2/Leader/TitleText"));
+			Assert.Equal("ミズハ", TestGame.Text("Party2/Leader/TitleText"));
 			game.Run("press Party2/PartyNode.OnPushLeader", "wait 0.5", "press SelectMenu/TargetUnitNode/UnitNode.OnPushUnitIcon", "press UnitFormationConfirmMenuController.OnPushButtonOK");
-			Assert.Equal("未設定", Text("Party2/Leader/TitleText"));
+			Assert.Equal("未設定", TestGame.Text("Party2/Leader/TitleText"));
 			Assert.Equal(0, Main.Registry.Deck.Data.Alliance[1].LeaderID);
 		}
 
@@ -241,16 +230,16 @@ namespace Game.Application.Tests
 			Engine.NetworkReachable = false;
 			game.Run("press UnitFormationMenuController.OnBackButton", "wait 1");
 			Assert.StartsWith(ConnectionError, Dialog());
-			Assert.Equal("UnitFormation", Active());
+			Assert.Equal("UnitFormation", TestGame.ActiveScene());
 			Assert.Null(GameObject.Find("Menu/VeilMask"));
 			Assert.Equal("", Slot(0, 2));
 
 			Engine.NetworkReachable = true;
 			game.Run(Ok, "press UnitFormationMenuController.OnBackButton", "wait 1");
-			Assert.Equal("Unit", Active());
+			Assert.Equal("Unit", TestGame.ActiveScene());
 			Assert.Equal("c3", Slot(0, 2));
 			game.Run("press UnitScene.OnBackButton", "wait 1");
-			Assert.Equal("Stage", Active());
+			Assert.Equal("Stage", TestGame.ActiveScene());
 		}
 
 		/// <summary>Chooses the target and the materials and confirms.</summary>
@@ -281,9 +270,9 @@ namespace Game.Application.Tests
 
 			// the effect ends with a touch, then the result
 			game.Run("wait 12", "tap 375 667", "wait 1");
-			Assert.Equal("+400経験値を獲得しました。", Text("ResultMenu/ExpText"));
-			Assert.Equal("+4強化しました。", Text("ResultMenu/LevelUpText"));
-			Assert.Equal("+4", Text("ResultMenu/AddBoostText"));
+			Assert.Equal("+400経験値を獲得しました。", TestGame.Text("ResultMenu/ExpText"));
+			Assert.Equal("+4強化しました。", TestGame.Text("ResultMenu/LevelUpText"));
+			Assert.Equal("+4", TestGame.Text("ResultMenu/AddBoostText"));
 		}
 
 		[Fact]
@@ -298,7 +287,7 @@ namespace Game.Application.Tests
 			game.Run(Ok, "press UnitLevelUpMenuController.OnBackButton");
 			Card("TopMenu/Content", "c4").OnPushUnitIcon();
 			Assert.Contains("強化の上限に達しています。", Dialog());
-			Assert.Equal("強化するキャラクターを選択して下さい。", Text("Header/HeaderText"));
+			Assert.Equal("強化するキャラクターを選択して下さい。", TestGame.Text("Header/HeaderText"));
 		}
 
 		/// <summary>
@@ -357,7 +346,7 @@ namespace Game.Application.Tests
 			Assert.Equal("10", badges["c4"]);
 			game.Run("press UnitLevelUpSelectMenuController.OnPushOkButton");
 			// nine N characters (100 each) and an R one (200)
-			Assert.Equal("1100", Text("ConfirmMenu/ExpText"));
+			Assert.Equal("1100", TestGame.Text("ConfirmMenu/ExpText"));
 		}
 
 		[Fact]
@@ -369,10 +358,10 @@ namespace Game.Application.Tests
 			UnitNode card = Card("SelectMenu/UnitList", "c7");
 			card.OnLongPressUnitIcon();
 			game.Run("wait 0.5");
-			Assert.Equal("ホムラ", Text("Page1/NameText"));
-			Assert.Equal("1", Text("PageCounter/CounterText"));
+			Assert.Equal("ホムラ", TestGame.Text("Page1/NameText"));
+			Assert.Equal("1", TestGame.Text("PageCounter/CounterText"));
 			game.Run("press CharacterDetailInfomationEntity.onClickRIGHT", "wait 0.5");
-			Assert.Equal("2", Text("PageCounter/CounterText"));
+			Assert.Equal("2", TestGame.Text("PageCounter/CounterText"));
 			Assert.Null(GameObject.Find("PageArrow/RightArrow"));
 			// pressing on past the last page leaves touch input on (S23)
 			game.Run("press CharacterDetailInfomationEntity.onClickRIGHT", "wait 0.5");
@@ -385,13 +374,13 @@ namespace Game.Application.Tests
 			Assert.False((bool)Character("c7")["lock"]);
 			Assert.Null(CardText(card, "LockVeil/LockText"));
 
-			Assert.Equal("進化1回でシナリオ開放", Text("Scenario2/Note"));
+			Assert.Equal("進化1回でシナリオ開放", TestGame.Text("Scenario2/Note"));
 			Assert.Null(GameObject.Find("Scenario2/Button"));
 			game.Run("press Scenario1/ContentScenario.onClick");
 			Assert.True(game.WaitFor("[scenario] end ch0007_01"));
 			game.Run("wait 1");
-			Assert.Equal("UnitLevelUp", Active());
-			Assert.Equal("ホムラ", Text("Page1/NameText"));
+			Assert.Equal("UnitLevelUp", TestGame.ActiveScene());
+			Assert.Equal("ホムラ", TestGame.Text("Page1/NameText"));
 		}
 	}
 }
