@@ -129,6 +129,7 @@ namespace Game.Application.Tests
 			{
 				AddRow("GachaSchedule", ("banner", "banner_new"), ("appVersion", "1.0.1"));
 				AddRow("GachaSchedule", ("banner", "banner_old"), ("appVersion", "0.9.0"));
+				AddRow("GachaSchedule", ("banner", "banner_soon"), ("startDate", DateTime.UtcNow.AddHours(5)));
 			});
 			game.Run("press StageMenuController.OnGachaButton");
 			Assert.True(game.WaitFor("GachaContent(Clone)"));
@@ -137,6 +138,7 @@ namespace Game.Application.Tests
 			Assert.Contains("image=banner_001", screen);
 			Assert.Contains("image=banner_old", screen);
 			Assert.DoesNotContain("banner_new", screen);
+			Assert.DoesNotContain("banner_soon", screen);
 			Assert.DoesNotContain("banner_000", screen);
 		}
 
@@ -231,12 +233,16 @@ namespace Game.Application.Tests
 			// the newest (the character) is listed first
 			game.Run("press PresentBoxNode.OnReceiveButton", "wait 0.5", Ok);
 			Assert.Equal(2, Characters());
+			Assert.Equal(9, Main.Registry.UnitData.UnitList[1].ID);
 			Assert.Equal(1, Count(game.Screen(), "[PresentBoxNode]"));
 
 			game.Run("press PresentBoxScene.OnReceiveAllButton", "wait 0.5", Ok);
 			Assert.Equal(310, Main.Registry.UserInfo.GetDiamondTotal());
 			Assert.Equal(0, Count(game.Screen(), "[PresentBoxNode]"));
 			Assert.Contains("受け取れるプレゼントはありません。", game.Screen());
+			game.Run("press PresentBoxScene.OnReceiveAllButton");
+			Assert.Contains("[dialog] 受け取れるプレゼントはありません。", game.Log);
+			game.Run(Ok);
 
 			game.Run("press PresentBoxScene.OnHistoryButton", "wait 0.5");
 			Assert.Matches("HistoryText text=\".*キャラクター.*\\\\n.*ダイヤ300個 ゲーム開始記念プレゼント\"", game.Screen());

@@ -97,6 +97,7 @@ namespace Game.Application.Tests
 			Assert.True(Game.Application.Main.SaveManager.Account.IsCompleted);
 			Assert.Single(Game.Application.Main.Registry.UnitData.UnitList);
 			Assert.Equal("bonusSheet000001", Row("Bonus")["bonusSheetId"]);
+			Assert.Equal(10, Game.Application.Main.Registry.UserInfo.FreeDiamond);
 			Assert.Single(Game.Application.Main.SaveManager.SyncData.LoginBonusList);
 			Assert.Equal("presentSchedul01", Row("Present")["scheduleId"]);
 			Assert.Contains("[scene] loaded Scenario", game.Log);

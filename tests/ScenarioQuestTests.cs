@@ -74,6 +74,10 @@ namespace Game.Application.Tests
 			NCMBObject save = NCMBServer.Rows("PlayerSave").Single();
 			Assert.Equal(new object[] { 1L, 2L }, ((IList)save["readScenario"]).Cast<object>());
 			Assert.False((bool)save["scenarioPlaying"]);
+
+			// a second scenario in the same session plays too
+			Rows<ScenarioNode>()[0].OnPushButton();
+			Assert.True(game.WaitFor("[scenario] start prologue_01_01"));
 		}
 
 		/// <summary>

@@ -71,6 +71,7 @@ namespace Game.Application
 	public class JsonPresentResult
 	{
 		public int freeDiamond;
+		public JsonCharacter[] characters;
 	}
 
 	[Serializable]

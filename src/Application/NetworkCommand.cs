@@ -290,6 +290,7 @@ namespace Game.Application
 				DatastoreMessage msg;
 
 				if (e == null) {
+					UpdateFreeDiamond (JsonUtility.FromJson<JsonPresentResult> (Encoding.UTF8.GetString (result)).freeDiamond);
 					msg = DatastoreMessage.Success;
 				} else {
 					msg = DatastoreMessage.CommunicationError;
@@ -1121,6 +1122,7 @@ namespace Game.Application
 					JsonPresentResult presentResult = JsonUtility.FromJson<JsonPresentResult> (jsonString);
 
 					UpdateFreeDiamond (presentResult.freeDiamond);
+					AddUnitData (presentResult.characters);
 
 					msg = PresentBoxMessage.Success;
 
@@ -1147,6 +1149,7 @@ namespace Game.Application
 					JsonPresentResult presentResult = JsonUtility.FromJson<JsonPresentResult> (jsonString);
 
 					UpdateFreeDiamond (presentResult.freeDiamond);
+					AddUnitData (presentResult.characters);
 					
 					msg = PresentBoxMessage.Success;
 					
@@ -1451,7 +1454,7 @@ namespace Game.Application
 			onGetGachaSchedule = callback;
 
 			NCMBQuery<NCMBObject> query = new NCMBQuery<NCMBObject> ("GachaSchedule");
-			DateTime now = SingletonMonoBehaviour<ServerTime>.Instance.GetNow();
+			DateTime now = SingletonMonoBehaviour<ServerTime>.Instance.GetNow().AddHours (-9.0);
 			query.WhereLessThanOrEqualTo ("startDate", now);
 			query.WhereGreaterThan ("endDate", now);
 			query.FindAsync ((List<NCMBObject> objList, NCMBException e) => {

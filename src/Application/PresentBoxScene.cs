@@ -48,6 +48,11 @@ namespace Game.Application
 
 		public void OnReceiveAllButton()
 		{
+			if (this.EmptyMessage.activeSelf)
+			{
+				this.InfoMenu.Open("受け取れるプレゼントはありません。", InfomationMenu.ButtonType.ok);
+				return;
+			}
 			this.StartWait();
 			Main.NetworkManager.GetPresentAll(this.ReceivedPresent);
 		}

@@ -211,8 +211,8 @@ namespace Game.Application
         }
 
         /// <summary>
-        /// Returns to the scene that opened this one, added additively, and tells listeners whether
-        /// a character or main scenario ended.
+        /// Returns to the scene that opened this one, added additively, unloads this one and tells
+        /// listeners whether a character or main scenario ended.
         /// </summary>
         private void goBackScene()
         {
@@ -222,7 +222,7 @@ namespace Game.Application
                 );
             Main.EventManager.SendScenario(this, sargs);
             Main.FadeManager.FadeOut(0.1f);
-            Main.SceneControl.loadBeforeScene(UnityEngine.SceneManagement.LoadSceneMode.Additive);
+            Main.SceneControl.loadBeforeScene(UnityEngine.SceneManagement.LoadSceneMode.Additive, null, true);
             Main.AudioManager.PlayBgm("BGM_Battle01");
         }
 

@@ -123,12 +123,13 @@ namespace NCMB
 			NCMBObject player = Row("Player", pid);
 			string id = Arg(a, "presentId");
 			List<NCMBObject> presents = id != null ? new List<NCMBObject> { Row("Present", id) } : Owned("Present", pid).ToList();
+			List<Dictionary<string, object>> characters = new List<Dictionary<string, object>>();
 			foreach (NCMBObject p in presents.Where(p => !Flag(p, "receipt")))
 			{
-				Grant(player, Str(p, "item"), Num(p, "num"), Num(p, "char_id"));
+				characters.AddRange(Grant(player, Str(p, "item"), Num(p, "num"), Num(p, "char_id")));
 				Set(p, "receipt", true);
 			}
-			return new Dictionary<string, object> { { "freeDiamond", Num(player, "freeDiamond") } };
+			return new Dictionary<string, object> { { "freeDiamond", Num(player, "freeDiamond") }, { "characters", characters } };
 		}
 
 		private static object DeleteCharacters(Dictionary<string, object> a)
@@ -468,20 +469,14 @@ namespace NCMB
 				{ "item", item }, { "num", num }, { "char_id", charId }, { "limitDate", limitDate }, { "receipt", false } });
 		}
 
-		// a reward: "diamond" adds free diamonds, "character" adds num characters of charId
-		private static void Grant(NCMBObject player, string item, long num, long charId)
+		// a reward: "diamond" adds free diamonds, "character" adds num characters of charId and returns them
+		private static IEnumerable<Dictionary<string, object>> Grant(NCMBObject player, string item, long num, long charId)
 		{
 			if (item == "diamond")
 			{
 				Set(player, "freeDiamond", Num(player, "freeDiamond") + num);
 			}
-			else if (item == "character")
-			{
-				for (int i = 0; i < num; i++)
-				{
-					NewCharacter(player.ObjectId, charId);
-				}
-			}
+			return Enumerable.Range(0, item == "character" ? (int)num : 0).Select(i => NewCharacter(player.ObjectId, charId)).ToList();
 		}
 
 		// the paid diamonds are kept per store ("diamond" + store, e.g. diamondGooglePlay, which GetPlayer reads)
