@@ -133,7 +133,7 @@ public class assetLoadCache : MonoBehaviour
 
 			AssetBundle assetBundle = www.assetBundle;
 			// 適当なアセットを作ってます
-			// "ApyG0R5C.jpeg" は画像で TextAsset ではない（as TextAsset は null で .text が落ちた）
+			// "ApyG0R5C.jpeg" は画像で TextAsset ではないので、型を問わず読む
 			var asset = assetBundle.LoadAsset(name);
 
 			// ロードはしていないので、ちゃんとファイルがあることが確認できます

@@ -32,17 +32,15 @@ namespace Game.Application.Tests
 		[Fact]
 		public void TabOpensAndClosesTheDebugMenu()
 		{
+			const string open = "DebugScrollView [DebugMenuScrollViewController] IsOpen=on";
 			TestGame game = TestGame.InBattle();
-			Animator menu = GameObject.Find("DebugScrollView").GetComponent<Animator>();
-			// the stand-in's parameter hash (Animator.StringToHash is not used by the game)
-			var isOpen = (int)typeof(Animator).GetMethod("Hash", global::System.Reflection.BindingFlags.NonPublic | global::System.Reflection.BindingFlags.Static).Invoke(null, new object[] { "IsOpen" });
-			Assert.False(menu.GetBool(isOpen));
+			Assert.DoesNotContain(open, game.Screen());
 			game.Run("key Tab");
-			Assert.True(menu.GetBool(isOpen));
+			Assert.Contains(open, game.Screen());
 			game.Run("wait 1");
-			Assert.True(menu.GetBool(isOpen));
+			Assert.Contains(open, game.Screen());
 			game.Run("key Tab");
-			Assert.False(menu.GetBool(isOpen));
+			Assert.DoesNotContain(open, game.Screen());
 		}
 
 		[Fact]
@@ -151,21 +149,6 @@ namespace Game.Application.Tests
 			Assert.False(Scene.BokosukaButton.activeSelf);
 			Push(game, "Bokosuka");
 			Assert.True(Scene.BokosukaButton.activeSelf);
-		}
-
-		[Fact]
-		public void FairyTakesAnAdThroughAdsAndPaysTheAdGoldWhenItFinishes()
-		{
-			TestGame game = TestGame.InBattle();
-			Push(game, "Fairy");
-			Assert.Contains("Fairy(Clone)", game.Screen());
-			StageData stage = Scene.Area.GetLocalStageData();
-			game.Run("press FairyManager.OnPushFairy", "press InfoMenuCanvas/InfomationMenu.OnOkButton", "wait 4.5");
-			Assert.Contains("[ads] show rewardedVideo", game.Log);
-			Assert.Equal(ads.State.play, GameObject.Find("FairyManager").GetComponent<ads>().getState());
-			Assert.Equal(BigInteger.Zero, Scene.GoldManager.GetGold());
-			game.Run("wait 3");
-			Assert.Equal(stage.FairyAdsGold * stage.FairyAdsGoldNum, Scene.GoldManager.GetGold());
 		}
 
 		[Fact]

@@ -6,7 +6,6 @@ using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
 using Game.Application;
-using Play;
 using Xunit;
 
 namespace Game.Application.Tests
@@ -52,22 +51,11 @@ namespace Game.Application.Tests
 			return new JsonObject { ["__type"] = "Date", ["iso"] = date.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'") };
 		}
 
-		/// <summary>The account-link dialog of the option menu, put on the running stage.</summary>
-		static AccountLinkDialogController LinkDialog()
+		/// <summary>Opens the account-link dialog from the stage's option menu.</summary>
+		static void LinkDialog(TestGame game)
 		{
-			// built inactive, so that Awake comes after the fields are set, as in a loaded scene
-			var root = new GameObject("AccountLinkDialog");
-			root.SetActive(false);
-			SceneTable.InfoMenuCanvas(root);
-			AccountLinkDialogController dialog = root.AddComponent<AccountLinkDialogController>();
-			foreach (string text in new[] { "GameIdText", "CodeText", "ValidatedPeriodText" })
-			{
-				dialog.Set(text, SceneTable.Child(root, text).AddComponent<Text>());
-			}
-			root.SetActive(true);
-			dialog.Initialize();
-			Engine.Step();
-			return dialog;
+			game.Run("press TopMenuCanvas/CommonMenuController.Open", "press TopMenu/MainMenuController.OnOptionButton",
+				"press OptionMenuController.OnAccountButton", "wait 0.1");
 		}
 
 		static string CreateCode(TestGame game)
@@ -197,9 +185,8 @@ namespace Game.Application.Tests
 		[Fact]
 		public void AccountTransfer_ACodeFromTheLinkDialogMovesThePlayerToANewInstall()
 		{
-			var game = new TestGame(TestGame.Played());
-			Assert.True(game.WaitFor(StageLoaded));
-			LinkDialog();
+			TestGame game = TestGame.AtStage();
+			LinkDialog(game);
 			string code = CreateCode(game);
 			string playerId = Row("Player").ObjectId;
 			// a newer link password since the code was made: the code still logs in with the second newest
@@ -225,9 +212,8 @@ namespace Game.Application.Tests
 		[Fact]
 		public void LinkCode_TwoADayValidForFourteenDays()
 		{
-			var game = new TestGame(TestGame.Played());
-			Assert.True(game.WaitFor(StageLoaded));
-			LinkDialog();
+			TestGame game = TestGame.AtStage();
+			LinkDialog(game);
 			string first = CreateCode(game);
 			DateTime created = NCMBServer.Rows("LinkPassword").Max(p => p.CreateDate.Value).AddHours(9);
 			Assert.Equal("有効期間：" + created.AddDays(14).ToString("yyyy/MM/dd") + "まで", GameObject.Find("ValidatedPeriodText").GetComponent<Text>().text);

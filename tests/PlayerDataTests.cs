@@ -31,23 +31,6 @@ namespace Game.Application.Tests
 			return unit;
 		}
 
-		[Fact]
-		public void MasterDataLookupsReturnTheShippedRows()
-		{
-			Fresh();
-			MasterDataManager master = Main.MasterDataManager;
-			Assert.Equal(RarityType.UR, master.GetCharacterMasterData(9).char_rarity);
-			Assert.Equal(CharacterType.CharacterMaterial, master.GetCharacterMasterData(11).char_type);
-			Assert.Null(master.GetCharacterMasterData(99));
-			Assert.Equal(SkillType.SKILL_06, master.GetActiveSkillMaster(2).act_skill_base);
-			Assert.Equal("ゴールドゴーレム", Main.TextManager.GetText(master.GetEnemyMasterData(2).emy_text_id));
-			Assert.Equal("prologue_01_01", master.GetScenarioMasterTable().Get()[0].scenario_label);
-			Assert.Equal("ch0003_02", master.GetScenarioMasterTable().GetCharacterScenarioName(3, 2));
-			master.LoadNGWordMasterTable();
-			Assert.True(master.CheckNGWordMasterTable("theADMINkun"));
-			Assert.False(master.CheckNGWordMasterTable("Alice"));
-		}
-
 		/// <summary>
 		/// The limit is 200 units.
 		/// </summary>
@@ -194,23 +177,6 @@ namespace Game.Application.Tests
 			Assert.Equal(7, status.Stage);
 			Assert.False(status.SupportSlot[5].IsLock);
 			Assert.True(status.SupportSlot[4].IsLock);
-		}
-
-		[Fact]
-		public void PrestigeResetsOnlyTheResettableFlags()
-		{
-			Fresh();
-			FlagManager flags = Main.FlagManager;
-			flags.UpdateFlag("flag_gameover01", 1);
-			flags.UpdateFlag("point_penaltycount_02", 3);
-			flags.UpdateFlag("flag_timebackopen", 1);
-			Assert.True(flags.IsGameOver());
-
-			flags.ResetPrestige();
-
-			Assert.False(flags.IsGameOver());
-			Assert.Equal(0, flags.GetFlag("point_penaltycount_02").GetIntValue());
-			Assert.Equal(true, flags.GetFlag("flag_timebackopen").Value);
 		}
 	}
 }

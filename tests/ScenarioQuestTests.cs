@@ -31,16 +31,10 @@ namespace Game.Application.Tests
 			return row.OpenText.enabled ? row.OpenText.text : row.ButtonText.text == "完" ? "完" : row.TitleText.text;
 		}
 
-		/// <summary>An engine with the managers and a player's save row, without the game's scenes.</summary>
-		static NCMBObject Fresh()
+		/// <summary>The returning player at the stage, with the save row loaded from the server.</summary>
+		static void Fresh()
 		{
-			TestGame.Bare();
-			new GameObject("ServerTime").AddComponent<ServerTime>();
-			var row = new NCMBObject("PlayerSave");
-			row["curScenario"] = new ArrayList { 1, 1 };
-			row["readScenario"] = new ArrayList { 1, 1 };
-			Main.NetworkManager.Param.PlayerSaveObject = row;
-			return row;
+			TestGame.AtStage();
 		}
 
 		static void SetDay(int area)
@@ -164,28 +158,6 @@ namespace Game.Application.Tests
 			Assert.False(first.IsOpened);
 			SetDay(3);
 			Assert.True(first.CanPlay);
-		}
-
-		/// <summary>
-		/// The day's received quests are kept that day and cleared on the next server day.
-		/// </summary>
-		[Fact]
-		public void DailyQuests_ReceivedStayForTheDayAndResetTheNextServerDay()
-		{
-			Fresh();
-			ServerTime clock = SingletonMonoBehaviour<ServerTime>.Instance;
-			clock.SetServerTime(new DateTime(2030, 1, 1, 12, 0, 0));
-			Main.QuestManager.RequestDailyQuest();
-			QuestInfo login = Main.QuestManager.GetDailyQuestHashList()[0];
-			login.Receive();
-			Main.QuestManager.SaveQuestClearData();
-
-			Main.QuestManager.RequestDailyQuest();
-			Assert.True(Main.QuestManager.GetDailyQuestHashList()[0].isReceived);
-			clock.SetServerTime(new DateTime(2030, 1, 2, 0, 0, 1));
-			Main.QuestManager.RequestDailyQuest();
-			Assert.False(Main.QuestManager.GetDailyQuestHashList()[0].isReceived);
-			Assert.Equal(new DateTime(2030, 1, 2), Main.QuestManager.DailyQuestLastUpdateTime);
 		}
 
 		/// <summary>

@@ -1,95 +1,35 @@
-using System;
-using System.IO;
+using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using StandIn;
-using Game.Application;
-using Game.System;
 using Xunit;
 
 namespace Game.Application.Tests
 {
 	/// <summary>
-	/// The scene switching rules that every menu rests on, on two plain scenes.
+	/// The scene switching rules that every menu rests on, through the stage and its Unit menu.
 	/// </summary>
 	public class SceneControlTests
 	{
-		private readonly SceneControl control;
-
-		public SceneControlTests()
-		{
-			Engine.Reset();
-			Engine.DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-			Engine.Out = TextWriter.Null;
-			Engine.RegisterScene("Home", () => new GameObject("Scene_Root"));
-			Engine.RegisterScene("Menu", () => new GameObject("Scene_Root"));
-			Engine.RegisterScene("ReleasingMemory", () => new GameObject("ReleasingMemory").AddComponent<ReleasingMemory>());
-			Engine.LoadFirstScene("Home");
-			control = Main.SceneControl;
-			Engine.Step();
-		}
-
-		private static GameObject Root(string scene)
-		{
-			return SceneManager.GetSceneByName(scene).GetRootGameObjects()[0];
-		}
-
+		/// <summary>
+		/// The Loading scene is gone once the stage is loaded in its place; a menu scene comes in
+		/// through ReleasingMemory and hides the stage, and going back shows the same stage again.
+		/// </summary>
 		[Fact]
-		public void AdditiveLoadPassesThroughReleasingMemoryAndHidesThePreviousRoot()
+		public void AMenuLoadsThroughReleasingMemoryAndBackShowsTheSameStage()
 		{
-			control.loadScene("Menu", LoadSceneMode.Additive);
-			Assert.True(control.is_releasingMemory_mode);
-			Assert.Contains("ReleasingMemory", control.LoadedScene);
-			Assert.DoesNotContain("Menu", control.LoadedScene);
+			TestGame game = TestGame.AtStage();
+			Assert.DoesNotContain("scene Loading", game.Screen());
+			GameObject stage = GameObject.Find("Scene");
+			game.Run("press TopMenuCanvas/CommonMenuController.Open", "press MainMenuController.OnUnitButton", "wait 1.5");
+			Assert.Equal("Unit", TestGame.ActiveScene());
+			Assert.Contains("[scene] unloaded ReleasingMemory", game.Log);
+			Assert.DoesNotContain("scene ReleasingMemory", game.Screen());
+			Assert.DoesNotContain("stageInfoBox", game.Screen());
 
-			Engine.Run(1f);
-
-			Assert.Equal("Menu", SceneManager.GetActiveScene().name);
-			Assert.False(SceneManager.GetSceneByName("ReleasingMemory").IsValid());
-			Assert.False(Root("Home").activeSelf);
-			Assert.True(Root("Menu").activeSelf);
-		}
-
-		[Fact]
-		public void AListedSceneIsShownAgainNotReloaded()
-		{
-			GameObject home = Root("Home");
-			control.loadScene("Menu", LoadSceneMode.Additive);
-			Engine.Run(1f);
-
-			control.loadScene("Home", LoadSceneMode.Additive);
-			Engine.Run(1f);
-
-			Assert.Equal("Home", SceneManager.GetActiveScene().name);
-			Assert.Same(home, Root("Home"));
-			Assert.True(home.activeSelf);
-			Assert.False(Root("Menu").activeSelf);
-		}
-
-		[Fact]
-		public void LoadBeforeSceneSwapsStraightBack()
-		{
-			control.loadScene("Menu", LoadSceneMode.Additive);
-			Engine.Run(1f);
-
-			Assert.Null(control.loadBeforeScene(LoadSceneMode.Additive));
-			Assert.False(control.is_releasingMemory_mode);
-			Engine.Step();
-
-			Assert.Equal("Home", SceneManager.GetActiveScene().name);
-			Assert.Equal("Menu", control.before_scene);
-			Assert.True(Root("Home").activeSelf);
-		}
-
-		[Fact]
-		public void SingleLoadLeavesOnlyTheNewScene()
-		{
-			control.loadScene("Menu", LoadSceneMode.Single);
-			Engine.Run(1f);
-
-			Assert.Equal("Menu", SceneManager.GetActiveScene().name);
-			Assert.False(SceneManager.GetSceneByName("Home").IsValid());
-			Assert.Equal(new[] { "Menu" }, control.LoadedScene);
+			game.Run("press UnitScene.OnBackButton", "wait 1.5");
+			Assert.Equal("Stage", TestGame.ActiveScene());
+			Assert.Same(stage, GameObject.Find("Scene"));
+			Assert.Single(game.Log.Split('\n'), line => line == "[scene] loaded Stage");
+			Assert.DoesNotContain("UnitScene", game.Screen());
 		}
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using NCMB;
 using StandIn;
@@ -102,72 +101,53 @@ namespace Game.Application.Tests
 			data["Character"].AsArray().Single(r => (string)r["objectId"] == objectId)[field] = value;
 		}
 
+		/// <summary>
+		/// Each order sorts by its key (rarity, attack, boost rate, power-up level, amulet rarity,
+		/// amulet effect, amulet level); equal keys keep the older unit first.
+		/// </summary>
 		[Fact]
 		public void UnitList_ShowsEveryUnitCyclesTheFourteenOrdersAndLeaves()
 		{
-			TestGame game = InScreen("OnUnitListButton", "UnitList");
+			// c9: UR, attack 80, boost 0, amulet N at level 5; c2: N, attack 13, boost 30, amulet UR at level 1
+			TestGame game = InScreen("OnUnitListButton", "UnitList", data =>
+			{
+				SetCharacter(data, "c2", "level", 3);
+				SetCharacter(data, "c2", "exp", 300);
+				JsonArray artifacts = data["Artifact"].AsArray();
+				artifacts.Single(r => (string)r["objectId"] == "a9")["level"] = 5;
+				JsonNode a2 = artifacts.Single(r => (string)r["objectId"] == "a2");
+				a2["atf_skill_id"] = 4;
+				a2["atf_skill1_coef"] = 2.0;
+			});
 			Assert.Equal(8, Cards("Menu/UnitList").Count);
 			Assert.Equal(RarityType.UR, Cards("Menu/UnitList")[0].GetUnitData().Rarity);
 			Assert.Equal("レアリティ降順", TestGame.Text("Sort/SortText"));
 
 			var labels = new List<string>();
+			string c9First = "";
 			for (int i = 0; i < 14; i++)
 			{
 				game.Run("press UnitNodeListSortController.OnPushSortButton");
 				labels.Add(TestGame.Text("Sort/SortText"));
+				List<string> ids = Cards("Menu/UnitList").Select(n => n.GetUnitData().ObjectID).ToList();
+				c9First += ids.IndexOf("c9") < ids.IndexOf("c2") ? "9" : "2";
 				if (i == 0)
 				{
 					Assert.Equal(RarityType.N, Cards("Menu/UnitList")[0].GetUnitData().Rarity);
 				}
 			}
+			Assert.Equal("29229292992929", c9First);
 			Assert.Equal("レアリティ昇順", labels[0]);
 			Assert.Equal(14, labels.Distinct().Count());
 			Assert.Equal("レアリティ降順", labels[13]);
+			List<UnitData> shown = Cards("Menu/UnitList").Select(n => n.GetUnitData()).ToList();
+			Assert.Equal(shown.OrderByDescending(u => u.Rarity).ThenBy(u => u.UID), shown);
 
 			game.Run("press UnitListMenuController.OnBackButton", "wait 1");
 			Assert.Equal("Unit", TestGame.ActiveScene());
 			Assert.Contains("[scene] unloaded UnitList", game.Log);
 			game.Run("press UnitScene.OnUnitListButton", "wait 1.5", "press UnitListMenuController.OnBattleButton", "wait 1");
 			Assert.Equal("Stage", TestGame.ActiveScene());
-		}
-
-		/// <summary>
-		/// Each order sorts by its key (rarity, attack, boost rate, power-up level, amulet rarity,
-		/// amulet effect, amulet level); equal keys keep the older unit first.
-		/// </summary>
-		[Fact]
-		public void SortOrders_CompareTheirKeys()
-		{
-			TestGame.Bare();
-			// x: UR, attack 80, boost 0, amulet N at level 5 (effect 5); y: N, attack 13, boost 30, amulet UR at level 1 (effect 2)
-			var units = new[]
-			{
-				new UnitData("x", 1, 9, 0, 0, 0f, 0, "ax", 1, 0f, 5, 1f, 1f, false, 0, 0, 0),
-				new UnitData("y", 2, 2, 0, 0, 300f, 3, "ay", 4, 0f, 1, 2f, 1f, false, 0, 0, 0),
-				new UnitData("z", 3, 2, 0, 0, 300f, 3, "az", 4, 0f, 1, 2f, 1f, false, 0, 0, 0),
-			};
-			GameObject[] nodes = units.Select(u =>
-			{
-				UnitNode node = new GameObject("node").AddComponent<UnitNode>();
-				typeof(UnitNode).GetField("unitDataCache", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(node, u);
-				return node.gameObject;
-			}).ToArray();
-			var xFirst = new Comparison<GameObject>[]
-			{
-				UnitNodeSortMethod.CompareByRarityDescendingOrder, UnitNodeSortMethod.CompareByAtkDescendingOrder,
-				UnitNodeSortMethod.CompareByBoostAscendingOrder, UnitNodeSortMethod.CompareByPureBoostAscendingOrder,
-				UnitNodeSortMethod.CompareByArtifactRarityAscendingOrder, UnitNodeSortMethod.CompareByArtifactBoostDescendingOrder,
-				UnitNodeSortMethod.CompareByArtifactLevelDescendingOrder,
-			};
-			var yFirst = new Comparison<GameObject>[]
-			{
-				UnitNodeSortMethod.CompareByRarityAscendingOrder, UnitNodeSortMethod.CompareByAtkAscendingOrder,
-				UnitNodeSortMethod.CompareByBoostDescendingOrder, UnitNodeSortMethod.CompareByPureBoostDescendingOrder,
-				UnitNodeSortMethod.CompareByArtifactRarityDescendingOrder, UnitNodeSortMethod.CompareByArtifactBoostAscendingOrder,
-				UnitNodeSortMethod.CompareByArtifactLevelAscendingOrder,
-			};
-			Assert.All(xFirst, c => Assert.True(c(nodes[0], nodes[1]) < 0 && c(nodes[1], nodes[0]) > 0));
-			Assert.All(yFirst, c => Assert.True(c(nodes[1], nodes[0]) < 0 && c(nodes[1], nodes[2]) < 0 && c(nodes[2], nodes[1]) > 0));
 		}
 
 		[Fact]
@@ -291,7 +271,7 @@ namespace Game.Application.Tests
 		}
 
 		/// <summary>
-		/// Exp past the limit is warned of even with no rare material (S13), and the level stops at
+		/// Exp past the limit is warned of even with no rare material, and the level stops at
 		/// the limit (10 for an N character) while the server keeps the exp.
 		/// </summary>
 		[Fact]
@@ -363,7 +343,7 @@ namespace Game.Application.Tests
 			game.Run("press CharacterDetailInfomationEntity.onClickRIGHT", "wait 0.5");
 			Assert.Equal("2", TestGame.Text("PageCounter/CounterText"));
 			Assert.Null(GameObject.Find("PageArrow/RightArrow"));
-			// pressing on past the last page leaves touch input on (S23)
+			// pressing on past the last page leaves touch input on
 			game.Run("press CharacterDetailInfomationEntity.onClickRIGHT", "wait 0.5");
 			Assert.NotNull(GameObject.Find("EventSystem"));
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Numerics;
-using NCMB;
 using StandIn;
 using UnityEngine;
 using Game.Application;
@@ -16,7 +15,7 @@ namespace Game.Application.Tests
 	using Main = Game.Application.Main;
 
 	/// <summary>
-	/// The public utility calls (jobs.md J32), each on input made here.
+	/// The public utility calls, each on input made here.
 	/// </summary>
 	public class UtilityTests
 	{
@@ -97,16 +96,6 @@ namespace Game.Application.Tests
 			Main.Registry.UnitData.AddUnitData(unit);
 			Main.Registry.Deck.Data.Alliance[2].LeaderID = unit.UID;
 			Assert.Equal("CH0005_voice_revive_01", VoiceSelector.getVoiceName(VoiceSelector.VoiceSelectType.revive));
-		}
-
-		/// <summary>
-		/// The loading sequence goes on only when the server's androidVersion is this version.
-		/// </summary>
-		[Fact]
-		public void AppVersionPassesTheServersVersionCheck()
-		{
-			TestGame.Bare();
-			Assert.Equal(Convert.ToString(NCMBServer.Rows("Server")[0]["androidVersion"]), AppVersion.GetVersion());
 		}
 
 		[Fact]

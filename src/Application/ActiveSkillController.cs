@@ -112,7 +112,7 @@ namespace Game.Application
 							}
 						}
 						// Returning here keeps the carried-over state; falling through would
-						// build fresh slots that start in cooldown (S19: was inside the bonus check).
+						// build fresh slots that start in cooldown.
 						return true;
 					}
 				}
@@ -304,7 +304,7 @@ namespace Game.Application
 					continue;
 				}
 				//外部広告でタイマーを停止する
-				// S19: without the brackets isStop stopped cooldowns too
+				// Only running skills stop; cooldowns go on
 				if (skill.Status == ActiveSkillData.SkillStatus.RUNNING && (isStopTimer || isStop)) {
 					continue;
 				}

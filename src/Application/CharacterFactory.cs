@@ -865,7 +865,7 @@ namespace Game.Application
 	    void playVoiceEvolution()
 	    {
 			// startNum 3 selects the lastform voice; any other stage selects evolution.
-			var voiceType = initData.startNum==3 ? VoiceSelector.VoiceSelectType.lastform : VoiceSelector.VoiceSelectType.evolution; // 各所上昇，突破
+			var voiceType = initData.startNum==3 ? VoiceSelector.VoiceSelectType.lastform : VoiceSelector.VoiceSelectType.evolution; // 最終形態，進化
 		    var baseCharaId = initData.mainCardId;
 		    var voiceName = VoiceSelector.getVoiceName(voiceType, baseCharaId);
 			Main.AudioManager.PlayVoice(voiceName);

@@ -89,7 +89,7 @@ namespace Game.Application
 			PassiveSkillMaster master = Main.MasterDataManager.GetPassiveSkillMaster(id);
 			if (master != null) {
 				PassiveSkillData skillData = new PassiveSkillData (master.psv_skill_base, time, master.psv_skill_coef_ini, master.psv_skill_coef_lvinc,level);
-				// S15: was CreateSkillHandle, the character-skill counter
+				// External skills count their handles apart from the character skills
 				ret = CreateExternalSkillHandle ();
 				ExternalSkills[ret] = skillData;
 

@@ -482,7 +482,7 @@ namespace Game.Application
         {
             // Rechecks each time the main menu opens; while the prestige node is locked the button
             // stays hidden.
-            // The enums differ in type, so their numbers are compared: a main scenario's end (J18).
+            // The enums differ in type, so their numbers are compared: a main scenario's end.
             if ((int)e.Event == (int)UISystemManager.EventType.OpenMenu && (int)e.Type == (int)UISystemManager.MenuType.Main)
             {
                 if (rankingController.IsOpenedPrestigeNode())

@@ -79,7 +79,6 @@ namespace Game.Application
                                 RewardIconAttribution.enabled = false;
                             }
                             break;
-                        // S22 mended: the frame is enabled here as in the other cases.
                         case CharacterType.ArtifactMaterial:
                             {
                                 // アプリック素材系

@@ -154,8 +154,7 @@ namespace Game.Application
 
 			SetText( syouNo, count );
 			SetTreasure(list);
-			// Copied on every call (mended: only the first call's list was kept), so it matches
-			// the new buttons.
+			// Copied on every call, so it matches the new buttons.
 			treasureList = new List<TreasureData>(list);
 			menuAnim.Play( openAnimationName, 0, 0.0f );
             state = State.open;
@@ -209,8 +208,7 @@ namespace Game.Application
 			{
 				contents = new List<GameObject>();
 			}
-			// The earlier buttons go first (mended: they stayed before the new ones and shifted
-			// the indices).
+			// The earlier buttons are removed first, so the indices match the list.
 			contents.ForEach(Destroy);
 			contents.Clear();
 

@@ -155,7 +155,6 @@ namespace Game.Application {
 						if(charId == 25)
 							GameObject.Find("Scene").GetComponent<StageScene>().StageMainCharacterController.GetCharacterScript( _skillSlotNo ).setVisible(false);
 
-						// S16: != string.Empty let a null name through
 						if ( !string.IsNullOrEmpty( _skillEffectPrefabNameSSR ) )
 						{
 							_skillEffectSSR = skilleffectManager.StartSkillEffect( _skillEffectPrefabNameSSR, charaUid, "Particles");
@@ -281,7 +280,7 @@ namespace Game.Application {
 			
 			if ( _skillLoopBuffEffect != null )
 			{
-				// Finished in "Buff", where it was started (S16: was "Particles").
+				// Finished in "Buff", where it was started.
 				skilleffectManager.FinishSkillEffect( _skillLoopBuffEffect, "Buff" );
 				_skillLoopBuffEffect = null;
 			}

@@ -70,8 +70,7 @@ namespace Game.System
                         LL = 1;
                         return;
                 } else if (y == -1) {
-                        // 1/x is scaled before it is cut to a whole number (S20: it was cut first,
-                        // so x = 0.4 gave 2000/1000); x = 0.4 gives 2500/1000.
+                        // 1/x is scaled before it is cut to a whole number: x = 0.4 gives 2500/1000.
                         XX = (BigInteger)((long)(1000f / x));
                         LL = 1000;
                         return;

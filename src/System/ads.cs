@@ -149,7 +149,7 @@ namespace Game.System
 		/// 
 		public void startMoviePlay()
 		{
-			// || では常に真で、準備前でも再生していた（&& で初期化エラーへ）
+			// 準備前（invalid, start, initialize）は再生せず初期化エラーへ
 			if (state != State.invalid && state != State.start && state != State.initialize)
 			{
 				ShowOptions options = new ShowOptions();

@@ -140,6 +140,13 @@ namespace UnityEngine
 		public void SetFloat(int id, float value) { parameters[id] = value; }
 		public void SetInteger(int id, int value) { parameters[id] = value; }
 		public void SetTrigger(string name) { parameters[Hash(name)] = true; }
+
+		/// <summary>The bools and triggers that are set, for the runner's Screen().</summary>
+		internal string SetFlags()
+		{
+			lock (names)
+				return string.Concat(parameters.Where(p => p.Value is true).Select(p => " " + names[p.Key] + "=on"));
+		}
 	}
 
 	/// <summary>Plays by game time: isPlaying turns false clip.length seconds after Play unless looping.</summary>

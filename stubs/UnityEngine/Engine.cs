@@ -327,6 +327,8 @@ namespace StandIn
 					sb.Append(" input=\"").Append(f.text).Append('"');
 				else if (c is Button)
 					sb.Append(" (button)");
+				else if (c is Animator an)
+					sb.Append(an.SetFlags());
 			}
 			sb.AppendLine();
 			foreach (Transform child in go.tr.children)

@@ -40,7 +40,7 @@ namespace UnityEngine.UI {
                 vh.PopulateUIVertex(ref _vertex,i);
                 //グラデーションする文字判定（今後テキストのブロック分けしてカラーもちたい時ように残している。毎フレームでやる処理ではない為処理負荷は然程大きくはない
                 if(count == 0)prop =1;
-                // 上辺は頂点0と1（TL,TR,BR,BLの順）。2では斜めのグラデーションになっていた
+                // 上辺は頂点0と1（TL,TR,BR,BLの順）
                 else if(count == 1)prop = 1;
                 else prop = 0;
                 count= count+1>=4?0:count+1;
