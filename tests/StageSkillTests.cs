@@ -102,8 +102,14 @@ namespace Game.Application.Tests
 			game.Run("press StageMenuController.OnPushActiveSkillButton0", "wait 0.1");
 			Assert.DoesNotContain("SkillCutIn", game.Screen());
 
-			Main.Registry.BattleStatus.Status.SetSlotSkillLevels(0, 1, new int[] { 0, 0 });
-			Main.SkillManager.Setup(false);
+			// unlocked for its gold: skill 1 at alliance level 1
+			Scene.GoldManager.AddGold(BattleCalculator.CalcActiveSkillNextLevelGold(1, 0) - 1);
+			game.Run("press StageMenuController.OnPushActiveSkillLevelUpButton 0");
+			Assert.Equal(0, Main.Registry.BattleStatus.Status.GetActiveSkillLevel(0));
+			Scene.GoldManager.AddGold(1);
+			game.Run("press StageMenuController.OnPushActiveSkillLevelUpButton 0");
+			Assert.Equal(BigInteger.Zero, Scene.GoldManager.GetGold());
+			Assert.Equal(1, Main.Registry.UnitData.GetUnitData(Main.Registry.Deck.Data.Alliance[0].LeaderID).ActiveSkillLevel);
 			ActiveSkillData skill = Main.SkillManager.GetActiveSkillData(0);
 			game.Run("press StageMenuController.OnPushActiveSkillButton0", "wait 0.1");
 			Assert.Contains("charaImage image=CUTIN_CH0001", game.Screen());
@@ -230,6 +236,12 @@ namespace Game.Application.Tests
 			Assert.Equal(StageScene.State.Battle, Scene.state);
 			Assert.Equal("STAGE 3  WAVE 2/3", GameObject.Find("stageInfoBox/stageText").GetComponent<Text>().text);
 			Assert.Equal(stages[2].ZakoHP, Scene.GetEnemyHp());
+
+			// a round that kills the last enemy and the boss pays each kill's own gold, one coin per gold
+			BigInteger gold = Scene.GoldManager.GetGold();
+			Main.EventManager.SendBokosukaEvent(null, new OnBokosukaEventArgs(OnBokosukaEventArgs.EventKind.BattleStandby, 0, 0, stages[2].ZakoHP + stages[2].BossHP));
+			game.Run("wait 2.1");
+			Assert.Equal(gold + stages[2].ZakoGold + stages[2].BossGold, Scene.GoldManager.GetGold());
 		}
 
 		[Fact]

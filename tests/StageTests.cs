@@ -139,6 +139,51 @@ namespace Game.Application.Tests
 		}
 
 		[Fact]
+		public void AnUnbeatenBossLeavesAtItsTimeLimitAndTheBossButtonBringsItBack()
+		{
+			TestGame game = TestGame.InBattle();
+			var enemies = GameObject.Find("Scene").GetComponent<StageEnemyController>();
+			game.KillEnemy();
+			game.KillEnemy();
+			game.KillEnemy();
+			game.Run("wait " + (Main.MasterDataManager.GetStageCommonParameter().boss_timelimit - 1));
+			Assert.Equal(EnemyType.StageBoss, enemies.Type);
+			Assert.DoesNotContain("BossButton", game.Screen());
+
+			game.Run("wait 1.1");
+			Assert.Equal(EnemyType.Normal, enemies.Type);
+			game.KillEnemy();
+			Assert.Equal(EnemyType.Normal, enemies.Type);
+			Assert.Contains("STAGE 1  WAVE 3/3", game.Screen());
+			Assert.Contains("BossButton", game.Screen());
+
+			game.Run("press StageMenuController.OnPushBossButton", "wait 0.1");
+			Assert.Equal(EnemyType.StageBoss, enemies.Type);
+			Assert.Equal(Scene.Area.GetLocalStageData().BossHP, Scene.GetEnemyHp());
+			Assert.DoesNotContain("BossButton", game.Screen());
+		}
+
+		[Fact]
+		public void ASecondStartContinuesTheStageAndTheGold()
+		{
+			TestGame game = TestGame.InBattle();
+			for (int kill = 0; kill < 5; kill++)
+			{
+				game.KillEnemy();
+			}
+			game.Run("wait 1");
+			BigInteger gold = Scene.GoldManager.GetGold();
+			Assert.True(gold > 0);
+
+			StandIn.Engine.Quit();
+			game.Restart();
+			Assert.True(game.WaitFor("[scene] loaded Stage"));
+			game.Run("wait 2");
+			Assert.Contains("STAGE 2  WAVE 1/3", game.Screen());
+			Assert.Equal(gold, Scene.GoldManager.GetGold());
+		}
+
+		[Fact]
 		public void AreasRunThroughTheirStagesWavesAndBosses()
 		{
 			TestGame game = TestGame.InBattle();

@@ -61,7 +61,9 @@ namespace Play
 			GameObject fairy = Child(root, "FairyManager");
 			fairy.AddComponent<ads>();
 			fairy.AddComponent<FairyManager>();
-			Child(root, "LoginBonus").AddComponent<LoginBonusController>();
+			GameObject loginBonus = Child(root, "LoginBonus");
+			GameObject bonusWindow = Child(loginBonus, "window");
+			loginBonus.AddComponent<LoginBonusController>().Set("window", bonusWindow).Set("bonusText", Child(bonusWindow, "bonusText").AddComponent<Text>());
 			Child(root, "stageInfoBox").AddComponent<StageInfomationController>();
 			InfoMenuCanvas(root);
 
@@ -115,7 +117,7 @@ namespace Play
 		}
 
 		/// <summary>
-		/// メニュー：パーティ5枠×パッシブスキル2つの強化ノード "PassiveSkill_{枠}_{スキル}"
+		/// メニュー：パーティ5枠×パッシブスキル2つの強化ノード "PassiveSkill_{枠}_{スキル}"、ボス再戦ボタン
 		/// </summary>
 		static StageMenuController StageMenu(GameObject root)
 		{
@@ -132,7 +134,7 @@ namespace Play
 					nodes.Add(node.AddComponent<StageMenuPassiveSkillLevelUpNodeController>().Set("DiscText", disc.GetComponent<TextScrollController>()));
 				}
 			}
-			return menu.AddComponent<StageMenuController>().Set("passiveSkillNodes", nodes.ToArray());
+			return menu.AddComponent<StageMenuController>().Set("passiveSkillNodes", nodes.ToArray()).Set("bossButton", Child(menu, "BossButton"));
 		}
 
 		/// <summary>

@@ -94,6 +94,11 @@ namespace Game.Application
 			passiveSkillLevel[slotNo, skillNo] += value;
 		}
 
+		public void AddActiveSkillLevel(int slotNo, int value)
+		{
+			activeSkillLevel[slotNo] += value;
+		}
+
 		/// <summary>
 		/// A slot's levels become those of its new leader.
 		/// </summary>

@@ -123,6 +123,7 @@ namespace Game.Application
 		public float svgold_time_max { get; set; }
 		public float svgold_icon_s_time { get; set; }
 		public float svgold_icon_m_time { get; set; }
+		public float boss_timelimit { get; set; }
 	}
 
 	public class TroopsCommonParameter : MasterDataBase

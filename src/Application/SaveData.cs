@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Numerics;
 using System.Reflection;
 using UnityEngine;
 using NCMB;
@@ -105,6 +106,8 @@ namespace Game.Application
 
 		public bool Prologue;
 		public bool ScenarioPlaying;
+		// 所持ゴールド（StageGoldManagerが持つ値）
+		public BigInteger Gold;
 		public List<LoginBonusSheetDatastore> LoginBonusList;
 		public List<LoginBonusScheduleDatastore> LoginBonusScheduleList;
 		public List<LoginBonusSheetDatastore> LoginBonusSheetList;
@@ -114,6 +117,7 @@ namespace Game.Application
 			row = data.ncmbObject;
 			Prologue = Convert.ToBoolean(row["prologue"]);
 			ScenarioPlaying = Convert.ToBoolean(row["scenarioPlaying"]);
+			Gold = BigInteger.Parse(Convert.ToString(row["gold"]));
 			Main.FlagManager.Load((IList)row["scenarioFlags"]);
 			Main.Registry.BattleStatus.Status.Load(row);
 		}
@@ -126,6 +130,7 @@ namespace Game.Application
 			}
 			row["prologue"] = Prologue;
 			row["scenarioPlaying"] = ScenarioPlaying;
+			row["gold"] = Gold.ToString();
 			row["scenarioFlags"] = Main.FlagManager.CreateScenarioFlagsSaveWork();
 			row["playerStats"] = RegistryStats.CreatePlayerSaveWorkForNetwork();
 			row["activeSkillLevel"] = BattleStatusData.CreateActiveSkillLevelSaveWorkForNetwork();

@@ -24,7 +24,7 @@ namespace Game.Application
 		}
 
 		/// <summary>
-		/// アプリの中断・終了：休憩ボーナスの計測を始める（IsQuitSaveEnable の間だけ）
+		/// アプリの中断・終了：休憩ボーナスの計測を始め、プレイヤーのセーブを送る（IsQuitSaveEnable の間だけ）
 		/// </summary>
 		public void SaveOnQuit()
 		{
@@ -32,6 +32,7 @@ namespace Game.Application
 			{
 				RestBonus.LastSleepTime = Game.System.SingletonMonoBehaviour<Game.System.ServerTime>.Instance.GetNow();
 				RestBonus.Save();
+				Main.NetworkManager.SaveAsyncPlayerSave();
 			}
 		}
 	}

@@ -177,6 +177,15 @@ namespace Game.Application
 
 		private bool isRematchBoss = false;
 
+		/// <summary>
+		/// ボスバトル開始からの経過時間.
+		/// </summary>
+		private float bossTimer;
+
+		public bool IsWaveLoopMode {
+			get { return isWaveLoopMode; }
+		}
+
 		private StageArea area;
 
 
@@ -838,6 +847,14 @@ namespace Game.Application
 				Main.AudioManager.PlayVoice(voiceName);
 			}
 
+			// A boss not beaten within the StageCommon time limit fails the boss battle.
+			if(EnemyController.Type != EnemyType.Normal && EnemyController.GetEnemyHp() != 0) {
+				this.bossTimer += Time.deltaTime;
+				if(Main.MasterDataManager.GetStageCommonParameter().boss_timelimit <= this.bossTimer) {
+					Main.EventManager.SendFailedBossBattle(this, EventArgs.Empty);
+				}
+			}
+
 		}
 
 		/// <summary>
@@ -972,7 +989,7 @@ namespace Game.Application
 				OnBokosukaEventArgs e = new OnBokosukaEventArgs(OnBokosukaEventArgs.EventKind.StandbyTimer, this.bokosukaTime, 0);
 				Main.EventManager.SendBokosukaEvent(this, e);
 				state = StageScene.State.BokosukaAttackStandby;
-				// 攻撃の合図と開始（送る所がなかった）
+				// 攻撃の合図と開始
 				Main.EventManager.SendBokosukaEvent(this, new OnBokosukaEventArgs(OnBokosukaEventArgs.EventKind.TapAlert));
 				Main.EventManager.SendBokosukaEvent(this, new OnBokosukaEventArgs(OnBokosukaEventArgs.EventKind.Attack));
 			}
@@ -1000,7 +1017,7 @@ namespace Game.Application
 		/// </summary>
 		private void UpdateBokosukaResult()
 		{
-			// 結果：タップ数×タップダメージ×上がった倍率（送る所がなかった）
+			// 結果：タップ数×タップダメージ×上がった倍率
 			BigInteger damage = Main.Registry.BattleStatus.AnalyzeData.GetTapDamage(this.attackAttribute) * this.bokosukaTap * (long)(this.bokosukaTapMul * 100f) / 100;
 			Main.EventManager.SendBokosukaEvent(this, new OnBokosukaEventArgs(OnBokosukaEventArgs.EventKind.BattleStandby, 0, 0, damage));
 		}
@@ -1036,9 +1053,8 @@ namespace Game.Application
 					uint goldNum = this.BokosukaGoldNum;
 					BigInteger goldBonus = 1;
 					// When a group's gold is below the coin count, one coin of 1 per gold is
-					// spawned (S5: was the full coin count, so 5 gold paid 20); otherwise each coin
-					// carries gold / coin count, dropping the remainder (for example 1005 gold over
-					// 20 coins gives 50 each).
+					// spawned; otherwise each coin carries gold / coin count, dropping the
+					// remainder (for example 1005 gold over 20 coins gives 50 each).
 					if(this.bokosuka_showGold[BokosukaShowIndex] < this.BokosukaGoldNum) {
 						goldNum = (uint)this.bokosuka_showGold[BokosukaShowIndex];
 					} else {
@@ -1183,8 +1199,8 @@ namespace Game.Application
 					// = 3 groups of 10, 10 and 3, each with the summed gold of its members.
 					if(result.enemyName.Count != 0) {
 						
-						// Rounded up (S6: Count / 10 + 1 gave an empty last group when the count was
-						// a multiple of ten).
+						// Rounded up, so a count that is a multiple of ten leaves no empty last
+						// group.
 						int loopDivNum = (result.enemyName.Count + 9) / 10;
 						for(int i = 0; i < loopDivNum; i++) {
 							bokosuka_showEnemyName.Add(new BokosukaShowList(new List<string>()));
@@ -1201,10 +1217,10 @@ namespace Game.Application
 							string name = result.enemyName[0];
 							this.bokosuka_showEnemyName[bosType].List.Add(name);
 							this.bokosuka_showGold[bosType] = this.bokosuka_showGold[bosType] + result.gold[0];
-							// The simulator's enemy list is consumed here, so the result cannot be
-							// reread after this loop; the gold list is read by the same index zero
-							// without being removed.
+							// The simulator's enemy and gold lists are consumed here, kill by kill, so
+							// the result cannot be reread after this loop.
 							result.enemyName.RemoveAt(0);
+							result.gold.RemoveAt(0);
 							index++;
 						}
 					}	
@@ -1237,6 +1253,7 @@ namespace Game.Application
 						this.bokosuka_showEnemyName[bosType].List.Add(name);
 						this.bokosuka_showGold[bosType] = this.bokosuka_showGold[bosType] + result.gold[0];
 						result.enemyName.RemoveAt(0);
+						result.gold.RemoveAt(0);
 						index++;
 					}
 					
@@ -1435,8 +1452,8 @@ namespace Game.Application
 		/// </summary>
 		private void HandleBokosukaEvent(object sender, OnBokosukaEventArgs e)
 		{
-			// Requested (S7: keyed on Start, the Start that UpdateBattle sends set the request again
-			// and the round restarted after it finished; the button's Requested had no handler)
+			// Requested: the button's request, which UpdateBattle turns into the Start of the round
+			// (Start itself sets nothing, so the round runs once)
 			if(e.Event == OnBokosukaEventArgs.EventKind.Requested) {
 				Main.SetTouchEventUI(false);
 				this.isRequestedBokosuka = true;	
@@ -1499,6 +1516,7 @@ namespace Game.Application
 				this.JudgeBokosuka();
 			}
 
+			this.bossTimer = 0;
 			this.DispBossAlert();
 		}
 

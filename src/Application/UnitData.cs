@@ -98,6 +98,11 @@ namespace Game.Application
 			PassiveSkillLevels[skillNo] = level;
 		}
 
+		public void UpdateActiveSkillLevel(int level)
+		{
+			ActiveSkillLevel = level;
+		}
+
 		/// <summary>
 		/// 転生：スキルレベルを0に戻す
 		/// </summary>

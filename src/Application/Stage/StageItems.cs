@@ -51,6 +51,7 @@ namespace Game.Application
 
 	/// <summary>
 	/// ゴールドの所持、コインの生成と回収、表示
+	/// The gold starts from the save and every change is copied back into it.
 	/// </summary>
 	public class StageGoldManager : MonoBehaviour
 	{
@@ -67,6 +68,7 @@ namespace Game.Application
 
 		void Start()
 		{
+			gold = Main.SaveManager.SyncData.Gold;
 			UpdateGoldText();
 		}
 
@@ -117,6 +119,7 @@ namespace Game.Application
 
 		private void UpdateGoldText()
 		{
+			Main.SaveManager.SyncData.Gold = gold;
 			goldText.text = BigIntegerExtensions.ConvertToNumerationJPN(gold.ToString());
 		}
 	}

@@ -233,12 +233,18 @@ namespace Game.Application
 
 	/// <summary>
 	/// ステージメニュー：パーティのスロット毎に2つのパッシブスキル強化ノードを持つ
-	/// passiveSkillNodes[slot * 2 + skillNo]; nodes of empty slots are hidden.
+	/// passiveSkillNodes[slot * 2 + skillNo]; nodes of empty slots are hidden. The boss button
+	/// shows in wave-loop mode.
 	/// </summary>
 	public class StageMenuController : MonoBehaviour
 	{
 		[SerializeField]
 		private StageMenuPassiveSkillLevelUpNodeController[] passiveSkillNodes;
+
+		[SerializeField]
+		private GameObject bossButton;
+
+		private StageScene stageScene;
 
 		void Start()
 		{
@@ -254,6 +260,19 @@ namespace Game.Application
 				}
 			}
 			Main.EventManager.OnPrestige += HandlePrestige;
+			stageScene = GameObject.Find("Scene").GetComponent<StageScene>();
+		}
+
+		// ボスに勝てずにウェーブを繰り返している間だけボス再戦ボタンを出す
+		void Update()
+		{
+			bossButton.SetActive(stageScene.IsWaveLoopMode);
+		}
+
+		// ボス再戦ボタン：ボスバトルをやり直す
+		public void OnPushBossButton()
+		{
+			Main.EventManager.SendStartBossBattle(this, global::System.EventArgs.Empty);
 		}
 
 		void OnDestroy()
@@ -295,6 +314,23 @@ namespace Game.Application
 		public void OnPushActiveSkillButton4()
 		{
 			TriggerActiveSkill(4);
+		}
+
+		// アクティブスキル強化ボタン（枠）：同盟レベルが解禁レベル以上でゴールドが足りればレベルを1つ上げる（0から1で解禁）
+		public void OnPushActiveSkillLevelUpButton(int slotNo)
+		{
+			UnitData leader = Main.Registry.UnitData.GetUnitData(Main.Registry.Deck.Data.Alliance[slotNo].LeaderID);
+			StageGoldManager goldManager = GameObject.Find("Scene").GetComponent<StageGoldManager>();
+			int level = Main.Registry.BattleStatus.Status.GetActiveSkillLevel(slotNo);
+			if (leader == null || Main.Registry.BattleStatus.Status.Alliancelevel < Main.MasterDataManager.GetActiveSkillMaster(leader.ActiveSkillIDs[0]).act_skill_rels_unitlv
+				|| !goldManager.HaveGold(BattleCalculator.CalcActiveSkillNextLevelGold(leader.ActiveSkillIDs[0], level)))
+			{
+				return;
+			}
+			goldManager.UseGold(BattleCalculator.CalcActiveSkillNextLevelGold(leader.ActiveSkillIDs[0], level));
+			Main.Registry.BattleStatus.Status.AddActiveSkillLevel(slotNo, 1);
+			leader.UpdateActiveSkillLevel(level + 1);
+			Main.SkillManager.GetActiveSkillData(slotNo).SetLevel(level + 1);
 		}
 
 		private void TriggerActiveSkill(int slotNo)
