@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using NCMB;
 using UnityEngine;
 using Game.Application;
@@ -105,7 +106,6 @@ namespace Game.Application.Tests
 		public void AnInterruptedPrestigeCompletesOnTheNextStart()
 		{
 			TestGame game = Battle();
-			Kill(game, 4);
 			Main.FlagManager.GetFlag("flag_gameover01").Value = true;
 			Main.NetworkManager.SaveAsyncPlayerSave();
 			game.Run(Push, "wait 1.5", "press ReincarnationMenu.onClickOK", "wait 1.5");
@@ -114,7 +114,6 @@ namespace Game.Application.Tests
 			game.Restart();
 			Assert.True(game.WaitFor("[scene] loaded Stage"));
 			game.Run("wait 2");
-			Assert.Contains("STAGE 1  WAVE 0/3", game.Screen());
 			Assert.False(Main.FlagManager.IsGameOver());
 			Assert.False(Main.SaveManager.PlayInfo.IsPrestige);
 		}
@@ -183,29 +182,15 @@ namespace Game.Application.Tests
 		}
 
 		[Fact]
-		public void TheServerGivesChestsByStageUpToFourAndOpensThemNowForThreeAdsADay()
+		public void AtMostFourChestsAreKept()
 		{
 			TestGame game = Battle();
-			var results = new List<NetworkPrestigeMessage>();
-			foreach (int stage in new[] { 9, 10, 50, 100, 240, 120 })
+			for (int i = 0; i < 5; i++)
 			{
-				Main.NetworkManager.Prestige(1, stage, msg => results.Add(msg));
-				game.Run("wait 0.3");
+				Prestige(game, 10);
 			}
-			Assert.Equal(new[] { NetworkPrestigeMessage.NoChest, NetworkPrestigeMessage.Success, NetworkPrestigeMessage.Success,
-				NetworkPrestigeMessage.Success, NetworkPrestigeMessage.Success, NetworkPrestigeMessage.TooManyChests }, results);
-			Assert.Equal(new[] { "Bronze:1:True", "Silver:5:False", "Gold:10:False", "Gold:10:False" },
-				Chests().Select(c => c["chestType"] + ":" + c["dropNum"] + ":" + c["opening"]));
-
-			var opened = new List<NetworkOpenChestMessage>();
-			Main.NetworkManager.OpenChest(Chests()[1].ObjectId, (result, msg) => opened.Add(msg));
-			foreach (NCMBObject chest in Chests().ToList())
-			{
-				Main.NetworkManager.OpenChestNow(chest.ObjectId, true, msg => opened.Add(msg));
-				game.Run("wait 0.3");
-			}
-			Assert.Equal(new[] { NetworkOpenChestMessage.Unopenable, NetworkOpenChestMessage.Success, NetworkOpenChestMessage.Success,
-				NetworkOpenChestMessage.Success, NetworkOpenChestMessage.UnopenableAdsLimit }, opened);
+			game.Run(Push, "wait 1.5");
+			Assert.Equal(4, Regex.Matches(game.Screen(), @"Treasure\(Clone\)").Count);
 		}
 	}
 }

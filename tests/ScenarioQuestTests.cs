@@ -125,6 +125,7 @@ namespace Game.Application.Tests
 			Assert.Contains("受け取りました。", game.Screen());
 			Assert.Equal("2", clear.LevelText.text);
 			Assert.Equal("2 / 5", clear.ProgressText.text);
+			Assert.Equal(diamonds + 10 + 20, Main.Registry.UserInfo.FreeDiamond);
 			Assert.Equal(1L, NCMBServer.Rows("Achievement").Single(x => (long)x["achv_id"] == 1)["level"]);
 
 			// 次のサーバー日：日替わりクエストはまた受け取れる

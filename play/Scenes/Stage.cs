@@ -235,7 +235,12 @@ namespace Play
 			{
 				Engine.RegisterPrefab(PathGenerator.GetCharacterFilePath(character.char_id), go =>
 				{
-					go.AddComponent<SkeletonAnimation>();
+					// 攻撃のアニメーションは中ほどで "hit" を出す
+					SkeletonAnimation skeleton = go.AddComponent<SkeletonAnimation>();
+					foreach (string attack in new[] { "Attack1", "Attack2", "Attack3" })
+					{
+						skeleton.midEvents.Add(new SkeletonAnimation.MidEvent { animation = attack, name = "hit" });
+					}
 					go.AddComponent<MeshRenderer>();
 					Character chara = go.AddComponent<Character>();
 					chara._skillEffectPrefabName = "2D_SkillAttack_01";

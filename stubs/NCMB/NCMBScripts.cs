@@ -14,11 +14,8 @@ namespace NCMB
 	{
 		private const int TutorialCharId = 1;
 		private const int UnitLimit = 200;
-		private const int MaxEvolution = 5;
 		private const int MaxChests = 4;
 		private const int AdsPerDay = 3;
-		private const int AchievementReward = 10;
-		private const int FairyReward = 10;
 
 		private static readonly Dictionary<string, Func<Dictionary<string, object>, object>> scripts = new Dictionary<string, Func<Dictionary<string, object>, object>>
 		{
@@ -26,11 +23,7 @@ namespace NCMB
 			{ "bonus.js", Bonus },
 			{ "AddPresents.js", AddPresents },
 			{ "present.js", Present },
-			{ "deleteCharacters.js", DeleteCharacters },
 			{ "powerup.js", Powerup },
-			{ "evolution.js", Evolution },
-			{ "artifact.js", ArtifactPowerup },
-			{ "inherit.js", Inherit },
 			{ "achievement.js", Achievement },
 			{ "prestige.js", Prestige },
 			{ "chest.js", Chest },
@@ -39,7 +32,6 @@ namespace NCMB
 			{ "verifyGooglePlay.js", Unpaid },
 			{ "verifyAppleAppStore.js", Unpaid },
 			{ "buy.js", Unpaid },
-			{ "fairy.js", Fairy },
 		};
 
 		internal static byte[] RunScript(string name, IDictionary<string, object> body, IDictionary<string, object> query)
@@ -116,28 +108,24 @@ namespace NCMB
 			return new Dictionary<string, object>();
 		}
 
-		// receives one present (presentId) or all of the player's: grants them and moves them to the history
+		// receives one present (presentId) or all of the player's: grants them and moves them to the history;
+		// one past its limitDate is refused
 		private static object Present(Dictionary<string, object> a)
 		{
 			string pid = Arg(a, "playerId");
 			NCMBObject player = Row("Player", pid);
 			string id = Arg(a, "presentId");
-			List<NCMBObject> presents = id != null ? new List<NCMBObject> { Row("Present", id) } : Owned("Present", pid).ToList();
+			List<NCMBObject> presents = (id != null ? new List<NCMBObject> { Row("Present", id) } : Owned("Present", pid)).Where(p => Compare(Field(p, "limitDate"), Now()) > 0).ToList();
+			if (id != null && presents.Count == 0)
+			{
+				throw new NCMBException("Expired");
+			}
 			foreach (NCMBObject p in presents.Where(p => !Flag(p, "receipt")))
 			{
 				Grant(player, Str(p, "item"), Num(p, "num"), Num(p, "char_id"));
 				Set(p, "receipt", true);
 			}
 			return new Dictionary<string, object> { { "freeDiamond", Num(player, "freeDiamond") } };
-		}
-
-		private static object DeleteCharacters(Dictionary<string, object> a)
-		{
-			foreach (string id in Foods(a))
-			{
-				DeleteCharacter(id);
-			}
-			return new Dictionary<string, object>();
 		}
 
 		// the consumed characters' exp goes to the target; its level (damage boost) is one per 100 exp
@@ -151,46 +139,7 @@ namespace NCMB
 			return new Dictionary<string, object> { { "objectId", target.ObjectId }, { "level", exp / 100 }, { "exp", exp } };
 		}
 
-		private static object Evolution(Dictionary<string, object> a)
-		{
-			NCMBObject target = Row("Character", Arg(a, "targetId"));
-			long evolution = Num(target, "evolution");
-			if (evolution >= MaxEvolution)
-			{
-				throw new NCMBException("Limit Evolution");
-			}
-			DeleteCharacter(Arg(a, "foodId"));
-			Set(target, "evolution", evolution + 1);
-			return new Dictionary<string, object> { { "objectId", target.ObjectId }, { "evolution", evolution + 1 } };
-		}
-
-		// target: a character or its artifact; the artifact gains the consumed characters' exp (level 1 + exp / 100)
-		private static object ArtifactPowerup(Dictionary<string, object> a)
-		{
-			string tid = Arg(a, "targetId");
-			NCMBObject character = Rows("Character").FirstOrDefault(r => r.ObjectId == tid || Str(r, "artifactId") == tid) ?? Row("Character", tid);
-			NCMBObject artifact = Row("Artifact", Str(character, "artifactId"));
-			long exp = Num(artifact, "exp") + Foods(a).Sum(FoodExp);
-			Foods(a).ForEach(DeleteCharacter);
-			Set(artifact, "exp", exp);
-			Set(artifact, "level", 1 + exp / 100);
-			return new Dictionary<string, object> { { "characterId", character.ObjectId }, { "level", 1 + exp / 100 }, { "exp", exp } };
-		}
-
-		// the target's artifact takes the skill of the inherited character's artifact; that character and the food are consumed
-		private static object Inherit(Dictionary<string, object> a)
-		{
-			NCMBObject target = Row("Artifact", Str(Row("Character", Arg(a, "targetId")), "artifactId"));
-			NCMBObject source = Row("Artifact", Str(Row("Character", Arg(a, "inheritId")), "artifactId"));
-			foreach (string key in new[] { "atf_skill_id", "atf_skill1_coef", "atf_skill2_coef" })
-			{
-				Set(target, key, source[key]);
-			}
-			DeleteCharacter(Arg(a, "inheritId"));
-			Foods(a).ForEach(DeleteCharacter);
-			return new Dictionary<string, object> { { "success", true } };
-		}
-
+		// grants the reward of the quest's level (its "Quest" row lists one per level; the last one past them)
 		private static object Achievement(Dictionary<string, object> a)
 		{
 			string pid = Arg(a, "playerId");
@@ -198,13 +147,13 @@ namespace NCMB
 			long id = Convert.ToInt64(Arg(a, "achv_id"), CultureInfo.InvariantCulture);
 			NCMBObject row = Owned("Achievement", pid).FirstOrDefault(r => Num(r, "achv_id") == id)
 				?? Insert("Achievement", new Dictionary<string, object> { { "playerId", pid }, { "achv_id", id }, { "level", 0 } });
+			ArrayList rewards = (ArrayList)Rows("Quest").First(r => Num(r, "achv_id") == id)["reward"];
+			Grant(player, "diamond", Convert.ToInt64(rewards[(int)Math.Min(Num(row, "level"), rewards.Count - 1)]), 0);
 			Set(row, "level", Num(row, "level") + 1);
-			Grant(player, "diamond", AchievementReward, 0);
 			return new Dictionary<string, object> { { "freeDiamond", Num(player, "freeDiamond") } };
 		}
 
-		// the deck's characters count one more prestige and lose their skill levels; the saved run starts
-		// again at area 1 (so an interrupted prestige is complete on the next start); a chest by the stage
+		// the deck's characters count one more prestige and lose their skill levels; a chest by the stage
 		// reached (from stage 10; at most four kept)
 		private static object Prestige(Dictionary<string, object> a)
 		{
@@ -219,14 +168,6 @@ namespace NCMB
 					Set(c, "prestige", Num(c, "prestige") + 1);
 					Set(c, "skillLevel", new ArrayList { 0, 0, 0 });
 				}
-			}
-			NCMBObject save = Row("PlayerSave", ((NCMBObject)Row("Player", pid)["playerSave"]).ObjectId);
-			Set(save, "area", new ArrayList { 1, 1, 0, 0 });
-			Set(save, "allianceLevel", new ArrayList { 1, 0 });
-			Set(save, "element", 0.0);
-			foreach (string key in new[] { "activeSkillLevel", "passiveSkillLevel", "supportSlot" })
-			{
-				Set(save, key, new ArrayList(((ArrayList)save[key]).Cast<object>().Select(x => key == "supportSlot" ? (object)true : 0).ToList()));
 			}
 			if (stage < 10)
 			{
@@ -243,7 +184,7 @@ namespace NCMB
 			return new Dictionary<string, object>();
 		}
 
-		// opens an unlocked chest into characters and starts unlocking the next one
+		// opens an unlocked chest into characters drawn from the "ChestItem" rows and starts unlocking the next one
 		private static object Chest(Dictionary<string, object> a)
 		{
 			string pid = Arg(a, "playerId");
@@ -254,9 +195,10 @@ namespace NCMB
 			}
 			Rows("Chest").Remove(chest);
 			List<Dictionary<string, object>> characters = new List<Dictionary<string, object>>();
+			List<NCMBObject> items = Rows("ChestItem");
 			for (int i = 0; i < Num(chest, "dropNum"); i++)
 			{
-				characters.Add(NewCharacter(pid, random.Next(1, 13)));
+				characters.Add(NewCharacter(pid, Num(items[random.Next(items.Count)], "char_id")));
 			}
 			NCMBObject next = Owned("Chest", pid).FirstOrDefault();
 			if (next != null && !Owned("Chest", pid).Any(c => Flag(c, "opening")))
@@ -309,6 +251,7 @@ namespace NCMB
 			string[] rarities = { "N", "R", "SR", "UR" };
 			double[] rates = rarities.Select(r => gacha.ContainsKey(r) ? Convert.ToDouble(gacha[r]) : 0).ToArray();
 			List<long> drawn = new List<long>();
+			int best = 0;
 			for (int i = 0; i < num; i++)
 			{
 				double roll = random.NextDouble() * rates.Sum();
@@ -318,10 +261,11 @@ namespace NCMB
 					roll -= rates[rarity];
 					rarity++;
 				}
-				if (num >= 10 && i == num - 1 && rarity < 2 && !drawn.Any(id => Rarity(id) >= 3))
+				if (num >= 10 && i == num - 1 && rarity < 2 && best < 2)
 				{
 					rarity = 2;
 				}
+				best = Math.Max(best, rarity);
 				List<NCMBObject> pool = table.Where(r => Str(r, "rarity") == rarities[rarity]).ToList();
 				pool = pool.Count > 0 ? pool : table;
 				drawn.Add(Num(pool[random.Next(pool.Count)], "char_id"));
@@ -353,13 +297,6 @@ namespace NCMB
 		private static object Unpaid(Dictionary<string, object> a)
 		{
 			throw new NCMBException("Unpaid: the purchase was not verified");
-		}
-
-		private static object Fairy(Dictionary<string, object> a)
-		{
-			NCMBObject player = Row("Player", Arg(a, "playerId"));
-			Grant(player, "diamond", FairyReward, 0);
-			return Diamonds(player, null);
 		}
 
 		// ---- helpers ----
@@ -443,18 +380,11 @@ namespace NCMB
 			}
 		}
 
-		// 1-3 N, 4-6 R, 7-8 SR, 9-10 UR; 0 for the material characters 11 and 12
-		private static int Rarity(long charId)
-		{
-			return charId <= 3 ? 1 : charId <= 6 ? 2 : charId <= 8 ? 3 : charId <= 10 ? 4 : 0;
-		}
-
-		// exp a consumed character gives: 100 per rarity step, 300 / 600 for the materials, plus its own exp
+		// exp a consumed character gives: its "CharacterMaster" row's food_exp plus its own exp
 		private static long FoodExp(string objectId)
 		{
 			NCMBObject food = Row("Character", objectId);
-			long id = Num(food, "char_id");
-			return (id == 11 ? 300 : id == 12 ? 600 : 100 * Rarity(id)) + Num(food, "exp");
+			return Num(Rows("CharacterMaster").First(r => Num(r, "char_id") == Num(food, "char_id")), "food_exp") + Num(food, "exp");
 		}
 
 		private static int ChestHours(string type)
@@ -462,7 +392,7 @@ namespace NCMB
 			return type == "Gold" ? 8 : type == "Silver" ? 3 : 1;
 		}
 
-		private static void NewPresent(string playerId, string scheduleId, string title, string reason, string item, long num, long charId, object limitDate)
+		internal static void NewPresent(string playerId, string scheduleId, string title, string reason, string item, long num, long charId, object limitDate)
 		{
 			Insert("Present", new Dictionary<string, object> { { "playerId", playerId }, { "scheduleId", scheduleId }, { "title", title }, { "reason", reason },
 				{ "item", item }, { "num", num }, { "char_id", charId }, { "limitDate", limitDate }, { "receipt", false } });

@@ -202,7 +202,15 @@ namespace RankingServer
 						["of"] = sorted.IndexOf(entry),
 					}, wire);
 				case "/reset":
-					// 報酬の受け取り：参加を終える
+					// 報酬の受け取り：順位の段の報酬をゲームサーバーのプレゼントボックスに送り、参加を終える
+					int rank = Sorted().IndexOf(entry) + 1;
+					foreach (RankingRewardItem item in Data.Rewards.Where(r => r.From <= rank && rank <= r.To).SelectMany(r => r.Items))
+					{
+						NCMB.NCMBObject character = NCMB.NCMBServer.Rows("CharacterMaster").Find(x => Convert.ToString(x["char_text_id"]) == item.Id);
+						NCMB.NCMBServer.NewPresent(player, "", "ランキング報酬", rank + "位の報酬", character == null ? item.Id : "character", item.Count,
+							character == null ? 0 : (long)character["char_id"], NCMB.NCMBServer.Now().AddDays(30));
+					}
+					NCMB.NCMBServer.Save();
 					Data.Entries.Remove(entry);
 					Save();
 					return "{}";

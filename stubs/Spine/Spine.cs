@@ -1,8 +1,10 @@
 // Stand-in of the Spine runtime (spine-csharp and spine-unity) for running the game outside Unity.
-// No skeleton is drawn: each animation is a clock of a fixed length (1 s, or a length a caller sets
-// per name). At the middle of an animation that carries an event (the attacks carry "hit") it raises
-// Event, at its end Complete, and a looping one starts again. TimeScale scales the clock; 0 pauses it.
+// No skeleton is drawn: each animation is a clock of 1 s. At the middle of an animation that carries an
+// event (the skeleton's data, set on the prefab) it raises Event, at its end Complete, and a looping one
+// starts again. TimeScale scales the clock; 0 pauses it.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Spine
 {
@@ -55,58 +57,25 @@ namespace Spine
 		public event TrackEntryEventDelegate Event;
 
 		private readonly Dictionary<int, TrackEntry> tracks = new Dictionary<int, TrackEntry>();
-
-		public AnimationState()
-		{
-			TimeScale = 1f;
-			DefaultLength = 1f;
-			Lengths = new Dictionary<string, float>();
-			MidEvents = new Dictionary<string, string>
-			{
-				{ "Attack1", "hit" },
-				{ "Attack2", "hit" },
-				{ "Attack3", "hit" },
-			};
-		}
+		private readonly Dictionary<string, string> midEvents;
 
 		/// <summary>
-		/// A new state (own clock and listeners) with the lengths and events of another.
+		/// A state with its own clock and listeners; midEvents: animation name → the event it raises at its middle.
 		/// </summary>
-		public AnimationState(AnimationState settings) : this()
+		internal AnimationState(Dictionary<string, string> midEvents)
 		{
-			DefaultLength = settings.DefaultLength;
-			Lengths = new Dictionary<string, float>(settings.Lengths);
-			MidEvents = new Dictionary<string, string>(settings.MidEvents);
+			TimeScale = 1f;
+			this.midEvents = midEvents;
 		}
 
 		public float TimeScale { get; set; }
-
-		/// <summary>
-		/// Length in seconds of an animation not listed in Lengths.
-		/// </summary>
-		public float DefaultLength { get; set; }
-
-		/// <summary>
-		/// Length in seconds per animation name.
-		/// </summary>
-		public Dictionary<string, float> Lengths { get; private set; }
-
-		/// <summary>
-		/// Animation name → name of the event it raises at its middle.
-		/// </summary>
-		public Dictionary<string, string> MidEvents { get; private set; }
 
 		/// <summary>
 		/// Replaces what plays on the track; the replaced entry raises nothing more.
 		/// </summary>
 		public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
 		{
-			float length;
-			if (!Lengths.TryGetValue(animationName, out length))
-			{
-				length = DefaultLength;
-			}
-			var entry = new TrackEntry(new Animation(animationName, length), loop);
+			var entry = new TrackEntry(new Animation(animationName, 1f), loop);
 			tracks[trackIndex] = entry;
 			return entry;
 		}
@@ -123,7 +92,7 @@ namespace Spine
 		{
 			float length = System.Math.Max(entry.Animation.Duration, 0.001f);
 			string eventName;
-			MidEvents.TryGetValue(entry.Animation.Name, out eventName);
+			midEvents.TryGetValue(entry.Animation.Name, out eventName);
 			while (!entry.ended && delta > 0f)
 			{
 				float after = entry.time + delta;
@@ -165,14 +134,23 @@ namespace Spine.Unity
 {
 	public class SkeletonAnimation : UnityEngine.MonoBehaviour
 	{
+		[Serializable]
+		public class MidEvent
+		{
+			public string animation;
+			public string name;
+		}
+
 		/// <summary>
-		/// Set lengths and events here (also on a prefab); each instance gets its own copy in Awake.
+		/// The events raised at the middle of an animation: the skeleton's data, set on the prefab.
 		/// </summary>
-		public Spine.AnimationState state = new Spine.AnimationState();
+		public List<MidEvent> midEvents = new List<MidEvent>();
+
+		public Spine.AnimationState state;
 
 		private void Awake()
 		{
-			state = new Spine.AnimationState(state);
+			state = new Spine.AnimationState(midEvents.ToDictionary(e => e.animation, e => e.name));
 		}
 
 		private void Update()

@@ -58,7 +58,7 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>One layer; the current state's normalizedTime grows by speed / state length per second.</summary>
+	/// <summary>One layer; the current state's normalizedTime grows by speed per second (each state lasts 1 s).</summary>
 	public class Animator : Behaviour
 	{
 		static readonly Dictionary<int, string> names = new Dictionary<int, string>();
@@ -81,16 +81,7 @@ namespace UnityEngine
 			}
 		}
 
-		float Length
-		{
-			get
-			{
-				float s;
-				return Engine.stateLengths.TryGetValue(state, out s) && s > 0f ? s : 1f;
-			}
-		}
-
-		float Current { get { return baseTime + (Engine.Time - since) * speedValue / Length; } }
+		float Current { get { return baseTime + (Engine.Time - since) * speedValue; } }
 
 		public float speed
 		{

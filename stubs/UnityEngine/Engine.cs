@@ -43,7 +43,6 @@ namespace StandIn
 		public static TextWriter Out { get; set; } = Console.Out;
 		public static bool NetworkReachable { get; set; } = true;
 		public static float Time { get { return (float)(frame / 60.0); } }
-		public static int Frame { get { return frame; } }
 
 		/// <summary>Destroys everything and forgets the tables, clocks, input, web handlers and PlayerPrefs cache.</summary>
 		public static void Reset()
@@ -274,11 +273,6 @@ namespace StandIn
 				return "toggle: '" + objectName + "' has no Toggle";
 			toggle.isOn = on;
 			return null;
-		}
-
-		public static void AnimatorStateLength(string state, float seconds)
-		{
-			stateLengths[state] = seconds;
 		}
 
 		/// <summary>Each loaded scene (and the persistent set) with its active objects as an indented tree.</summary>

@@ -57,7 +57,6 @@ namespace StandIn
 		static readonly Dictionary<Type, Messages> messageCache = new Dictionary<Type, Messages>();
 		static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
 		internal static readonly Dictionary<string, Action<GameObject>> prefabBuilders = new Dictionary<string, Action<GameObject>>();
-		internal static readonly Dictionary<string, float> stateLengths = new Dictionary<string, float>();
 		internal static SceneData activeScene;
 		internal static SceneData persistent = new SceneData("DontDestroyOnLoad", true);
 		internal static SceneData templates = new SceneData("(prefab templates)", false);
@@ -932,7 +931,6 @@ namespace StandIn
 			destroys.Clear();
 			sceneBuilders.Clear();
 			prefabBuilders.Clear();
-			stateLengths.Clear();
 			activeScene = null;
 			persistent = new SceneData("DontDestroyOnLoad", true);
 			templates = new SceneData("(prefab templates)", false);

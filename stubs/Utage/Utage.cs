@@ -50,7 +50,7 @@ namespace Utage
 		/// <summary>
 		/// How long a scenario plays, in seconds of game time.
 		/// </summary>
-		public float ScenarioLength = 3f;
+		private const float ScenarioLength = 3f;
 
 		private readonly AdvConfig config = new AdvConfig();
 		private readonly AdvParamManager param = new AdvParamManager();
