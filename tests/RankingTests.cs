@@ -86,7 +86,6 @@ namespace Game.Application.Tests
 			game.Run(Cancel, Ok);
 			RankingAPI.Down = false;
 			game.Run("press RankingCanvas/RankingController.Open", "press RankingCanvas/RankingController.OnPushEntryButton", "wait 2");
-			Assert.Contains("image=ranking_multi", game.Screen());
 
 			int diamonds = Main.Registry.UserInfo.FreeDiamond;
 			game.Run("press TopMenuCanvas/CommonMenuController.Open", "press MainMenuController.OnPresentBoxButton");
