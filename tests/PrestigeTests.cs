@@ -14,7 +14,7 @@ namespace Game.Application.Tests
 	using Main = Game.Application.Main;
 
 	/// <summary>
-	/// Prestige (J19): the reincarnation menu from the stage menu's prestige node, the reset of the
+	/// Prestige: the reincarnation menu from the stage menu's prestige node, the reset of the
 	/// run, and the chests it earns.
 	/// </summary>
 	public class PrestigeTests

@@ -10,7 +10,7 @@ namespace Game.Application.Tests
 	using Main = Game.Application.Main;
 
 	/// <summary>
-	/// Ranking (J18): entry, progress, the list and rewards, against the ranking server stand-in.
+	/// Ranking: entry, progress, the list and rewards, against the ranking server stand-in.
 	/// </summary>
 	public class RankingTests
 	{

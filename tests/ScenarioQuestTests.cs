@@ -31,12 +31,6 @@ namespace Game.Application.Tests
 			return row.OpenText.enabled ? row.OpenText.text : row.ButtonText.text == "完" ? "完" : row.TitleText.text;
 		}
 
-		/// <summary>The returning player at the stage, with the save row loaded from the server.</summary>
-		static void Fresh()
-		{
-			TestGame.AtStage();
-		}
-
 		static void SetDay(int area)
 		{
 			Main.Registry.BattleStatus.Status.UpdateAreaParameter(area, 1, 0, 0);
@@ -143,7 +137,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void ScenarioUnlock_ByDayAndPrestige()
 		{
-			Fresh();
+			TestGame.AtStage();
 			ScenarioManager scenarios = Main.ScenarioManager;
 			SetDay(2);
 			MainScenario[] list = scenarios.GetCurrentMainScenarioList().ToArray();
@@ -172,7 +166,7 @@ namespace Game.Application.Tests
 		[Fact]
 		public void AchievementLevels_SetTheTargetAndEndReceived()
 		{
-			Fresh();
+			TestGame.AtStage();
 			QuestInfo stage = Main.QuestManager.GetAchievementList().Single(x => x.Id == 2);
 			Assert.Equal(5, (int)stage.GetCoef());
 			Main.QuestManager.OverwriteAchievementLevel(2, 1);

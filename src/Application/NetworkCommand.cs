@@ -1454,7 +1454,7 @@ namespace Game.Application
 			onGetGachaSchedule = callback;
 
 			NCMBQuery<NCMBObject> query = new NCMBQuery<NCMBObject> ("GachaSchedule");
-			DateTime now = SingletonMonoBehaviour<ServerTime>.Instance.GetNow().AddHours (-9.0);
+			DateTime now = SingletonMonoBehaviour<ServerTime>.Instance.GetNow().ToUniversalTime ();
 			query.WhereLessThanOrEqualTo ("startDate", now);
 			query.WhereGreaterThan ("endDate", now);
 			query.FindAsync ((List<NCMBObject> objList, NCMBException e) => {

@@ -1,6 +1,6 @@
 // Stand-in for the game's NCMB backend (data store, users): stored classes kept in memory and in
 // ncmb.json in StandIn.Engine.DataDir, seeded from Seed.json on first use. Field values are kept as the
-// real SDK hands them out: long, double, bool, string, DateTime (UTC), ArrayList,
+// real SDK hands them out: long, double, bool, string, DateTime (UTC, of unspecified kind), ArrayList,
 // Dictionary<string, object>, and pointers as NCMBObject stubs (class name and objectId only).
 using System;
 using System.Collections;
@@ -258,7 +258,7 @@ namespace NCMB
 			if (value is DateTime)
 			{
 				DateTime d = (DateTime)value;
-				return d.Kind == DateTimeKind.Local ? d.ToUniversalTime() : DateTime.SpecifyKind(d, DateTimeKind.Utc);
+				return DateTime.SpecifyKind(d.Kind == DateTimeKind.Local ? d.ToUniversalTime() : d, DateTimeKind.Unspecified);
 			}
 			if (value is float)
 			{
@@ -345,7 +345,7 @@ namespace NCMB
 		internal static DateTime Now()
 		{
 			long ticks = DateTime.UtcNow.Ticks;
-			return new DateTime(ticks - ticks % TimeSpan.TicksPerMillisecond, DateTimeKind.Utc);
+			return new DateTime(ticks - ticks % TimeSpan.TicksPerMillisecond);
 		}
 
 		private static string NewId(int length)
@@ -402,7 +402,7 @@ namespace NCMB
 					JsonElement type;
 					if (e.TryGetProperty("__type", out type) && type.GetString() == "Date")
 					{
-						return DateTime.Parse(e.GetProperty("iso").GetString(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
+						return DateTime.SpecifyKind(DateTime.Parse(e.GetProperty("iso").GetString(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal), DateTimeKind.Unspecified);
 					}
 					if (e.TryGetProperty("__type", out type) && type.GetString() == "Pointer")
 					{

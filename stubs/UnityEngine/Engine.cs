@@ -77,6 +77,9 @@ namespace StandIn
 		/// <summary>Loads the scene in Single mode, activated at once and made the active scene.</summary>
 		public static void LoadFirstScene(string name)
 		{
+			// the device's clock is in Japan time, as the game's server dates (UTC + 9 h) expect
+			Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+			TimeZoneInfo.ClearCachedData();
 			SceneData scene = BuildScene(name);
 			if (scene != null)
 				Activate(scene, LoadSceneMode.Single);
