@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Numerics;
 using UnityEngine;
 using UnityEngine.UI;
 using Game.Application.Common;
@@ -320,14 +321,18 @@ namespace Game.Application
 		public void OnPushActiveSkillLevelUpButton(int slotNo)
 		{
 			UnitData leader = Main.Registry.UnitData.GetUnitData(Main.Registry.Deck.Data.Alliance[slotNo].LeaderID);
-			StageGoldManager goldManager = GameObject.Find("Scene").GetComponent<StageGoldManager>();
-			int level = Main.Registry.BattleStatus.Status.GetActiveSkillLevel(slotNo);
-			if (leader == null || Main.Registry.BattleStatus.Status.Alliancelevel < Main.MasterDataManager.GetActiveSkillMaster(leader.ActiveSkillIDs[0]).act_skill_rels_unitlv
-				|| !goldManager.HaveGold(BattleCalculator.CalcActiveSkillNextLevelGold(leader.ActiveSkillIDs[0], level)))
+			if (leader == null)
 			{
 				return;
 			}
-			goldManager.UseGold(BattleCalculator.CalcActiveSkillNextLevelGold(leader.ActiveSkillIDs[0], level));
+			int level = Main.Registry.BattleStatus.Status.GetActiveSkillLevel(slotNo);
+			BigInteger gold = BattleCalculator.CalcActiveSkillNextLevelGold(leader.ActiveSkillIDs[0], level);
+			if (Main.Registry.BattleStatus.Status.Alliancelevel < Main.MasterDataManager.GetActiveSkillMaster(leader.ActiveSkillIDs[0]).act_skill_rels_unitlv
+				|| !stageScene.GoldManager.HaveGold(gold))
+			{
+				return;
+			}
+			stageScene.GoldManager.UseGold(gold);
 			Main.Registry.BattleStatus.Status.AddActiveSkillLevel(slotNo, 1);
 			leader.UpdateActiveSkillLevel(level + 1);
 			Main.SkillManager.GetActiveSkillData(slotNo).SetLevel(level + 1);
