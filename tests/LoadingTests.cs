@@ -109,6 +109,17 @@ namespace Game.Application.Tests
 		}
 
 		[Fact]
+		public void Account_TheUserNameKeptOnThePlayerIsNotItsPassword()
+		{
+			var game = new TestGame(TestGame.Played());
+			string userName = (string)Row("Player")["userName"];
+			NCMBException error = null;
+			NCMBUser.LogInAsync(userName, userName, e => error = e);
+			game.Run("wait 0.5");
+			Assert.NotNull(error);
+		}
+
+		[Fact]
 		public void LoginBonus_TheNextDayGivesEachScheduleItsFirstSheetNotYetReceived()
 		{
 			var game = new TestGame(TestGame.Played());

@@ -1089,6 +1089,7 @@ namespace Game.Application {
 			if (msg == NetworkCommonMessage.success) {
 				Main.LoadManager.HiddenLoadingIndicator();
 				Main.SaveManager.Account.UUID = uuid;
+				Main.SaveManager.Account.Password = Main.NetworkManager.Param.Password;
 				Main.SaveManager.Account.IsRegisteredUUID = true;
 				Main.SaveManager.Account.IsRegisteredPlayerObjectId = true;
 				Main.SaveManager.Account.IsCompleted = true;
@@ -2617,13 +2618,16 @@ namespace Game.Application {
 			// ユーザーID確認.
 			string userName		= Main.NetworkManager.Param.UserName;
 			// On the first launch with no user name, a new UUID becomes both the login name and
-			// the saved account UUID. It is saved before signup is attempted.
+			// the saved account UUID, and another new UUID its password. Both are saved before
+			// signup is attempted.
 			if (string.IsNullOrEmpty(userName))
 			{
 				// 新規ログイン.
 				userName	= UUID.Generate();
 				Main.NetworkManager.Param.UserName	= userName;
+				Main.NetworkManager.Param.Password	= UUID.Generate();
 				Main.SaveManager.Account.UUID = userName;
+				Main.SaveManager.Account.Password = Main.NetworkManager.Param.Password;
 				Main.SaveManager.Account.Save();
 			}
 

@@ -76,7 +76,7 @@ namespace Game.Application
 
 			NCMBUser user = new NCMBUser ();
 			user.UserName = param.UserName;
-			user.Password = param.UserName;
+			user.Password = param.Password;
 			user.SignUpAsync (OnReceivedSignup);
 		}
 
@@ -107,7 +107,7 @@ namespace Game.Application
 		{
 			onReceivedLogin = callback;
 
-			NCMBUser.LogInAsync (param.UserName, param.UserName, OnReceivedLogin);
+			NCMBUser.LogInAsync (param.UserName, param.Password, OnReceivedLogin);
 		}
 
 		private void OnReceivedLogin (NCMBException e)
@@ -350,7 +350,7 @@ namespace Game.Application
 					linkUser.SaveAsync ((NCMBException saveException) => {
 						if (saveException == null) {
 							// 元のアカウントで再ログイン
-							NCMBUser.LogInAsync (param.UserName, param.UserName, (NCMBException loginException) => {
+							NCMBUser.LogInAsync (param.UserName, param.Password, (NCMBException loginException) => {
 								if (loginException == null) {
 									code = linkUser.ObjectId;
 									msg = DatastoreMessage.Success;
@@ -405,7 +405,8 @@ namespace Game.Application
 							// 端末から取得した UUID 名を名前に持つ NCMBUser 作成
 							NCMBUser user = new NCMBUser ();
 							user.UserName = uuid;
-							user.Password = uuid;
+							string password = UUID.Generate ();
+							user.Password = password;
 							user ["playerId"] = linkPlayerId;
 
 							user.SignUpAsync ((NCMBException signUpException) => {
@@ -420,6 +421,7 @@ namespace Game.Application
 													// 更新用パラメータを更新し、再ログイン
 													Main.NetworkManager.Param.UserObjectId = NCMBUser.CurrentUser.ObjectId;
 													Main.NetworkManager.Param.UserName = uuid;
+													Main.NetworkManager.Param.Password = password;
 													Main.NetworkManager.Param.PlayerObjectId = player.ObjectId;
 													NCMBUser.LogInAsync (code, passwords [index], (NCMBException reloginException) => {
 														if (reloginException == null) {

@@ -14,9 +14,11 @@ namespace Game.Application
 
 		public NetworkManager()
 		{
-			// 保存済みの UUID でログインする（空なら LoadingScene が新しく作る）
+			// 保存済みの UUID とパスワードでログインする（空なら LoadingScene が新しく作る）
 			Param = new NetworkParameter();
 			Param.UserName = Main.SaveManager.Account.UUID;
+			// パスワードを保存していないアカウントはユーザー名をパスワードにしている
+			Param.Password = string.IsNullOrEmpty(Main.SaveManager.Account.Password) ? Param.UserName : Main.SaveManager.Account.Password;
 		}
 
 		public void GetServerInfo(Action<ServerDatastore, DatastoreMessage> callback)

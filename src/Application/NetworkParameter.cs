@@ -8,6 +8,7 @@ namespace Game.Application
 	public class NetworkParameter
 	{
 		public string UserName;
+		public string Password;
 		public string UserObjectId;
 		public string PlayerObjectId;
 		public NCMBObject PlayerSaveObject;

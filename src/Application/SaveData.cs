@@ -47,11 +47,12 @@ namespace Game.Application
 	}
 
 	/// <summary>
-	/// アカウント情報（UUIDはサーバーのユーザー名とパスワード）
+	/// アカウント情報（UUIDはサーバーのユーザー名、Passwordはそのパスワード）
 	/// </summary>
 	public class AccountSaveData : SaveDataBase
 	{
 		public string UUID = string.Empty;
+		public string Password = string.Empty;
 		public string EulaVersion = string.Empty;
 		public bool IsRegisteredUUID;
 		public bool IsRegisteredPlayerObjectId;
