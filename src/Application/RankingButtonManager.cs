@@ -119,6 +119,7 @@ namespace Game.Application
                     // Once the end has passed, the time text is fixed to the end label even if the
                     // button stays visible.
                     timeText.text = "終了";
+                    displayMinutes = -1;
 
                     // 参加しており終了時間からintervalButtonTime時間以内であれば
                     if (Main.RankingManager.IsEntry && remain.TotalHours > -intervalButtonTime) 

@@ -3,8 +3,8 @@ using UnityEngine.UI;
 
 namespace Game.Application{
 	/// <summary>
-	/// Shows a web page over the scene, with a fade and loading indicator until the page is loaded
-	/// or closed.
+	/// Shows a web page over the scene, with a fade and loading indicator until the page is loaded,
+	/// fails to load or is closed.
 	/// </summary>
 	public class WebViewPortalScene : MonoBehaviour {
 		/// <summary>
@@ -106,6 +106,10 @@ namespace Game.Application{
 		/// </summary>
 		/// <param name="msg">Message.</param>
 		void OnError(string msg){
+			// 閉じられた時は何もしない
+			if (!isClosed) {
+				Main.LoadManager.HiddenLoadingIndicator ();
+			}
 		}
 
 		/// <summary>
@@ -117,8 +121,7 @@ namespace Game.Application{
 			if (!isClosed) {
 				// WebView表示
 				webViewObject.SetVisibility (true);
-				// The indicator from OnEnable is hidden only on a completed load or on close; an
-				// error alone leaves it showing.
+				// The indicator from OnEnable is hidden on a completed load, on an error or on close.
 				Main.LoadManager.HiddenLoadingIndicator ();
 			}
 		}

@@ -108,8 +108,8 @@ namespace Game.Application.Debug
                     Vector2 tapPosition = Input.touches[0].position;
 
                     // 画面端
-                    int width = Screen.currentResolution.width;
-                    int height = Screen.currentResolution.height;
+                    int width = Screen.width;
+                    int height = Screen.height;
 
                     // 画面の右上
                     if (isDispScrollView == false)
