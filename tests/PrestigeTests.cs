@@ -102,6 +102,22 @@ namespace Game.Application.Tests
 			Assert.Equal(1L, Convert.ToInt64(flags[Main.FlagManager.Flags.FindIndex(x => x.Name == "flag_timebackopen")]));
 		}
 
+		/// <summary>A passive skill's text scrolled while long shows from its start once prestige shortens it.</summary>
+		[Fact]
+		public void APassiveSkillTextShortenedByPrestigeShowsFromItsStart()
+		{
+			TestGame game = Battle();
+			const string node = "press PassiveSkill_0_0/StageMenuPassiveSkillLevelUpNodeController.";
+			Scene.GoldManager.AddGold(100000000);
+			game.Run(node + "OnLongPressLevelUpButton", node + "OnPushLevelUp100Button", "wait 2");
+			Transform text = GameObject.Find("PassiveSkill_0_0/DiscText/Text").transform;
+			Assert.True(text.localPosition.x < 0);
+
+			Prestige(game, 2);
+			Assert.Equal("タップダメージ+5%", text.GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Equal(0f, text.localPosition.x);
+		}
+
 		[Fact]
 		public void AnInterruptedPrestigeCompletesOnTheNextStart()
 		{

@@ -44,6 +44,7 @@ namespace Game.Application
 			if (updateDailyQuestCoroutine != null) {
 				Main.LoadManager.HiddenLoadingIndicator();
 				StopCoroutine(updateDailyQuestCoroutine);
+				updateDailyQuestCoroutine = null;
 			}
 		}
 

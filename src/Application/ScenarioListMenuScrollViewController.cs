@@ -33,6 +33,12 @@ namespace Game.Application
 
 			CreateList();
 		}
+
+		private void OnDestroy() {
+			if (Main.EventManager != null) {
+				Main.EventManager.OnPrestige -= HandlePrestigeEvent;
+			}
+		}
 		
 		private void OnEnable() {
 			if (isInitialized) {

@@ -118,6 +118,10 @@ namespace Game.Application {
 
             //テキストがCanvasパネル内か窺う
             if( v.x <= textPanelWidth ) {
+                //流していたテキストは開始位置に戻す
+                if(startTextPos.y == 0){
+                    text.transform.localPosition = startTextPos;
+                }
                 _state = State.wait;
                 return;
             }

@@ -90,9 +90,9 @@ namespace Game.Application
 		/// </summary>
 		private IEnumerator CreateUnitList(UnitNode.DispMode mode)
 		{
-			// This runs as a global coroutine, so a new Setup call before it finishes would reset
-			// unitNodeList while the old run keeps adding nodes.
-			this.unitNodeList = new List<GameObject>();
+			// This runs as a global coroutine, so a new Setup call before it finishes replaces
+			// unitNodeList; the old run then stops at its next frame.
+			List<GameObject> list = this.unitNodeList = new List<GameObject>();
 
 			int loopCounter = 0;
 
@@ -120,6 +120,10 @@ namespace Game.Application
 				{
 					loopCounter = 0;
 					yield return null;
+					if (this.unitNodeList != list)
+					{
+						yield break;
+					}
 				}
 			}
 

@@ -431,8 +431,7 @@ namespace Game.Application
 			
 			int groupNo, deckNo;
 			bool isAlliance = Main.Registry.Deck.Data.IsAllianceMenber(unitDataCache.UID, out groupNo, out deckNo);
-			// The root is only turned on here, never off, so a card reused for a unit that is not
-			// on a team keeps the old text.
+			// A unit that is not on a team hides the root.
 			if(isAlliance)
 			{
 				// deckNo 0 means the main slot, so group 2 and deck 0 give "ユニット2：メイン", and deck 1
@@ -446,6 +445,10 @@ namespace Game.Application
 					this.SetInfoText.text = "ユニット" + groupNo + "：サポート" + deckNo;
 				}
 				this.SetInfoRoot.SetActive(true);
+			}
+			else
+			{
+				this.SetInfoRoot.SetActive(false);
 			}
 		}
 		

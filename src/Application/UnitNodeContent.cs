@@ -192,9 +192,11 @@ namespace Game.Application
 			UnitFrame.gameObject.SetActive(false);
 			UnitAttribute.gameObject.SetActive(false);
 			UnitLevelText.gameObject.SetActive(false);
-			// Evolution icon is dereferenced here without the null check that UpdateUnitInfo uses,
-			// so an unassigned icon throws on blank slots.
-			UnitEvolutionIcon.gameObject.SetActive(false);
+			// The evolution icon is optional, as in UpdateUnitInfo.
+			if(UnitEvolutionIcon != null)
+			{
+				UnitEvolutionIcon.gameObject.SetActive(false);
+			}
 		}
 
 		private void UpdateUnitInfo()

@@ -83,7 +83,7 @@ namespace Game.Application
             Action onCreated = null
         )
         {
-            unitNodeList = new List<GameObject>();
+            List<GameObject> list = unitNodeList = new List<GameObject>();
 
             int loopCounter = 0;
             foreach (UnitData unit in Main.Registry.UnitData.UnitList)
@@ -98,11 +98,13 @@ namespace Game.Application
                 unitNodeList.Add(node);
 
                 // Yields after every 5 nodes to spread instantiation across frames, e.g. 12 nodes
-                // take three frames.
+                // take three frames. A list cleared or rebuilt meanwhile ends this build, without
+                // onCreated.
                 if (++loopCounter >= 5)
                 {
                     loopCounter = 0;
                     yield return null;
+                    if (unitNodeList != list) { yield break; }
                 }
             }
 
@@ -129,8 +131,8 @@ namespace Game.Application
         public IEnumerator AddUnitListSameID(int id, List<UnitData> ngUnitList = null, Action onCreated = null)
         {
 
-            // Nothing is added when no list has been built or after ClearUnitList, but onCreated
-            // still runs.
+            // Nothing is added when no list has been built or after ClearUnitList, even one run
+            // between frames, but onCreated still runs.
             if (unitNodeList != null)
             {
                 int loopCounter = 0;
@@ -151,6 +153,7 @@ namespace Game.Application
                     {
                         loopCounter = 0;
                         yield return null;
+                        if (unitNodeList == null) { break; }
                     }
                 }
             }
