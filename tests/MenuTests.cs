@@ -135,6 +135,20 @@ namespace Game.Application.Tests
 		}
 
 		[Fact]
+		public void Bgm_TwoRequestsBeforeTheNextFrameStartTheMusic()
+		{
+			TestGame.Bare();
+			Main.AudioManager.PlayBgm("BGM_Battle01");
+			Main.AudioManager.PlayBgm("BGM_Battle01");
+			Engine.Run(2f);
+
+			AudioSource bgm = Main.AudioManager.GetComponent<AudioSource>();
+			Assert.True(bgm.isPlaying);
+			Assert.Equal("BGM_Battle01", bgm.clip.name);
+			Assert.Equal(1f, bgm.volume);
+		}
+
+		[Fact]
 		public void DiamondDialog_ShowsTotalPaidAndFree()
 		{
 			TestGame game = InOptionMenu();

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Numerics;
 using StandIn;
@@ -8,6 +9,7 @@ using Game.Application.Common;
 using Game.Application.Utility;
 using Game.System;
 using Game.System.Utility;
+using PathologicalGames;
 using Xunit;
 
 namespace Game.Application.Tests
@@ -116,6 +118,66 @@ namespace Game.Application.Tests
 			{
 				Engine.ResourcesDir = resources;
 			}
+		}
+
+		[Fact]
+		public void MasterDataDecimalsReadTheSameUnderACommaLocale()
+		{
+			TestGame.Bare();
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal(0.05f, new MasterDataManager().GetTroopsCommonParameter().crt_prob_base);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
+		}
+
+		[Fact]
+		public void LoadManagerGivesAPathAsEachTypeAskedFor()
+		{
+			TestGame.Bare();
+			string path = PathGenerator.GetCardImagePath(1);
+			Assert.NotNull(Main.LoadManager.Load<Sprite>(path));
+			Assert.NotNull(Main.LoadManager.Load<Texture2D>(path));
+		}
+
+		[Fact]
+		public void APooledEffectStaysForTheDurationOfAParticleSystemUnderItsSecondChild()
+		{
+			TestGame.Bare();
+			SpawnPool pool = new GameObject("Effects").AddComponent<SpawnPool>();
+			GameObject effect = new GameObject("Effect");
+			effect.SetActive(false);
+			new GameObject("Glow").transform.SetParent(effect.transform);
+			new GameObject("Sparks").AddComponent<ParticleSystem>().transform.SetParent(effect.transform);
+			effect.AddComponent<ParticleAutoDestroyForPoolObject>().SetPoolName("Effects");
+			pool.CreatePrefabPool(new PrefabPool(effect.transform) { preloadAmount = 0 });
+
+			Transform spawned = pool.Spawn("Effect");
+			Engine.Run(1f);
+			Assert.True(spawned.gameObject.activeSelf);
+			Engine.Run(4.5f);
+			Assert.False(spawned.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void VoicePlayerPlaysAtFullVolumeBeforeAnyVolumeChange()
+		{
+			TestGame.Bare();
+			var voice = new VoicePlayer(new GameObject("Voice"));
+			Assert.Equal(1f, voice.Play("CH0001_voice_gacha_01", 0).volume);
+		}
+
+		[Fact]
+		public void ScreenCaptureLeavesNoRenderTextureActive()
+		{
+			TestGame.Bare();
+			new GameObject("ScreenManager").AddComponent<ScreenManager>().CaptureScreen();
+			Assert.Null(RenderTexture.active);
 		}
 	}
 }

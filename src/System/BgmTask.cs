@@ -27,7 +27,7 @@ namespace Game.System
 		public Order order { get; private set; }
 
 		private AudioSource audioSource;
-		private AudioClip audioClip;
+		public AudioClip audioClip { get; private set; }
 		private float volume;
 		private float fadeTime;
 

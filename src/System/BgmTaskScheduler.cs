@@ -69,7 +69,9 @@ namespace Game.System
 			}
 			else if(bgmTaskList[0].order == BgmTask.Order.Play) // 割り込み再生処理（FadeIn) 中に、Play依頼を受けたとき。
 			{
-				if(audioSource.clip.name == audioClip.name) // 同じBGMなら特に行うことはない。（そのままFadeIn処理を続ける）
+				// The running task's own clip is compared, since it is set on the source only on its
+				// first Update.
+				if(bgmTaskList[0].audioClip.name == audioClip.name) // 同じBGMなら特に行うことはない。（そのままFadeIn処理を続ける）
 				{
 					// Only the pending tasks are dropped. The running fade-in keeps going.
 					DeleteAllSchedule(false);

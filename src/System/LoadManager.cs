@@ -76,15 +76,16 @@ namespace Game.System
                 }
 
                 /// <summary>
-                /// This shares the cache with the untyped Load under the same key. If a path was
-                /// first cached as another type, the cast throws InvalidCastException.
+                /// This caches under the path and the type, apart from the untyped Load, so a path
+                /// loaded as one type is loaded again when asked for as another.
                 /// </summary>
                 public T Load<T>(string path) where T : Object
                 {
-                        if (objectDictionary.ContainsKey(path) == false) {
-                                objectDictionary[path] = Resources.Load<T>(path);
+                        string key = path + "|" + typeof(T).FullName;
+                        if (objectDictionary.ContainsKey(key) == false) {
+                                objectDictionary[key] = Resources.Load<T>(path);
                         }
-                        return (T)objectDictionary[path];
+                        return (T)objectDictionary[key];
                 }
 
                 /// <summary>

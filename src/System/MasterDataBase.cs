@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using Game.System.Utility;
 
@@ -31,14 +32,15 @@ using Game.System.Utility;
                  {
                          // key名のプロパティを取得
                          PropertyInfo propertyInfo = GetType().GetProperty( key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.Static );
-                         // Numbers are parsed with the current culture, and an empty cell throws
-                         // FormatException. Properties of any type not listed are left unchanged.
+                         // Decimals are parsed with the invariant culture (a period as separator)
+                         // whatever the device's locale, and an empty cell throws FormatException.
+                         // Properties of any type not listed are left unchanged.
                          if (propertyInfo.PropertyType == typeof(int)) {
                                  propertyInfo.SetValue( this, int.Parse( value ), null );
                          } else if (propertyInfo.PropertyType == typeof(double)) {
-                                 propertyInfo.SetValue( this, double.Parse( value ), null ); 
+                                 propertyInfo.SetValue( this, double.Parse( value, CultureInfo.InvariantCulture ), null ); 
                          } else if (propertyInfo.PropertyType == typeof(float)) {
-                                 propertyInfo.SetValue( this, float.Parse( value ), null );
+                                 propertyInfo.SetValue( this, float.Parse( value, CultureInfo.InvariantCulture ), null );
                          } else if (propertyInfo.PropertyType == typeof(string)) {
                                  propertyInfo.SetValue( this, value, null );
                          }else if (propertyInfo.PropertyType == typeof(global::System.Numerics.BigInteger)) {

@@ -61,8 +61,8 @@ namespace Game.System {
             }
             else
             {
-                // The loop returns from its first child, so only that branch is searched; 0 is
-                // returned when no ParticleSystem is found.
+                // Children are searched in order, each with its own children, until one gives a
+                // duration; 0 is returned when no ParticleSystem is found.
                 foreach (Transform _t in t)
                 {
                     var _p = _t.GetComponent<ParticleSystem>();
@@ -72,7 +72,11 @@ namespace Game.System {
                     }
                     else
                     {
-                        return GetParticleDuration(_t);
+                        float duration = GetParticleDuration(_t);
+                        if (duration > 0)
+                        {
+                            return duration;
+                        }
                     }
                 }
             }

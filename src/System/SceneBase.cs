@@ -40,7 +40,9 @@ namespace Game.System
 		/// <param name="sceneName">シーンの名前</param>
 		public void RequestLoadScene(string sceneName)
 		{
-			// Loading starts at once, but the new scene is activated only after AllowNextScene.
+			// Loading starts at once, but the new scene is activated only after the next
+			// AllowNextScene.
+			this.isAllowNextScene = false;
 			this.sceneLoader = new SceneLoader(sceneName);
 		}
 

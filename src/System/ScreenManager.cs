@@ -48,6 +48,10 @@ namespace Game.System {
 			RenderTexture.active = tempRenderTexture;
 			captureTexture.ReadPixels(new Rect(0, 0, captureTexture.width, captureTexture.height), 0, 0);
 			captureTexture.Apply();
+			// The temporary texture is no longer needed once read, and the previous capture is replaced.
+			RenderTexture.active = null;
+			Destroy(tempRenderTexture);
+			Destroy(this.captureTexture);
 			this.captureTexture = captureTexture;
 		}
 

@@ -4,7 +4,7 @@ using Game.System.Utility;
 namespace Game.System
 {
 	/// <summary>
-	/// Same pool design as SePlayer. voiceVolume starts at 0 until ChangeVolume is called.
+	/// Same pool design as SePlayer. voiceVolume starts at the default until ChangeVolume is called.
 	/// </summary>
 	public class VoicePlayer
 	{
@@ -23,6 +23,7 @@ namespace Game.System
 			// At least 10 sources, however small sourceNum is.
 			this.voiceSourceNum = Mathf.Max(sourceNum, VOICE_SOURCE_NUM_DEFAULT); // 多めに見積もっておく。
 			this.voicePath      = path;
+			this.voiceVolume    = VOICE_VOLUME_DEFAULT;
 
 			this.Initialize(gameObject);
 		}

@@ -49,7 +49,7 @@ namespace Game.System
 				//　イニシャライズを呼ぶことで使用可能にできる
 				Advertisement.Initialize("YOUR_GAME_ID", false);		//　テストフラグを付ける（ゲームモードでテストフラグを立てると動かなくなる）
 				Debug.Log("Ads initialized.");
-				// Whether initialization worked is checked one frame later in adUpdate, not here.
+				// Whether initialization is done is checked from the next frame on in adUpdate, not here.
 				state = State.start;
 			}
 			else
@@ -67,14 +67,9 @@ namespace Game.System
 					break;
 
 				case State.start:
-					// Checked once only. A false result ends in errAdsInitError, and that state is
-					// never left.
-					if (Advertisement.isInitialized == false)
-					{
-						Debug.LogWarning("Ads init error.");
-						state = State.errAdsInitError;
-					}
-					else
+					// Initialization finishes asynchronously, so this is polled every frame until it
+					// is done; a play asked for before then ends in errAdsInitError.
+					if (Advertisement.isInitialized)
 					{
 						state = State.initialize;
 					}
