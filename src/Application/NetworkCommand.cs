@@ -1755,6 +1755,7 @@ namespace Game.Application
 			if (callback != null) {
 				callback (request.downloadHandler.data, errMsg);
 			}
+			request.Dispose ();
 		}
 
 		private void WebServerRequestOffline (string path, RankingServerRequestCallback callback)

@@ -55,7 +55,9 @@ namespace Game.System
                 {
                         if (isShowIndicator) {
                                 DrawIndicator();  // ローディングインディケータ描画
-                                UpdateIndicatorAnimation();  // インディケータアニメーション更新            
+                                if (Event.current.type == EventType.Repaint) {
+                                        UpdateIndicatorAnimation();  // インディケータアニメーション更新            
+                                }
                         }
                 }
 

@@ -40,6 +40,11 @@ namespace UnityEngine.Networking
 			return new UnityWebRequest(uri, formFields);
 		}
 
+		/// <summary>Nothing native to release here.</summary>
+		public void Dispose()
+		{
+		}
+
 		public void SetRequestHeader(string name, string value)
 		{
 			headers[name] = value;

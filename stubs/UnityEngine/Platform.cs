@@ -187,6 +187,15 @@ namespace UnityEngine
 		}
 	}
 
+	public enum EventType { Repaint = 7 }
+
+	/// <summary>The GUI event being handled: the engine calls OnGUI once a frame, to repaint.</summary>
+	public sealed class Event
+	{
+		public static Event current { get; } = new Event();
+		public EventType type { get { return EventType.Repaint; } }
+	}
+
 	public sealed class GUIStyleState
 	{
 		public Color textColor { get; set; }
