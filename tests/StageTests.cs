@@ -277,6 +277,30 @@ namespace Game.Application.Tests
 		}
 
 		[Fact]
+		public void TwoAbsencesPastTheRestCapKeepTheBankedBonus()
+		{
+			TestGame game = TestGame.InBattle();
+			AddMembers(game, 2, 3);
+			var rest = Main.SaveManager.RestBonus;
+			Action away = () =>
+			{
+				// twelve hours in the background, past the cap of ten
+				StandIn.Engine.Pause(true);
+				rest.LastSleepTime = rest.LastSleepTime.AddHours(-12);
+				rest.Save();
+				StandIn.Engine.Pause(false);
+				game.Run("wait 1.5");
+				Assert.Equal(Main.MasterDataManager.GetStageCommonParameter().svgold_time_max, rest.TotalRestTime);
+				Assert.Contains("bigIcon", game.Screen());
+			};
+			away();
+			BigInteger bonus = BigInteger.Parse(rest.TotalGetGold);
+			Assert.True(bonus > 0);
+			away();
+			Assert.Equal(bonus, BigInteger.Parse(rest.TotalGetGold));
+		}
+
+		[Fact]
 		public void PassiveSkillLevelUpSpendsGoldAndUpdatesTheNode()
 		{
 			TestGame game = TestGame.InBattle();

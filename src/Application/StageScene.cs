@@ -1981,9 +1981,10 @@ namespace Game.Application
 			double currentRestMinutes = 0;
 			double restTotalMinutes = restBonusData.TotalRestTime + restTime.TotalMinutes - stageCommon.svgold_time_min;
 			// Total credited rest is capped at the maximum; for example a max of 600 with 500
-			// already stored allows only 100 more minutes.
+			// already stored allows only 100 more minutes, and 600 is stored.
 			if(restTotalMinutes > stageCommon.svgold_time_max) {
 				currentRestMinutes = stageCommon.svgold_time_max - restBonusData.TotalRestTime;
+				restTotalMinutes = stageCommon.svgold_time_max;
 			} else {
 				currentRestMinutes = restTime.TotalMinutes - stageCommon.svgold_time_min;
 			}
@@ -2083,10 +2084,10 @@ namespace Game.Application
 			alreadyGetGold += currentGetGold;
 			restBonusData.TotalGetGold = alreadyGetGold.ToString();
 
-			if(currentGetGold == 0) {												// 最終獲得ゴールドが０だったら
+			if(alreadyGetGold == 0) {												// 最終獲得ゴールドが０だったら
 				restBonusButton.SetState(RestBonusButton.State.None);
-				// This branch only runs when currentGetGold is 0, so the rest time is saved only
-				// if orbs were collected.
+				// This branch only runs when no gold is banked, so currentGetGold is 0 and the
+				// rest time is saved only if orbs were collected.
 				if(currentGetGold > 0 || gotOrb > 0) {									// 何かを獲得できていたら 休憩時間を確定して保存する
 					restBonusData.TotalRestTime = restTotalMinutes;
 				}
