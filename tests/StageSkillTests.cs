@@ -88,6 +88,21 @@ namespace Game.Application.Tests
 		}
 
 		[Fact]
+		public void AnEnemyBackInThePoolIsNotHitByTheBonusRoundsTap()
+		{
+			TestGame game = TestGame.InBattle();
+			UnlockSupports(game);
+			Enemy fallen = (Enemy)Object.FindObjectOfType(typeof(Enemy));
+			while (fallen.gameObject.activeSelf)
+			{
+				game.KillEnemy();
+			}
+			// the first tap of the round stops the live enemy in its hit pose; the fallen one stays still
+			game.Run("press BokosukaButton.onClick", "wait 1.5", "tap 375 700");
+			Assert.Equal(0f, fallen.GetComponent<Spine.Unity.SkeletonAnimation>().state.TimeScale);
+		}
+
+		[Fact]
 		public void AnUnlockedActiveSkillPlaysItsCutInHitsAndCoolsDown()
 		{
 			TestGame game = TestGame.InBattle();

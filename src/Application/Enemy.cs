@@ -84,8 +84,9 @@ namespace Game.Application
                 GetComponent<MeshRenderer>().materials[i].SetFloat("_TextureFade", textureFadeOut);
             }
 
-			// Awake also subscribes, so the first spawn registers the handler twice. The despawn
-			// hook removes only one of them.
+			// Awake also subscribes, so the handler is removed first and each spawn holds it once,
+			// until the despawn hook removes it.
+			Main.EventManager.OnBokosukaEvent -= HandleBokosukaEvent;
 			Main.EventManager.OnBokosukaEvent += HandleBokosukaEvent;
 
 			skeletonAnimation.state.Complete += ThrowComplete;
