@@ -367,7 +367,7 @@ namespace Game.Application
 				if (skill == null) {
 					continue;
 				}
-				if (skill.Status == ActiveSkillData.SkillStatus.RUNNING && isStopTimer) {
+				if (skill.Status == ActiveSkillData.SkillStatus.RUNNING && (isStopTimer || isStop)) {
 					continue;
 				}
 				skill.Update (delta);

@@ -29,11 +29,15 @@ namespace Game.Application{
 		public float gear02_03_rot = 0;
 
 		/// <summary>
-		/// Subscribes once on Start; the handler is never removed here, so it still runs on later
-		/// scene changes.
+		/// Subscribes once on Start; the handler runs on every later scene change until the button
+		/// is destroyed.
 		/// </summary>
 		void Start(){
 			Main.SceneControl.OnLeaveScene += SaveAnimator;
+		}
+
+		void OnDestroy(){
+			Main.SceneControl.OnLeaveScene -= SaveAnimator;
 		}
 
 		/// <summary>

@@ -76,6 +76,13 @@ namespace Game.Application
 			skipButtonText.text = "スキップ";
 		}
 
+		void OnDestroy()
+		{
+			if (SingletonMonoBehaviour<MultiTouchDevice>.Instance != null) {
+				SingletonMonoBehaviour<MultiTouchDevice>.Instance.TouchStart -= OnTouch;
+			}
+		}
+
 		void OnTouch(object sender, CustomInputEventArgs e)
 		{
 			_isTouch = true;

@@ -152,17 +152,17 @@ namespace Game.Application {
 						// SkillAnimationEndCallback sets isSkillAnimationEnd, which State.skill
 						// waits on before starting the main effect and damage.
 						GameObject.Find("Scene").GetComponent<StageScene>().StageMainCharacterController.GetCharacterScript( _skillSlotNo ).PlaySkillAnimation( SkillAnimationEndCallback );
-						if(charId == 25)
-							GameObject.Find("Scene").GetComponent<StageScene>().StageMainCharacterController.GetCharacterScript( _skillSlotNo ).setVisible(false);
 
 						if ( !string.IsNullOrEmpty( _skillEffectPrefabNameSSR ) )
 						{
 							_skillEffectSSR = skilleffectManager.StartSkillEffect( _skillEffectPrefabNameSSR, charaUid, "Particles");
 							// Waiting in skill_SSR is useful only if the effect removes itself,
 							// which needs ParticleAutoDestroyForPoolObject; otherwise go straight
-							// on.
+							// on. Character 25 is hidden only while it waits there.
 							if(_skillEffectSSR && _skillEffectSSR.GetComponent<ParticleAutoDestroyForPoolObject>() != null)
 							{
+								if(charId == 25)
+									GameObject.Find("Scene").GetComponent<StageScene>().StageMainCharacterController.GetCharacterScript( _skillSlotNo ).setVisible(false);
 								state = State.skill_SSR;
 							}
 							else
